@@ -1,0 +1,107 @@
+using System;
+using System.IO;
+using System.Threading;
+using Garlezo.Inspections.Device.Data.Connectors.Base;
+using Mono.Data.Sqlite;
+
+namespace Garlezo.Inspections.Device.Data.Connectors {
+	public class DatabaseConnector {
+		/// <summary>
+		/// Works on the separate InspectionsForSync.s3db copy in the personal folder, not on the
+		/// database behind ConnectionString.
+		/// </summary>
+		public static void StripDataForSync() {
+			var dbSqliteCon = $"Data Source={Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "InspectionsForSync.s3db")}; Pooling=True;Max Pool Size=100;";
+
+			for (var i = 0; i < 4; i++) {
+				try {
+					using (var sqliteConnection = new SqliteConnection(dbSqliteCon)) {
+						sqliteConnection.Open();
+
+						// This must run before the custom actions are deleted below, otherwise the
+						// subquery finds nothing and tasks keep ids pointing at removed rows.
+						using (var command = new SqliteCommand("UPDATE TASK SET InventoryItemActionId = 0 WHERE InventoryItemActionId IN (SELECT InventoryItemActionId FROM ActionInventoryItem WHERE IsCustomAction = '1')", sqliteConnection)) {
+							command.ExecuteNonQuery();
+						}
+
+						using (var command = new SqliteCommand("DELETE FROM ActionInventoryItem WHERE IsCustomAction = '1'", sqliteConnection)) {
+							command.ExecuteNonQuery();
+						}
+
+						using (var command = new SqliteCommand("DELETE FROM Charge WHERE isSynced = 1", sqliteConnection)) {
+							command.ExecuteNonQuery();
+						}
+
+						// DROP TABLE fails if the table is already gone; since all steps share one
+						// connection without a transaction, a retry re-runs earlier steps and
+						// fails again here, so a second call on an already stripped copy exhausts
+						// its retries and throws.
+						using (var command = new SqliteCommand("DROP TABLE CommunalRoom", sqliteConnection)) {
+							command.ExecuteNonQuery();
+						}
+
+						using (var command = new SqliteCommand("DELETE FROM InventoryItemCondition WHERE isSynced = 1", sqliteConnection)) {
+							command.ExecuteNonQuery();
+						}
+
+						using (var command = new SqliteCommand("DELETE FROM InventoryItemConditionHistory WHERE isSynced = 1", sqliteConnection)) {
+							command.ExecuteNonQuery();
+						}
+
+						using (var command = new SqliteCommand("DROP TABLE InventoryTemplate", sqliteConnection)) {
+							command.ExecuteNonQuery();
+						}
+
+						using (var command = new SqliteCommand("DROP TABLE InventoryTemplateCommunalRoom", sqliteConnection)) {
+							command.ExecuteNonQuery();
+						}
+
+						using (var command = new SqliteCommand("DROP TABLE InventoryTemplateItem", sqliteConnection)) {
+							command.ExecuteNonQuery();
+						}
+
+						using (var command = new SqliteCommand("DROP TABLE InventoryTemplateResidentialRoom", sqliteConnection)) {
+							command.ExecuteNonQuery();
+						}
+
+						using (var command = new SqliteCommand("DELETE FROM Review WHERE isSynced = 1", sqliteConnection)) {
+							command.ExecuteNonQuery();
+						}
+
+						using (var command = new SqliteCommand("DELETE FROM Task WHERE isSynced = 1", sqliteConnection)) {
+							command.ExecuteNonQuery();
+						}
+
+						using (var command = new SqliteCommand("DROP TABLE InspectionsToDo", sqliteConnection)) {
+							command.ExecuteNonQuery();
+						}
+
+						using (var command = new SqliteCommand("DELETE FROM InventoryItemConditionNote WHERE IsSynced = 1", sqliteConnection)) {
+							command.ExecuteNonQuery();
+						}
+
+						// VACUUM runs last so the space freed by the deletes and drops is
+						// reclaimed, shrinking the file before it is sent.
+						using (var command = new SqliteCommand("VACUUM", sqliteConnection)) {
+							command.ExecuteNonQuery();
+						}
+
+						sqliteConnection.Close();
+					}
+					break;
+				}
+				catch (Exception) {
+					// After four failures a plain SqliteException is thrown and the original error
+					// is discarded.
+					if (i == 3)
+						throw new SqliteException();
+					Thread.Sleep(500);
+				}
+			}
+		}
+
+		public static bool DoesDatabaseExist(string path) {
+			return File.Exists(path);
+		}
+	}
+}
