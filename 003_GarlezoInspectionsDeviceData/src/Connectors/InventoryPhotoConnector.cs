@@ -327,7 +327,7 @@ namespace Garlezo.Inspections.Device.Data.Connectors
                         using (SqliteCommand command = new SqliteCommand("SELECT P.photoId, P.reviewId, P.[order], P.inventoryItemId, P.residentialRoomId, P.communalRoomId, P.timeStamp, P.fileName, P.thumbnail, P.photo FROM Photo P WHERE P.reviewId = @reviewId", conn))
                         {
                             command.Parameters.AddWithValue("reviewId", reviewId.ToString());
-                            using (IDataReader rdr = command.ExecuteReader())
+                            using (var rdr = command.ExecuteReader())
                             {
                                 photos = PhotoFactory.ParseList(rdr);
                                 rdr.Close();
@@ -372,7 +372,7 @@ namespace Garlezo.Inspections.Device.Data.Connectors
                         {
                             command.Parameters.AddWithValue("reviewId", reviewId.ToString());
                             command.Parameters.AddWithValue("residentialRoomId", residentialRoomId);
-                            using (IDataReader rdr = command.ExecuteReader())
+                            using (var rdr = command.ExecuteReader())
                             {
                                 photos = PhotoFactory.ParseList(rdr);
                                 rdr.Close();
@@ -414,7 +414,7 @@ namespace Garlezo.Inspections.Device.Data.Connectors
                         {
                             command.Parameters.AddWithValue("reviewId", reviewId.ToString());
                             command.Parameters.AddWithValue("communalRoomId", communalRoomId);
-                            using (IDataReader rdr = command.ExecuteReader())
+                            using (var rdr = command.ExecuteReader())
                             {
                                 photos = PhotoFactory.ParseList(rdr);
                                 rdr.Close();

@@ -1,10 +1,11 @@
 using System;
 using System.Collections.Generic;
-using Domain = Garlezo.Inspections.Device.Domain.Entities;
 using Mono.Data.Sqlite;
 
 namespace Garlezo.Inspections.Device.Data.Factories
 {
+    using Domain = Garlezo.Inspections.Device.Domain.Entities;
+
     internal class MessageFactory
     {
         public static Domain.Message Parse(SqliteDataReader dataReader)

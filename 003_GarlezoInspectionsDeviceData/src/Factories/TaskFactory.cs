@@ -1,10 +1,11 @@
 using System;
 using System.Collections.ObjectModel;
-using Domain = Garlezo.Inspections.Device.Domain.Entities;
 using Mono.Data.Sqlite;
 
 namespace Garlezo.Inspections.Device.Data.Factories
 {
+    using Domain = Garlezo.Inspections.Device.Domain.Entities;
+
     internal class TaskFactory
     {
         /// <summary>

@@ -1,0 +1,11 @@
+using System;
+
+namespace Garlezo.Inspections.Device.Domain.Entities
+{
+	public class InspectionType
+	{
+		public int Id { get; set; }
+
+		public string Name { get; set; }
+	}
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace Garlezo.Inspections.Device.Domain.Entities
+{
+	public class InventoryTemplateItem
+	{
+		public string InventoryItemName { get; set; }
+
+		public int TemplateItemId { get; set; }
+	}
+}

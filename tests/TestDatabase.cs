@@ -1,0 +1,83 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Mono.Data.Sqlite;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Garlezo.Inspections.Device.Tests
+{
+	/// <summary>
+	/// Makes the device databases afresh from the seed SQL in the scratch home folder that
+	/// tests.runsettings names, where the connectors look for them.
+	/// </summary>
+	public static class TestDatabase
+	{
+		public static string Folder
+		{
+			get { return Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments); }
+		}
+
+		public static void Reset()
+		{
+			Directory.CreateDirectory(Folder);
+			Load("Inspections.s3db", "Inspections.sql");
+			Load("Inspections-Images.s3db", "Inspections-Images.sql");
+		}
+
+		static void Load(string database, string script)
+		{
+			var sql = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, script));
+			using (var connection = Open(database))
+			{
+				var tables = new List<string>();
+				using (var command = new SqliteCommand("SELECT name FROM sqlite_master WHERE type = 'table'", connection))
+				using (var reader = command.ExecuteReader())
+				{
+					while (reader.Read())
+					{
+						tables.Add(reader.GetString(0));
+					}
+				}
+				foreach (var table in tables)
+				{
+					Execute(connection, "DROP TABLE [" + table + "]");
+				}
+				Execute(connection, sql);
+			}
+		}
+
+		public static SqliteConnection Open(string database = "Inspections.s3db")
+		{
+			var connection = new SqliteConnection("Data Source=" + Path.Combine(Folder, database));
+			connection.Open();
+			return connection;
+		}
+
+		public static void Execute(SqliteConnection connection, string sql)
+		{
+			using (var command = new SqliteCommand(sql, connection))
+			{
+				command.ExecuteNonQuery();
+			}
+		}
+
+		public static void Execute(string sql)
+		{
+			using (var connection = Open())
+			{
+				Execute(connection, sql);
+			}
+		}
+
+		public static object Scalar(string sql, string database = "Inspections.s3db")
+		{
+			using (var connection = Open(database))
+			using (var command = new SqliteCommand(sql, connection))
+			{
+				return command.ExecuteScalar();
+			}
+		}
+	}
+}
