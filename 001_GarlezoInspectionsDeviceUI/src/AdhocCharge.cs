@@ -440,19 +440,5 @@ namespace Garlezo.Inspections.Device.UI
         #endregion
 
         #endregion
-
-        /// <summary>
-        /// Wraps a managed value in a Java.Lang.Object so it can pass where a Java object is
-        /// required. Value is set once, in the constructor.
-        /// </summary>
-        private class ObjectRef<T> : Java.Lang.Object
-        {
-            public ObjectRef(T value)
-            {
-                Value = value;
-            }
-
-            public T Value { get; private set; }
-        }
     }
 }

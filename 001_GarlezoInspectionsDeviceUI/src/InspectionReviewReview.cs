@@ -20,6 +20,7 @@ using ZXing.Mobile;
 
 namespace Garlezo.Inspections.Device.UI
 {
+    using InspectionType = Garlezo.Inspections.Device.Domain.Enums.InspectionType;
     /// <summary>
     /// Screen that reviews an inspection's charges, condition changes and notes, optionally
     /// captures the tenant's signature, and completes the inspection. NoHistory means it leaves the

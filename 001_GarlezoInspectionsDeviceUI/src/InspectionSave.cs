@@ -16,6 +16,7 @@ using ZXing.Mobile;
 
 namespace Garlezo.Inspections.Device.UI
 {
+    using InspectionType = Garlezo.Inspections.Device.Domain.Enums.InspectionType;
     /// <summary>
     /// Screen reached from an inspection. It either saves the inspection as open with added notes,
     /// moves on to review and complete it, or returns to the inspection.

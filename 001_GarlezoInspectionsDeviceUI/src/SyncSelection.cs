@@ -315,7 +315,7 @@ namespace Garlezo.Inspections.Device.UI
             this.subBlockListAdapter.ToggleSelected(e.Position);
         }
 
-        private void Sync(List<int> blocks)
+        protected void Sync(List<int> blocks)
         {
             try
             {
@@ -327,6 +327,7 @@ namespace Garlezo.Inspections.Device.UI
                     () =>
                     {
                         this.SetContentView(Resource.Layout.SyncStatus);
+                        this.statusLabel = this.FindViewById<TextView>(Resource.Id.statusLabel);
                     });
 
                 // The timer is created with no due time, so it stays dormant until an upload or

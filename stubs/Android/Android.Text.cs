@@ -7,7 +7,7 @@ namespace Android.Text
     }
 
     /// <summary>
-    /// The text only: spans are accepted and not drawn.
+    /// The text, and whether an UnderlineSpan was set on it (the only span the app uses).
     /// </summary>
     public class SpannableString : Java.Lang.Object, Java.Lang.ICharSequence
     {
@@ -18,10 +18,13 @@ namespace Android.Text
             text = source ?? string.Empty;
         }
 
+        internal bool Underlined { get; private set; }
+
         public int Length() => text.Length;
 
         public void SetSpan(Java.Lang.Object what, int start, int end, SpanTypes flags)
         {
+            Underlined |= what is Style.UnderlineSpan;
         }
 
         public override string ToString() => text;

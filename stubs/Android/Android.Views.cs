@@ -109,6 +109,7 @@ namespace Android.Views
 
     public class View : Java.Lang.Object
     {
+        private static readonly Dictionary<Type, bool> Draws = new Dictionary<Type, bool>();
         private int width;
         private int height;
         private bool invalidated = true;
@@ -151,6 +152,8 @@ namespace Android.Views
         public IBinder WindowToken => Window?.Token;
 
         internal int Width => width;
+
+        internal bool HasClickHandler => Click != null;
 
         internal ViewGroup ParentView { get; set; }
 
@@ -242,7 +245,7 @@ namespace Android.Views
             if (invalidated)
             {
                 invalidated = false;
-                if (w > 0 && h > 0 && GetType().GetMethod(nameof(OnDraw), System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).DeclaringType != typeof(View))
+                if (w > 0 && h > 0 && DrawsItself())
                 {
                     OnDraw(new Canvas(Bitmap.CreateBitmap(w, h, Bitmap.Config.Argb8888)));
                 }
@@ -251,6 +254,23 @@ namespace Android.Views
 
         protected virtual void OnDraw(Canvas canvas)
         {
+        }
+
+        /// <summary>
+        /// Only views that override OnDraw are drawn (onto a bitmap of their size).
+        /// </summary>
+        private bool DrawsItself()
+        {
+            lock (Draws)
+            {
+                if (!Draws.TryGetValue(GetType(), out var draws))
+                {
+                    draws = GetType().GetMethod(nameof(OnDraw), System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).DeclaringType != typeof(View);
+                    Draws[GetType()] = draws;
+                }
+
+                return draws;
+            }
         }
 
         protected virtual void OnSizeChanged(int w, int h, int oldw, int oldh)

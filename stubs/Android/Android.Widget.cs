@@ -64,6 +64,8 @@ namespace Android.Widget
 
         internal string Hint { get; set; }
 
+        internal bool Underlined => formatted is SpannableString s && s.Underlined;
+
         internal Color? TextColor { get; private set; }
 
         public void SetText(string text, BufferType type)
@@ -556,6 +558,8 @@ namespace Android.Widget
     public class Spinner : AdapterView
     {
         private ISpinnerAdapter adapter;
+        private ISpinnerAdapter shownAdapter;
+        private int shownPosition = -1;
         private int notifiedPosition = -1;
 
         public Spinner(Context context) : base(context)
@@ -586,7 +590,13 @@ namespace Android.Widget
 
         internal override void Layout(int w, int h)
         {
-            SelectedView = SelectedItemPosition >= 0 ? adapter.GetView(SelectedItemPosition, null, this) : null;
+            if (shownPosition != SelectedItemPosition || shownAdapter != adapter)
+            {
+                shownPosition = SelectedItemPosition;
+                shownAdapter = adapter;
+                SelectedView = SelectedItemPosition >= 0 ? adapter.GetView(SelectedItemPosition, null, this) : null;
+            }
+
             base.Layout(w, h);
             if (SelectedItemPosition != notifiedPosition)
             {

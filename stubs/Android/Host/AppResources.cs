@@ -23,10 +23,11 @@ namespace Android.Host
         internal static void Load(Assembly app)
         {
             App = app;
-            AppDir = Path.GetDirectoryName(app.Location);
+            // CodeBase is where the assembly was loaded from, also when a test runner shadow-copies it.
+            AppDir = Path.GetDirectoryName(new Uri(app.CodeBase).LocalPath);
             ByName.Clear();
             ByValue.Clear();
-            var resource = app.GetTypes().FirstOrDefault(t => t.Name == "Resource" && !t.IsNested)
+            var resource = app.GetTypes().FirstOrDefault(t => t.Name == "Resource" && !t.IsNested && t.BaseType == typeof(object))
                 ?? throw new InvalidOperationException($"No Resource class in {app.GetName().Name}");
             foreach (var kind in resource.GetNestedTypes())
             {

@@ -36,6 +36,8 @@ namespace Android.Host
 
         internal bool IsCurrent => Thread.CurrentThread == thread;
 
+        public override SynchronizationContext CreateCopy() => this;
+
         public override void Post(SendOrPostCallback d, object state) => Enqueue(() => d(state));
 
         public override void Send(SendOrPostCallback d, object state) => Run(() => d(state));

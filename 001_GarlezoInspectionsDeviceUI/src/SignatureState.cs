@@ -1,0 +1,12 @@
+namespace Garlezo.Inspections.Device.UI
+{
+    /// <summary>
+    /// Where a recorded signature point lies in its stroke.
+    /// </summary>
+    public enum SignatureState
+    {
+        Start,
+        Dragging,
+        End
+    }
+}

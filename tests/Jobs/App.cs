@@ -1,0 +1,112 @@
+using System;
+using System.IO;
+using System.Threading;
+using Device;
+using Garlezo.Inspections.SyncServer;
+using Mono.Data.Sqlite;
+using Xunit;
+
+namespace Garlezo.Inspections.Device.Tests.Jobs
+{
+	/// <summary>
+	/// Drives the app in the phone host, in this process, against the sync server replacement on
+	/// the port that the app's config.xml names. Each test starts a fresh device with a device id
+	/// of its own, so the server's store (kept for the whole run) knows it as a new device.
+	/// </summary>
+	public static class App
+	{
+		const int Port = 8085;
+		static readonly string storeFolder = Path.Combine(TestDatabase.Folder, "backoffice");
+		static Thread server;
+
+		public static string StorePath
+		{
+			get { return Path.Combine(storeFolder, "BackOffice.s3db"); }
+		}
+
+		/// <summary>
+		/// A phone as it comes new: no databases, no preferences, a device id never seen.
+		/// </summary>
+		public static Phone Fresh()
+		{
+			StartServer();
+			SqliteConnection.ClearAllPools();
+			foreach (var file in Directory.GetFiles(TestDatabase.Folder, "*.s3db"))
+			{
+				File.Delete(file);
+			}
+			var preferences = Path.Combine(TestDatabase.Folder, "shared_prefs");
+			if (Directory.Exists(preferences))
+			{
+				Directory.Delete(preferences, true);
+			}
+			Environment.SetEnvironmentVariable("DEVICE_SERIAL", "TEST-" + Guid.NewGuid().ToString("N"));
+			Environment.SetEnvironmentVariable("CAMERA_IMAGE", null);
+
+			var phone = new Phone();
+			phone.Start();
+			return phone;
+		}
+
+		/// <summary>
+		/// A fresh phone that has done its first full sync (naming the device) and is back on the
+		/// sign-in screen, with the sample users, rooms and inspections.
+		/// </summary>
+		public static Phone Synced()
+		{
+			var phone = Fresh();
+			phone.Command("tap syncTextView");
+			Assert.Contains("#NameDeviceEditText", phone.Command("wait"));
+			phone.Command("type NameDeviceEditText Test tablet");
+			phone.Command("tap ContinueButton");
+			Assert.Contains("Sync Successful", phone.Command("wait"));
+			Assert.Contains("[UserSelection]", phone.Command("tap ContinueButton"));
+			return phone;
+		}
+
+		/// <summary>
+		/// A synced phone signed in as the first sample user, showing Main once the back-office
+		/// message that follows a sync is read.
+		/// </summary>
+		public static Phone SignedIn()
+		{
+			var phone = Synced();
+			Assert.StartsWith("[Main] dialog", phone.Command("tap userListView 0"));
+			Assert.StartsWith("[Main]\n", phone.Command("tap okMessagebutton"));
+			return phone;
+		}
+
+		static void StartServer()
+		{
+			if (server != null)
+			{
+				return;
+			}
+			if (Directory.Exists(storeFolder))
+			{
+				Directory.Delete(storeFolder, true);
+			}
+			var backOffice = new BackOffice(storeFolder);
+			server = new Thread(() => new SoapHost(backOffice).Run(Port)) { IsBackground = true };
+			server.Start();
+			Thread.Sleep(500);
+		}
+
+		public static object Store(string sql)
+		{
+			using (var connection = new SqliteConnection("Data Source=" + StorePath))
+			{
+				connection.Open();
+				using (var command = new SqliteCommand(sql, connection))
+				{
+					return command.ExecuteScalar();
+				}
+			}
+		}
+
+		public static object Device(string sql)
+		{
+			return TestDatabase.Scalar(sql);
+		}
+	}
+}
