@@ -107,6 +107,58 @@ namespace Garlezo.Inspections.Device.UI
             AndHUD.Shared.Show(this, "Closing Action");
             base.OnBackPressed();
         }
+
+        protected override void OnCreate(Bundle bundle)
+        {
+            base.OnCreate(bundle);
+
+            BindSessionData();
+
+            SetContentView(Resource.Layout.AdhocCharge);
+            AndHUD.Shared.Dismiss(this);
+
+            BindTextViews();
+            titleEditText = (EditText)FindViewById(Resource.Id.titleEditText);
+            descriptionEditText = (EditText)FindViewById(Resource.Id.descriptionEditText);
+            spinner = (Spinner)FindViewById(Resource.Id.inventoryItemSpinner);
+
+            // The first entry, InventoryItemID 0, puts the action on the room rather than an item.
+            items = roomType == "Communal" ? inventoryItemProvider.GetByCommunalRoomId(communalRoomId) : inventoryItemProvider.GetByResidentialRoomId(residentialRoomId);
+            items.Insert(0, new InventoryItem { Name = "Room" });
+            spinner.Adapter = new ArrayAdapter<string>(this, Resource.Layout.SpinnerLayout, items.Select(i => i.Name).ToArray());
+
+            chargeValue = defaultMinAmount;
+            chargeQuantity = 1;
+
+            if (taskId != Guid.Empty)
+            {
+                var task = taskProvider.GetByTaskId(taskId);
+                titleEditText.Text = task.Title;
+                descriptionEditText.Text = task.Description;
+                chargeValue = task.Amount;
+                chargeQuantity = task.Quantity;
+                inventoryItemId = task.InventoryItemID ?? 0;
+
+                applyText.Click += (a, b) => ApplyTextClick();
+                removeText.Click += RemoveTextClick;
+            }
+            else
+            {
+                removeText.Visibility = ViewStates.Invisible;
+                applyText.Click += (a, b) => ApplyTextClick(descriptionEditText.Text, titleEditText.Text);
+            }
+
+            spinner.SetSelection(Math.Max(0, items.ToList().FindIndex(i => i.InventoryItemID == inventoryItemId)));
+            quantityText.Text = chargeQuantity.ToString(CultureInfo.InvariantCulture);
+            DisplayCharge();
+
+            chargeText.Click += EnterValueTextClick;
+            enterValueText.Click += EnterValueTextClick;
+            enterQuantityText.Click += EnterQuantityTextClick;
+            doNotChargeText.Click += DoNotChargeTextClick;
+            cancelText.Click += CancelTextClick;
+        }
+
         #region [ UI ]
 
         #region [ Binding ]
@@ -203,23 +255,21 @@ namespace Garlezo.Inspections.Device.UI
                         // next.
                         Guid newTaskId = taskProvider.AddTaskToReview(reviewId, maxActionId, actionDescription, title, null, RoomType.Personal, roomId, true);
                         chargeProvider.CreateChargeEntry(newTaskId, title, actionDescription, chargeValue, chargeQuantity, reviewId);
+                        actionProvider.CreateCustomAction(title, item.InventoryItemID, maxActionId);
                         RunOnUiThread(() =>
                         {
-                            // Navigation is posted before CreateCustomAction runs, so the screen
-                            // may close while that write is still in progress.
                             base.OnBackPressed();
                         });
-                        actionProvider.CreateCustomAction(title, item.InventoryItemID, maxActionId);
                     }
                     else if (item.InventoryItemID != 0 && !string.IsNullOrEmpty(titleEditText.Text))
                     {
                         Guid newTaskId = taskProvider.AddTaskToReview(reviewId, maxActionId, actionDescription, title, item.InventoryItemID, RoomType.Personal, roomId, true);
                         chargeProvider.CreateChargeEntry(newTaskId, title, actionDescription, chargeValue, chargeQuantity, reviewId);
+                        actionProvider.CreateCustomAction(title, item.InventoryItemID, maxActionId);
                         RunOnUiThread(() =>
                         {
                             base.OnBackPressed();
                         });
-                        actionProvider.CreateCustomAction(title, item.InventoryItemID, maxActionId);
                     }
                     break;
                 // Same flow as Residential, except the task is recorded with RoomType.Communal.
@@ -228,21 +278,21 @@ namespace Garlezo.Inspections.Device.UI
                     {
                         Guid newTaskId = taskProvider.AddTaskToReview(reviewId, maxActionId, actionDescription, title, null, RoomType.Communal, roomId, true);
                         chargeProvider.CreateChargeEntry(newTaskId, title, actionDescription, chargeValue, chargeQuantity, reviewId);
+                        actionProvider.CreateCustomAction(title, item.InventoryItemID, maxActionId);
                         RunOnUiThread(() =>
                         {
                             base.OnBackPressed();
                         });
-                        actionProvider.CreateCustomAction(title, item.InventoryItemID, maxActionId);
                     }
                     else if (item.InventoryItemID != 0 && !string.IsNullOrEmpty(titleEditText.Text))
                     {
                         Guid newTaskId = taskProvider.AddTaskToReview(reviewId, maxActionId, actionDescription, title, item.InventoryItemID, RoomType.Communal, roomId, true);
                         chargeProvider.CreateChargeEntry(newTaskId, title, actionDescription, chargeValue, chargeQuantity, reviewId);
+                        actionProvider.CreateCustomAction(title, item.InventoryItemID, maxActionId);
                         RunOnUiThread(() =>
                         {
                             base.OnBackPressed();
                         });
-                        actionProvider.CreateCustomAction(title, item.InventoryItemID, maxActionId);
                     }
                     break;
             }
@@ -298,10 +348,11 @@ namespace Garlezo.Inspections.Device.UI
         {
             AndHUD.Shared.Show(this, "Removing Action");
 
-            // Removal runs on its own thread while the activity closes at once without waiting.
-            // Any failure is never reported back to the user.
+            // Removal runs on its own thread and is waited for, so the inspection screen reloads
+            // without the task. Any failure is never reported back to the user.
             var removeThread = new Thread(() => { taskProvider.RemoveByTaskId(taskId); });
             removeThread.Start();
+            removeThread.Join();
             base.OnBackPressed();
         }
 

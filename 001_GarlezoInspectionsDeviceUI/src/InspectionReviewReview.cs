@@ -413,7 +413,7 @@ namespace Garlezo.Inspections.Device.UI
             }
 
             // The tenant-present, completion and condition-persistence writes run on a background
-            // thread in this order. Nothing waits for them, so the to-do update, auto-completion
+            // thread in this order. Nothing waits for them, so the auto-completion, to-do update
             // and navigation below can run before they finish.
             var thd = new System.Threading.Thread(() =>
                                                   {
@@ -425,13 +425,14 @@ namespace Garlezo.Inspections.Device.UI
                                                   });
             thd.Start();
 
-            reviewProvider.SetToDoAsCompleted(review.Id);
-
             // Earlier interim inspections are closed only for interim inspections, and only when
             // the "AutoCompleteInterimInspections" setting equals "true" in any letter case.
             if (inspectionTypeId == (int)InspectionType.Interim && configurationProvider.GetConfiguration("AutoCompleteInterimInspections", null).ToLower() == "true") {
                 this.AutoCompleteInterimInspections();
             }
+
+            // After auto-completion, whose query takes only to-dos that are not open, so not this one.
+            reviewProvider.SetToDoAsCompleted(review.Id);
 
             var intent = new Intent();
             intent.AddFlags(ActivityFlags.NewTask);

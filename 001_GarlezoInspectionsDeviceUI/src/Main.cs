@@ -305,8 +305,9 @@ namespace Garlezo.Inspections.Device.UI
             }
 
             // The sync view is looked up again because either layout may have been set above. The
-            // handler is added again on every resume.
+            // handler is replaced, so one tap starts one sync.
             syncTextView = (TextView) FindViewById(Resource.Id.syncTextView);
+            syncTextView.Click -= SyncTextViewClick;
             syncTextView.Click += SyncTextViewClick;
 
             // This dismisses the "Opening Inspection" HUD shown before a detail activity starts,
@@ -336,7 +337,7 @@ namespace Garlezo.Inspections.Device.UI
 
 
                 // The open list is hidden while the message dialog is up.
-                openListView.Visibility = ViewStates.Invisible;
+                if (openListView != null) openListView.Visibility = ViewStates.Invisible;
 
                 messageDialog.Show();
  
@@ -648,10 +649,11 @@ namespace Garlezo.Inspections.Device.UI
             }
                
             // The ad-hoc adapter is rebuilt unfiltered on every entry to the tab. Its click
-            // handler is added again each time.
+            // handler is replaced, so it stays single.
             adhocListAdapter = new AdhocInspectionListAdapter(this, string.Empty, GetSortOrder(), GetSortDirection());
             adhocListView.Adapter = adhocListAdapter;
             adhocListView.Visibility = ViewStates.Invisible;
+            adhocListView.ItemClick -= AdhocListViewItemClick;
             adhocListView.ItemClick += AdhocListViewItemClick;
 
             dueListView.Visibility = ViewStates.Invisible;
@@ -716,11 +718,12 @@ namespace Garlezo.Inspections.Device.UI
                 duePreArrivalListView.Adapter = duePreArrivalListAdapter;
             }
                 
-            // The completed adapter is rebuilt on every entry, and its click handler is added
-            // again each time.
+            // The completed adapter is rebuilt on every entry, and its click handler is replaced,
+            // so it stays single.
             completedListAdapter = new CompletedInspectionListAdapter(this, string.Empty);
             completedListView.Adapter = completedListAdapter;
             completedListView.Visibility = ViewStates.Invisible;
+            completedListView.ItemClick -= CompletedListViewItemClick;
             completedListView.ItemClick += CompletedListViewItemClick;
 
             dueListView.Visibility = ViewStates.Invisible;
@@ -800,31 +803,30 @@ namespace Garlezo.Inspections.Device.UI
 
                         var editor = settings.Edit();
                         editor.Remove("SearchFilter");
-                        editor.PutString("SearchFilter", editText.Text);
+                        editor.PutString("SearchFilter", string.Empty);
                         editor.Commit();
                     }
                     else if(editText.Text.Length - 1 == 0 && adhocListView.Visibility == ViewStates.Visible)
                     {
                         adhocListView.Invalidate();
                         adhocListAdapter.NotifyDataSetInvalidated();
-                        // At this point the box still holds its last character, so editText.Text
-                        // is not yet empty when this adapter is built.
-                        adhocListAdapter = new AdhocInspectionListAdapter(this, editText.Text, GetSortOrder(), GetSortDirection());
+                        adhocListAdapter = new AdhocInspectionListAdapter(this, string.Empty, GetSortOrder(), GetSortDirection());
                         adhocListView.Adapter = adhocListAdapter;
                     } 
                     else if(editText.Text.Length - 1 == 0 && completedListView.Visibility == ViewStates.Visible)
                     {
                         completedListView.Invalidate();
                         completedListAdapter.NotifyDataSetInvalidated();
-                        completedListAdapter = new CompletedInspectionListAdapter(this, editText.Text);
+                        completedListAdapter = new CompletedInspectionListAdapter(this, string.Empty);
                         completedListView.Adapter = completedListAdapter;
                     }
                     else if(editText.Text.Length - 1 == 0 && duePreArrivalListView.Visibility == ViewStates.Visible)
                     {
                         duePreArrivalListView.Invalidate();
                         duePreArrivalListAdapter.NotifyDataSetInvalidated();
-                        duePreArrivalListAdapter = new DuePreArrivalListAdapter(this, editText.Text, GetSortOrder(), GetSortDirection());
+                        duePreArrivalListAdapter = new DuePreArrivalListAdapter(this, string.Empty, GetPreSortOrder(), GetSortDirection());
                         duePreArrivalListView.Adapter = duePreArrivalListAdapter;
+                        settings.Edit().Remove("SearchFilter").Commit();
                     }
                 }
             }

@@ -58,7 +58,7 @@ namespace Device
         }
 
         /// <summary>
-        /// Commands: screen, tap ID | tap LIST ROW [ID], long (as tap), type ID TEXT,
+        /// Commands: screen, tap ID | tap LIST ROW [ID], long (as tap), type ID TEXT | type LIST ROW ID TEXT,
         /// key ID Enter|Del|Back|0-9, check ID, select SPINNER POS, expand LIST GROUP,
         /// draw ID x,y x,y ..., back, wait [SECONDS]. ID is a Resource.Id name, a number, or the
         /// type name of a view without an id (e.g. CaptureSignatureView).
@@ -291,6 +291,18 @@ namespace Device
 
         private static void Type(string[] parts)
         {
+            // type LIST ROW ID TEXT types into a field of a list row.
+            if (parts.Length > 2 && Find(parts[1]) is ListView list)
+            {
+                var words = parts[2].Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
+                var row = Row(Usable(list, parts[1]), words, 0);
+                var id = words.Length > 1 ? words[1] : throw new UsageException("type: view id expected");
+                var target = row.View.FindViewById(IdOf(id)) as EditText ?? throw new UsageException($"no field '{id}' in row {words[0]}");
+                Usable(target, id).Window?.Focus(target);
+                target.Text = words.Length > 2 ? words[2] : string.Empty;
+                return;
+            }
+
             var field = Usable(Find<EditText>(parts, 1), parts[1]);
             field.Window?.Focus(field);
             field.Text = parts.Length > 2 ? parts[2] : string.Empty;

@@ -199,8 +199,34 @@ INSERT INTO Charge (chargeId, taskId, reviewId, name, description, amount, Quant
 VALUES ('d3c9e5f4-0001-4a71-8cbd-000000000001', 'c2b8d4e3-0001-4f60-9bac-000000000001', 'b1a7c3d2-0002-4e5f-8a9b-000000000002',
         'Repair', 'Desk drawer runner', 25.00, 1, 0, 1);
 
+-- Farid's ad hoc inspection was started on another device two days ago and is still open: the
+-- curtains are marked poor and a room-level custom charge is added for a missing smoke alarm cover.
+INSERT INTO Review (reviewId, startDate, inspectionId, allocationId, residentialRoomId, academicYearId, inspectedByUserId,
+                    isCompleted, isOpen, isAdHoc, tennantPresent, isSynced, isDeleted, operationalNotes, summaryNotes, pendingNotes, completedDate, signatureData)
+VALUES ('b1a7c3d2-0004-4e5f-8a9b-000000000004', datetime('now', '-2 days'), 3, 1006, 202, 1, 1,
+        0, 1, 1, 0, 1, 0, 'Reported by the student.', '', '', NULL, NULL);
+INSERT INTO InventoryItemConditionHistory (residentialRoomId, communalRoomId, inventoryItemId, oldConditionId, newConditionId, reviewId, isSynced)
+VALUES (202, NULL, 6, 3, 4, 'b1a7c3d2-0004-4e5f-8a9b-000000000004', 1);
+INSERT INTO Action (actionId, name) VALUES (4, 'Smoke alarm cover');
+INSERT INTO ActionInventoryItem (inventoryItemActionId, actionId, inventoryItemId, defaultMinCharge, defaultMaxCharge, IsCustomAction)
+VALUES (3104, 4, 0, 0, 0, '1');
+INSERT INTO Task (taskId, reviewId, inventoryItemActionId, taskInventoryItemId, name, description, createBackOfficeTask, isSynced, completedDate, outStandingTask)
+VALUES ('c2b8d4e3-0002-4f60-9bac-000000000002', 'b1a7c3d2-0004-4e5f-8a9b-000000000004', 3104, 0, 'Smoke alarm cover', 'Cover missing', 1, 1, NULL, 0);
+INSERT INTO ResidentialRoomTask (residentialRoomId, taskId) VALUES (202, 'c2b8d4e3-0002-4f60-9bac-000000000002');
+INSERT INTO Charge (chargeId, taskId, reviewId, name, description, amount, Quantity, actualAmount, isSynced)
+VALUES ('d3c9e5f4-0002-4a71-8cbd-000000000002', 'c2b8d4e3-0002-4f60-9bac-000000000002', 'b1a7c3d2-0004-4e5f-8a9b-000000000004',
+        'Smoke alarm cover', 'Cover missing', 15.00, 1, 0, 1);
+
 INSERT INTO StudentComment (InventoryItemId, ResidentialRoomId, CommunalRoomId, Comment, CommentDateTime, CreatedByUserID, CreatedByKxStudentID, CommentBy)
 VALUES (6, 103, 0, 'One curtain hook was missing when I moved in.', datetime('now', '-80 days'), 0, 5003, 'Chloe Davies');
+-- Comments on the Oak first floor kitchen: one on the fridge freezer, one on the room itself.
+INSERT INTO StudentComment (InventoryItemId, ResidentialRoomId, CommunalRoomId, Comment, CommentDateTime, CreatedByUserID, CreatedByKxStudentID, CommentBy)
+VALUES (7, 0, 1, 'The freezer door does not close properly.', datetime('now', '-30 days'), 0, 5001, 'Amelia Hughes');
+INSERT INTO StudentComment (InventoryItemId, ResidentialRoomId, CommunalRoomId, Comment, CommentDateTime, CreatedByUserID, CreatedByKxStudentID, CommentBy)
+VALUES (0, 0, 1, 'The extractor fan is very loud.', datetime('now', '-20 days'), 0, 5002, 'Ben Carter');
+-- The note on Ben's desk from his welcome week check.
+INSERT INTO InventoryItemConditionNote (ConditionNoteId, InventoryItemId, ResidentialRoomId, CommunalRoomId, Note, Published, CreationDate, CreationUser, ReviewId, IsSynced, IsDeleted, Archived)
+VALUES ('e4d0f6a5-0001-4b82-9dce-000000000001', 3, 102, 0, 'Drawer runner broken', 1, datetime('now', '-65 days'), 2, 'b1a7c3d2-0002-4e5f-8a9b-000000000002', 1, 0, 0);
 
 INSERT INTO Message (messageId, activationDate, expirationDate, title, text, deleted)
 VALUES (1, date('now'), date('now', '+7 days'), 'Winter interim inspections',

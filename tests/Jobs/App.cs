@@ -25,12 +25,14 @@ namespace Garlezo.Inspections.Device.Tests.Jobs
 		}
 
 		/// <summary>
-		/// A phone as it comes new: no databases, no preferences, a device id never seen.
+		/// A phone as it comes new: no databases, no preferences, a device id never seen; the
+		/// server's store holds the sample data again.
 		/// </summary>
 		public static Phone Fresh()
 		{
 			StartServer();
 			SqliteConnection.ClearAllPools();
+			File.Copy(StorePath + ".sample", StorePath, true);
 			foreach (var file in Directory.GetFiles(TestDatabase.Folder, "*.s3db"))
 			{
 				File.Delete(file);
@@ -87,6 +89,7 @@ namespace Garlezo.Inspections.Device.Tests.Jobs
 				Directory.Delete(storeFolder, true);
 			}
 			var backOffice = new BackOffice(storeFolder);
+			File.Copy(StorePath, StorePath + ".sample");
 			server = new Thread(() => new SoapHost(backOffice).Run(Port)) { IsBackground = true };
 			server.Start();
 			Thread.Sleep(500);

@@ -56,6 +56,8 @@ namespace Garlezo.Inspections.Device.Data.Factories
 						reviewRoom.StudentName = System.Convert.ToString(dataReader["StudentName"]);
                         reviewRoom.ReviewId = string.IsNullOrEmpty(System.Convert.ToString(dataReader["ReviewID"])) ? Guid.Empty : System.Guid.Parse(System.Convert.ToString(dataReader["ReviewID"]));
                         reviewRoom.DisplayOrder = System.Convert.ToInt32(dataReader["DisplayOrder"]);
+                        reviewRoom.AllocationId = dataReader.HasColumn("AllocationID") ? System.Convert.ToInt32(dataReader["AllocationID"]) : 0;
+                        reviewRoom.InspectionId = review.InspectionID;
                         review.Room = reviewRoom;
                     }                   
 				   
