@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Threading;
 using Device;
@@ -76,6 +77,46 @@ namespace Garlezo.Inspections.Device.Tests.Jobs
 			Assert.StartsWith("[Main] dialog", phone.Command("tap userListView 0"));
 			Assert.StartsWith("[Main]\n", phone.Command("tap okMessagebutton"));
 			return phone;
+		}
+
+		/// <summary>
+		/// Signed in, the due row tapped and Inspect pressed: the inspection's edit screen.
+		/// </summary>
+		public static Phone Inspecting(int row)
+		{
+			var phone = SignedIn();
+			phone.Command($"tap dueList {row}");
+			phone.Command("tap InspectButton");
+			Assert.StartsWith("[InspectionReviewEdit]", phone.Command("wait"));
+			return phone;
+		}
+
+		/// <summary>
+		/// The shown rows of a list on the screen text, each as its lines.
+		/// </summary>
+		public static List<string> Rows(string screen, string list)
+		{
+			var rows = new List<string>();
+			var lines = screen.Split('\n');
+			var start = Array.FindIndex(lines, l => l.TrimStart().StartsWith($"#{list} "));
+			for (var i = start + 1; start >= 0 && i < lines.Length && Indent(lines[i]) > Indent(lines[start]); i++)
+			{
+				if (Indent(lines[i]) == Indent(lines[start]) + 2)
+				{
+					rows.Add(string.Empty);
+				}
+				else
+				{
+					rows[rows.Count - 1] += lines[i] + "\n";
+				}
+			}
+
+			return rows;
+		}
+
+		private static int Indent(string line)
+		{
+			return line.Length - line.TrimStart().Length;
 		}
 
 		static void StartServer()

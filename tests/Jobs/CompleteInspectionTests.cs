@@ -12,7 +12,7 @@ namespace Garlezo.Inspections.Device.Tests.Jobs
 		[Fact]
 		public void SavingAsOpenAppendsTheNoteToTheStaffNotesAndKeepsTheInspectionOpen()
 		{
-			var phone = Inspecting(0);
+			var phone = App.Inspecting(0);
 			phone.Command("tap 2147483647");
 			phone.Command("type staffUseEditText Mould");
 			Assert.StartsWith("[InspectionSave]", phone.Command("tap saveText"));
@@ -36,7 +36,7 @@ namespace Garlezo.Inspections.Device.Tests.Jobs
 		[Fact]
 		public void TheReviewShowsWhatWasRecordedAndCompletingMovesTheRowToCompleted()
 		{
-			var phone = Inspecting(0);
+			var phone = App.Inspecting(0);
 			phone.Command("tap residentialRoomExpandableListView 0 inventoryItemPoorCondition");
 			phone.Command("expand residentialRoomExpandableListView 0");
 			Assert.StartsWith("[NewAction]", phone.Command("tap residentialRoomExpandableListView 1"));
@@ -99,7 +99,7 @@ namespace Garlezo.Inspections.Device.Tests.Jobs
 		[Fact]
 		public void TheTenantsSignatureIsStoredWithTheCompletedReviewAndUploadedBySync()
 		{
-			var phone = Inspecting(0);
+			var phone = App.Inspecting(0);
 			phone.Command("tap saveText");
 			phone.Command("tap ReviewAndCompleteTextView");
 			Assert.StartsWith("[InspectionReviewReview] dialog \"Tenant Signature\"", phone.Command("check TenantPresentCheckbox"));
@@ -125,7 +125,7 @@ namespace Garlezo.Inspections.Device.Tests.Jobs
 		[Fact]
 		public void CancellingTheSignatureCompletesWithTheTenantPresentAndNoSignature()
 		{
-			var phone = Inspecting(0);
+			var phone = App.Inspecting(0);
 			phone.Command("tap saveText");
 			phone.Command("tap ReviewAndCompleteTextView");
 			phone.Command("check TenantPresentCheckbox");
@@ -143,7 +143,7 @@ namespace Garlezo.Inspections.Device.Tests.Jobs
 		[Fact]
 		public void CancellingTheInspectionClearsTheReviewAndItsToDoIsDueAgain()
 		{
-			var phone = Inspecting(0);
+			var phone = App.Inspecting(0);
 			phone.Command("tap residentialRoomExpandableListView 0 inventoryItemPoorCondition");
 			var reviewId = App.Device("SELECT reviewId FROM Review WHERE allocationId = 1001");
 			Assert.Equal(1L, App.Device($"SELECT COUNT(*) FROM InventoryItemConditionHistory WHERE reviewId = '{reviewId}'"));
@@ -165,17 +165,6 @@ namespace Garlezo.Inspections.Device.Tests.Jobs
 			Assert.Equal(1L, App.Device("SELECT COUNT(*) FROM InspectionsToDo WHERE AllocationId = 1001 AND IsOpen = 0 AND ReviewId = zeroblob(16) AND StartDate LIKE '1899-12-30%'"));
 			Assert.Equal(0L, App.Device($"SELECT COUNT(*) FROM InventoryItemConditionHistory WHERE reviewId = '{reviewId}'"));
 			Assert.Empty(phone.Crashes);
-		}
-
-		/// <summary>
-		/// Signed in, the due row tapped and Inspect pressed: the inspection's edit screen.
-		/// </summary>
-		private static Phone Inspecting(int row)
-		{
-			var phone = App.SignedIn();
-			phone.Command($"tap dueList {row}");
-			Assert.StartsWith("[InspectionReviewEdit]", phone.Command("tap InspectButton"));
-			return phone;
 		}
 	}
 }

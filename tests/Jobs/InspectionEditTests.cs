@@ -24,7 +24,7 @@ namespace Garlezo.Inspections.Device.Tests.Jobs
 		[Fact]
 		public void TheRoomButtonsSwitchBetweenTheStudentRoomTheCommunalRoomsAndGeneralNotes()
 		{
-			var phone = Inspecting(0);
+			var phone = App.Inspecting(0);
 
 			var screen = phone.Command($"expand {Residential} 0");
 			Assert.Equal(new[] { "Bed", "Clean", "Repair", "Replace", "+ ADD NEW", "Mattress", "Desk", "Desk Chair", "Wardrobe", "Curtains", "Other Actions" }, Names(screen, Residential));
@@ -48,7 +48,7 @@ namespace Garlezo.Inspections.Device.Tests.Jobs
 		[Fact]
 		public void ChoosingAConditionRecordsTheChangeAndChoosingTheRecordedOneRevertsIt()
 		{
-			var phone = Inspecting(0);
+			var phone = App.Inspecting(0);
 
 			var screen = phone.Command($"tap {Residential} 0 inventoryItemPoorCondition");
 			Assert.Contains("#inventoryItemPoorCondition TextView \"Poor\" underlined fg=#bf000f", screen);
@@ -68,7 +68,7 @@ namespace Garlezo.Inspections.Device.Tests.Jobs
 		[Fact]
 		public void AConditionNoteIsAddedPublishedByDefaultThenEditedAndRemoved()
 		{
-			var phone = Inspecting(0);
+			var phone = App.Inspecting(0);
 			App.Device("UPDATE Configuration SET Value = 'True' WHERE Name = 'ConditionNotePublishDefault'");
 
 			var screen = phone.Command($"tap {Residential} 0 inventoryItemAddText");
@@ -94,7 +94,7 @@ namespace Garlezo.Inspections.Device.Tests.Jobs
 		[Fact]
 		public void ANoteFromAnEarlierReviewCannotBeOpenedForEditing()
 		{
-			var phone = Inspecting(1);
+			var phone = App.Inspecting(1);
 
 			var screen = phone.Command($"tap {Residential} 2 inventoryItemAddText");
 			Assert.Contains("#conditionNote_creationUserTextView TextView \"Tom Brown\"", screen);
@@ -117,7 +117,7 @@ namespace Garlezo.Inspections.Device.Tests.Jobs
 				}
 				bitmap.Save(image, ImageFormat.Jpeg);
 			}
-			var phone = Inspecting(0);
+			var phone = App.Inspecting(0);
 
 			phone.Command($"tap {Residential} 0 addPicture1");
 			Assert.Null(Photos("1 = 1"));
@@ -139,7 +139,7 @@ namespace Garlezo.Inspections.Device.Tests.Jobs
 		[Fact]
 		public void ACommunalRoomShowsItsStudentCommentsForAnItemAndForTheRoom()
 		{
-			var phone = Inspecting(0);
+			var phone = App.Inspecting(0);
 			phone.Command("tap 1");
 
 			var screen = phone.Command($"tap {Communal} 0");
@@ -157,7 +157,7 @@ namespace Garlezo.Inspections.Device.Tests.Jobs
 		[Fact]
 		public void AnActionIsChargedAtACustomPriceThenEditedToNoChargeAndRemoved()
 		{
-			var phone = Inspecting(0);
+			var phone = App.Inspecting(0);
 			phone.Command($"expand {Residential} 0");
 
 			var screen = phone.Command($"tap {Residential} 3");
@@ -197,7 +197,7 @@ namespace Garlezo.Inspections.Device.Tests.Jobs
 		[Fact]
 		public void ACommunalChargeIsSplitByTheRoomsInTheGroup()
 		{
-			var phone = Inspecting(0);
+			var phone = App.Inspecting(0);
 			phone.Command("tap 2");
 			phone.Command($"expand {Communal} 0");
 
@@ -213,7 +213,7 @@ namespace Garlezo.Inspections.Device.Tests.Jobs
 		[Fact]
 		public void AnAdHocChargeIsAddedOnAnItemAndOnTheRoomThenEditedAndRemoved()
 		{
-			var phone = Inspecting(0);
+			var phone = App.Inspecting(0);
 			phone.Command($"expand {Residential} 0");
 
 			var screen = phone.Command($"tap {Residential} 4");
@@ -262,7 +262,7 @@ namespace Garlezo.Inspections.Device.Tests.Jobs
 		[Fact]
 		public void GeneralNotesAreSavedWhenTheBoxLosesFocusAndOnSave()
 		{
-			var phone = Inspecting(0);
+			var phone = App.Inspecting(0);
 			phone.Command("tap 2147483647");
 
 			phone.Command("type reportToStudentEditText Please report the broken slat.");
@@ -272,18 +272,6 @@ namespace Garlezo.Inspections.Device.Tests.Jobs
 			Assert.StartsWith("[InspectionSave]", phone.Command("tap saveText"));
 			Assert.Equal("Slat ordered.", App.Device($"SELECT operationalNotes FROM Review WHERE reviewId = '{Review}'"));
 			Assert.Empty(phone.Crashes);
-		}
-
-		/// <summary>
-		/// Signed in, the due row tapped and Inspect pressed: the inspection's edit screen.
-		/// </summary>
-		private static Phone Inspecting(int row)
-		{
-			var phone = App.SignedIn();
-			phone.Command($"tap dueList {row}");
-			phone.Command("tap InspectButton");
-			Assert.StartsWith("[InspectionReviewEdit]", phone.Command("wait"));
-			return phone;
 		}
 
 		/// <summary>
@@ -318,12 +306,12 @@ namespace Garlezo.Inspections.Device.Tests.Jobs
 		/// </summary>
 		private static List<string> Names(string screen, string list)
 		{
-			return Rows(screen, list).Select(r => System.Text.RegularExpressions.Regex.Match(r, "#(?:inventoryItemName|subItemName|item_name|action_name) TextView \"([^\"]*)\"").Groups[1].Value).ToList();
+			return App.Rows(screen, list).Select(r => System.Text.RegularExpressions.Regex.Match(r, "#(?:inventoryItemName|subItemName|item_name|action_name) TextView \"([^\"]*)\"").Groups[1].Value).ToList();
 		}
 
 		private static string Row(string screen, string list, int row)
 		{
-			return Rows(screen, list)[row];
+			return App.Rows(screen, list)[row];
 		}
 
 		/// <summary>
@@ -331,38 +319,10 @@ namespace Garlezo.Inspections.Device.Tests.Jobs
 		/// </summary>
 		private static int Row(string screen, string list, string text, int nth)
 		{
-			var rows = Rows(screen, list);
+			var rows = App.Rows(screen, list);
 			var found = Enumerable.Range(0, rows.Count).Where(i => rows[i].Contains($"\"{text}\"")).ToList();
 			Assert.True(found.Count > nth, $"no row {text} in {list}");
 			return found[nth];
-		}
-
-		/// <summary>
-		/// The shown rows of a list on the screen text, each as its lines.
-		/// </summary>
-		private static List<string> Rows(string screen, string list)
-		{
-			var rows = new List<string>();
-			var lines = screen.Split('\n');
-			var start = Array.FindIndex(lines, l => l.TrimStart().StartsWith($"#{list} "));
-			for (var i = start + 1; start >= 0 && i < lines.Length && Indent(lines[i]) > Indent(lines[start]); i++)
-			{
-				if (Indent(lines[i]) == Indent(lines[start]) + 2)
-				{
-					rows.Add(string.Empty);
-				}
-				else
-				{
-					rows[rows.Count - 1] += lines[i] + "\n";
-				}
-			}
-
-			return rows;
-		}
-
-		private static int Indent(string line)
-		{
-			return line.Length - line.TrimStart().Length;
 		}
 	}
 }

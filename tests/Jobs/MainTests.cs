@@ -121,7 +121,7 @@ namespace Garlezo.Inspections.Device.Tests.Jobs
 			screen = phone.Command("tap dueList " + Row(phone.Command("screen"), "dueList", "Ben Carter"));
 			Assert.Contains("#1 Button \"Oak First Floor Kitchen\"", screen);
 			Assert.Contains("#2 Button \"Oak First Floor Lounge\"", screen);
-			Assert.Contains("#poorCondition TextView \"Poor\" underlined", string.Join("\n", Rows(screen, "InspectionItemsListView").Where(r => r.Contains("\"Desk\""))));
+			Assert.Contains("#poorCondition TextView \"Poor\" underlined", string.Join("\n", App.Rows(screen, "InspectionItemsListView").Where(r => r.Contains("\"Desk\""))));
 			Assert.Equal(new[] { "Sofa", "Table" }, Values(phone.Command("tap 2"), "CommunalInspectionItemsListView", "txtTitle"));
 			screen = phone.Command("tap PreviousInspectionsText");
 			Assert.StartsWith("[PreviousInspections]", screen);
@@ -218,49 +218,21 @@ namespace Garlezo.Inspections.Device.Tests.Jobs
 		/// </summary>
 		private static void AssertCounted(string screen, string list, string text)
 		{
-			var rows = Rows(screen, list);
+			var rows = App.Rows(screen, list);
 			Assert.Matches($"#inspectionTypeAndCount TextView \"Total [^\"]*: {rows.Count}\"", screen);
 			Assert.True(text == null ? rows.Count == 0 : rows.Any(r => r.Contains($"\"{text}\"")), screen);
 		}
 
-		/// <summary>
-		/// The shown rows of a list on the screen text, each as its lines.
-		/// </summary>
-		private static List<string> Rows(string screen, string list)
-		{
-			var rows = new List<string>();
-			var lines = screen.Split('\n');
-			var start = Array.FindIndex(lines, l => l.TrimStart().StartsWith($"#{list} "));
-			for (var i = start + 1; start >= 0 && i < lines.Length && Indent(lines[i]) > Indent(lines[start]); i++)
-			{
-				if (Indent(lines[i]) == Indent(lines[start]) + 2)
-				{
-					rows.Add(string.Empty);
-				}
-				else
-				{
-					rows[rows.Count - 1] += lines[i] + "\n";
-				}
-			}
-
-			return rows;
-		}
-
-		private static int Indent(string line)
-		{
-			return line.Length - line.TrimStart().Length;
-		}
-
 		private static int Row(string screen, string list, string text)
 		{
-			var row = Rows(screen, list).FindIndex(r => r.Contains($"\"{text}\""));
+			var row = App.Rows(screen, list).FindIndex(r => r.Contains($"\"{text}\""));
 			Assert.True(row >= 0, $"no row {text} in {list}");
 			return row;
 		}
 
 		private static List<string> Values(string screen, string list, string id)
 		{
-			return Rows(screen, list).Select(r => Regex.Match(r, $"#{id} \\w+ \"([^\"]*)\"").Groups[1].Value).ToList();
+			return App.Rows(screen, list).Select(r => Regex.Match(r, $"#{id} \\w+ \"([^\"]*)\"").Groups[1].Value).ToList();
 		}
 
 		private static long DisplayOrder(string room)
