@@ -63,21 +63,51 @@ namespace Garlezo.Inspections.Device.Tests
 			}
 		}
 
-		public static void Execute(string sql)
+		/// <summary>
+		/// Runs sql on the main database with values bound as @p0, @p1, ...
+		/// </summary>
+		public static void Execute(string sql, params object[] values)
 		{
 			using (var connection = Open())
+			using (var command = Command(connection, sql, values))
 			{
-				Execute(connection, sql);
+				command.ExecuteNonQuery();
 			}
 		}
 
-		public static object Scalar(string sql, string database = "Inspections.s3db")
+		public static object Scalar(string sql, params object[] values)
 		{
-			using (var connection = Open(database))
-			using (var command = new SqliteCommand(sql, connection))
+			return ScalarIn("Inspections.s3db", sql, values);
+		}
+
+		public static object ScalarIn(string database, string sql, params object[] values)
+		{
+			return ScalarAt(Path.Combine(Folder, database), sql, values);
+		}
+
+		/// <summary>
+		/// The first value sql gives on the database file at path, with values bound as @p0, @p1, ...
+		/// </summary>
+		public static object ScalarAt(string path, string sql, params object[] values)
+		{
+			using (var connection = new SqliteConnection("Data Source=" + path))
 			{
-				return command.ExecuteScalar();
+				connection.Open();
+				using (var command = Command(connection, sql, values))
+				{
+					return command.ExecuteScalar();
+				}
 			}
+		}
+
+		static SqliteCommand Command(SqliteConnection connection, string sql, object[] values)
+		{
+			var command = new SqliteCommand(sql, connection);
+			for (var i = 0; i < values.Length; i++)
+			{
+				command.Parameters.AddWithValue("@p" + i, values[i]);
+			}
+			return command;
 		}
 	}
 }

@@ -168,8 +168,6 @@ namespace Android.Graphics
 
         public enum CompressFormat
         {
-            Jpeg,
-            Png,
             Webp
         }
 
@@ -195,22 +193,11 @@ namespace Android.Graphics
         }
 
         /// <summary>
-        /// Jpeg uses the quality; Png and Webp (which System.Drawing cannot write) are written as PNG.
+        /// Webp, which System.Drawing cannot write, is written as PNG.
         /// </summary>
         public bool Compress(CompressFormat format, int quality, Stream stream)
         {
-            if (format == CompressFormat.Jpeg)
-            {
-                var codec = Array.Find(ImageCodecInfo.GetImageEncoders(), c => c.FormatID == ImageFormat.Jpeg.Guid);
-                var parameters = new EncoderParameters(1);
-                parameters.Param[0] = new EncoderParameter(Encoder.Quality, (long)quality);
-                Image.Save(stream, codec, parameters);
-            }
-            else
-            {
-                Image.Save(stream, ImageFormat.Png);
-            }
-
+            Image.Save(stream, ImageFormat.Png);
             return true;
         }
     }

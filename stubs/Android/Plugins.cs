@@ -12,7 +12,6 @@ namespace AndroidHUD
 {
     public enum MaskType
     {
-        None = 1,
         Clear,
         Black
     }
@@ -98,10 +97,7 @@ namespace Plugin.Media.Abstractions
 {
     public enum PhotoSize
     {
-        Small,
-        Medium,
-        Large,
-        Full
+        Medium
     }
 
     public interface IMedia

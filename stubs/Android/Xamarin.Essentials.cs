@@ -9,11 +9,8 @@ namespace Xamarin.Essentials
 {
     public enum PermissionStatus
     {
-        Unknown,
         Denied,
-        Disabled,
-        Granted,
-        Restricted
+        Granted
     }
 
     /// <summary>

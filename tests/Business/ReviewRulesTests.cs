@@ -36,7 +36,7 @@ INSERT INTO InspectionsToDo (InspectionId, InspectionTypeId, AllocationId, Resid
 		{
 			var reviewId = StartReview();
 
-			Assert.Equal("True", TestDatabase.Scalar("SELECT isOpen FROM Review WHERE reviewId = '" + reviewId + "'").ToString());
+			Assert.Equal("True", TestDatabase.Scalar("SELECT isOpen FROM Review WHERE reviewId = @p0", reviewId.ToString()).ToString());
 			Assert.Equal("True", TestDatabase.Scalar("SELECT IsOpen FROM InspectionsToDo").ToString());
 			Assert.Equal(reviewId.ToString(), TestDatabase.Scalar("SELECT ReviewId FROM InspectionsToDo").ToString());
 		}
@@ -48,7 +48,7 @@ INSERT INTO InspectionsToDo (InspectionId, InspectionTypeId, AllocationId, Resid
 
 			reviews.ClearReview(reviewId);
 
-			Assert.Equal("True", TestDatabase.Scalar("SELECT isDeleted FROM Review WHERE reviewId = '" + reviewId + "'").ToString());
+			Assert.Equal("True", TestDatabase.Scalar("SELECT isDeleted FROM Review WHERE reviewId = @p0", reviewId.ToString()).ToString());
 			Assert.Equal("False", TestDatabase.Scalar("SELECT IsOpen FROM InspectionsToDo").ToString());
 			Assert.Equal(Guid.Empty, (Guid)TestDatabase.Scalar("SELECT ReviewId FROM InspectionsToDo"));
 			Assert.Equal("1899-12-30 00:00:00", TestDatabase.Scalar("SELECT CAST(StartDate AS TEXT) FROM InspectionsToDo"));
@@ -112,13 +112,13 @@ INSERT INTO InspectionsToDo (InspectionId, InspectionTypeId, AllocationId, Resid
 		{
 			var synced = StartReview();
 			var pending = reviews.SetupNewReview(DateTime.Now, 11, 21, 5, 30, 1);
-			TestDatabase.Execute("UPDATE Review SET isSynced = 1 WHERE reviewId = '" + synced + "'");
+			TestDatabase.Execute("UPDATE Review SET isSynced = 1 WHERE reviewId = @p0", synced.ToString());
 			System.IO.File.Copy(System.IO.Path.Combine(TestDatabase.Folder, "Inspections.s3db"), System.IO.Path.Combine(TestDatabase.Folder, "InspectionsForSync.s3db"), true);
 
 			new DatabaseProvider().StripDataForSync();
 
-			Assert.Equal(pending.ToString(), TestDatabase.Scalar("SELECT group_concat(reviewId) FROM Review", "InspectionsForSync.s3db"));
-			Assert.Equal(0L, TestDatabase.Scalar("SELECT count(*) FROM sqlite_master WHERE name = 'InspectionsToDo'", "InspectionsForSync.s3db"));
+			Assert.Equal(pending.ToString(), TestDatabase.ScalarIn("InspectionsForSync.s3db", "SELECT group_concat(reviewId) FROM Review"));
+			Assert.Equal(0L, TestDatabase.ScalarIn("InspectionsForSync.s3db", "SELECT count(*) FROM sqlite_master WHERE name = 'InspectionsToDo'"));
 		}
 	}
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Text.RegularExpressions;
 using System.Threading;
 using Device;
 using Garlezo.Inspections.SyncServer;
@@ -136,21 +137,23 @@ namespace Garlezo.Inspections.Device.Tests.Jobs
 			Thread.Sleep(500);
 		}
 
-		public static object Store(string sql)
+		/// <summary>
+		/// The app's stored preference of that name ("" when it has none).
+		/// </summary>
+		public static string Preference(string key)
 		{
-			using (var connection = new SqliteConnection("Data Source=" + StorePath))
-			{
-				connection.Open();
-				using (var command = new SqliteCommand(sql, connection))
-				{
-					return command.ExecuteScalar();
-				}
-			}
+			var file = Path.Combine(TestDatabase.Folder, "shared_prefs", "default_preferences.xml");
+			return Regex.Match(File.ReadAllText(file), $"<string name=\"{key}\">([^<]*)</string>").Groups[1].Value;
 		}
 
-		public static object Device(string sql)
+		public static object Store(string sql, params object[] values)
 		{
-			return TestDatabase.Scalar(sql);
+			return TestDatabase.ScalarAt(StorePath, sql, values);
+		}
+
+		public static object Device(string sql, params object[] values)
+		{
+			return TestDatabase.Scalar(sql, values);
 		}
 	}
 }

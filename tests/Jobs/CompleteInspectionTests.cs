@@ -146,7 +146,7 @@ namespace Garlezo.Inspections.Device.Tests.Jobs
 			var phone = App.Inspecting(0);
 			phone.Command("tap residentialRoomExpandableListView 0 inventoryItemPoorCondition");
 			var reviewId = App.Device("SELECT reviewId FROM Review WHERE allocationId = 1001");
-			Assert.Equal(1L, App.Device($"SELECT COUNT(*) FROM InventoryItemConditionHistory WHERE reviewId = '{reviewId}'"));
+			Assert.Equal(1L, App.Device("SELECT COUNT(*) FROM InventoryItemConditionHistory WHERE reviewId = @p0", reviewId));
 			Assert.StartsWith("[InspectionCancel]", phone.Command("tap cancelInspectionText"));
 			Assert.StartsWith("[InspectionReviewEdit]", phone.Command("tap continueInspectionText"));
 			phone.Command("tap cancelInspectionText");
@@ -163,7 +163,7 @@ namespace Garlezo.Inspections.Device.Tests.Jobs
 			Assert.DoesNotContain("\"Amelia Hughes\"", screen);
 			Assert.Equal(1L, App.Device("SELECT COUNT(*) FROM Review WHERE allocationId = 1001 AND isDeleted = 1 AND isOpen = 0 AND isSynced = 0"));
 			Assert.Equal(1L, App.Device("SELECT COUNT(*) FROM InspectionsToDo WHERE AllocationId = 1001 AND IsOpen = 0 AND ReviewId = zeroblob(16) AND StartDate LIKE '1899-12-30%'"));
-			Assert.Equal(0L, App.Device($"SELECT COUNT(*) FROM InventoryItemConditionHistory WHERE reviewId = '{reviewId}'"));
+			Assert.Equal(0L, App.Device("SELECT COUNT(*) FROM InventoryItemConditionHistory WHERE reviewId = @p0", reviewId));
 			Assert.Empty(phone.Crashes);
 		}
 	}

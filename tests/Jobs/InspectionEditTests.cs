@@ -126,8 +126,8 @@ namespace Garlezo.Inspections.Device.Tests.Jobs
 			phone.Command($"tap {Residential} 0 addPicture2");
 			var screen = phone.Command($"tap {Residential} 0 addPicture3");
 			Assert.Equal(3, Row(screen, Residential, 0).Split('\n').Count(l => l.Contains("image=bitmap 40x40")));
-			Assert.Equal("1,2,3", Photos($"residentialRoomId = 101 AND inventoryItemId = 1 AND reviewId = '{Review}'"));
-			Assert.Equal(1L, TestDatabase.Scalar("SELECT COUNT(*) FROM Photo WHERE length(photo) > 0 AND length(thumbnail) > 0 AND \"order\" = 1", "Inspections-Images.s3db"));
+			Assert.Equal("1,2,3", Photos("residentialRoomId = 101 AND inventoryItemId = 1 AND reviewId = @p0", Review));
+			Assert.Equal(1L, TestDatabase.ScalarIn("Inspections-Images.s3db", "SELECT COUNT(*) FROM Photo WHERE length(photo) > 0 AND length(thumbnail) > 0 AND \"order\" = 1"));
 			screen = phone.Command($"long {Residential} 0 addPicture2");
 			Assert.Contains("#imagePreviewImageView ImageView image=bitmap 320x240", screen);
 			Assert.StartsWith("[InspectionReviewEdit]\n", phone.Command("tap imagePreviewCloseTextView"));
@@ -267,10 +267,10 @@ namespace Garlezo.Inspections.Device.Tests.Jobs
 
 			phone.Command("type reportToStudentEditText Please report the broken slat.");
 			phone.Command("tap staffUseEditText");
-			Assert.Equal("Please report the broken slat.", App.Device($"SELECT summaryNotes FROM Review WHERE reviewId = '{Review}'"));
+			Assert.Equal("Please report the broken slat.", App.Device("SELECT summaryNotes FROM Review WHERE reviewId = @p0", Review));
 			phone.Command("type staffUseEditText Slat ordered.");
 			Assert.StartsWith("[InspectionSave]", phone.Command("tap saveText"));
-			Assert.Equal("Slat ordered.", App.Device($"SELECT operationalNotes FROM Review WHERE reviewId = '{Review}'"));
+			Assert.Equal("Slat ordered.", App.Device("SELECT operationalNotes FROM Review WHERE reviewId = @p0", Review));
 			Assert.Empty(phone.Crashes);
 		}
 
@@ -279,12 +279,12 @@ namespace Garlezo.Inspections.Device.Tests.Jobs
 		/// </summary>
 		private static string History(string where)
 		{
-			return App.Device($"SELECT oldConditionId || '>' || newConditionId FROM InventoryItemConditionHistory WHERE reviewId = '{Review}' AND {where}") as string;
+			return App.Device($"SELECT oldConditionId || '>' || newConditionId FROM InventoryItemConditionHistory WHERE reviewId = @p0 AND {where}", Review) as string;
 		}
 
 		private static string Note(string reviewId)
 		{
-			return App.Device($"SELECT Note || '|' || Published || '|' || CreationUser FROM InventoryItemConditionNote WHERE ReviewId = '{reviewId}' AND inventoryItemId = 1") as string;
+			return App.Device("SELECT Note || '|' || Published || '|' || CreationUser FROM InventoryItemConditionNote WHERE ReviewId = @p0 AND inventoryItemId = 1", reviewId) as string;
 		}
 
 		/// <summary>
@@ -293,12 +293,12 @@ namespace Garlezo.Inspections.Device.Tests.Jobs
 		private static string Charge(string where)
 		{
 			return App.Device("SELECT t.name || '|' || c.amount || '|' || c.Quantity || '|' || length(c.description) FROM Task t JOIN Charge c ON c.taskId = t.taskId " +
-				$"WHERE t.reviewId = '{Review}' AND {where}") as string;
+				$"WHERE t.reviewId = @p0 AND {where}", Review) as string;
 		}
 
-		private static string Photos(string where)
+		private static string Photos(string where, params object[] values)
 		{
-			return TestDatabase.Scalar($"SELECT group_concat(\"order\") FROM (SELECT \"order\" FROM Photo WHERE {where} ORDER BY \"order\")", "Inspections-Images.s3db") as string;
+			return TestDatabase.ScalarIn("Inspections-Images.s3db", $"SELECT group_concat(\"order\") FROM (SELECT \"order\" FROM Photo WHERE {where} ORDER BY \"order\")", values) as string;
 		}
 
 		/// <summary>

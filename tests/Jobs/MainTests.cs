@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Device;
@@ -46,7 +45,7 @@ namespace Garlezo.Inspections.Device.Tests.Jobs
 			var screen = phone.Command("key editText Enter");
 
 			Assert.Equal(all.Where(r => r.Contains("Elm")), Values(screen, "dueList", "listitem_dueInspection_roomTextView"));
-			Assert.Equal("Elm", Preference("SearchFilter"));
+			Assert.Equal("Elm", App.Preference("SearchFilter"));
 			Assert.All(Values(phone.Command("tap overdueTextView"), "overdueList", "roomNo"), r => Assert.Contains("Elm", r));
 			phone.Command("tap dueTextView");
 			phone.Command("tap dueList 0");
@@ -54,13 +53,13 @@ namespace Garlezo.Inspections.Device.Tests.Jobs
 			Assert.Contains("#editText EditText \"Elm\"", screen);
 			Assert.Equal(all.Where(r => r.Contains("Elm")), Values(screen, "dueList", "listitem_dueInspection_roomTextView"));
 			Assert.Equal(all, Values(phone.Command("tap clearFilterImage"), "dueList", "listitem_dueInspection_roomTextView"));
-			Assert.Equal("", Preference("SearchFilter"));
+			Assert.Equal("", App.Preference("SearchFilter"));
 			phone.Command("type editText zzz");
 			Assert.Contains("#dueList ListView (0 rows)", phone.Command("key editText Enter"));
 			phone.Command("type editText z");
 			phone.Command("key editText Enter");
 			Assert.Equal(all, Values(phone.Command("key editText Del"), "dueList", "listitem_dueInspection_roomTextView"));
-			Assert.Equal("", Preference("SearchFilter"));
+			Assert.Equal("", App.Preference("SearchFilter"));
 			var adhoc = Values(phone.Command("tap adhocInspectionsButton"), "adhocList", "name");
 			phone.Command("type editText B");
 			phone.Command("key editText Enter");
@@ -69,10 +68,10 @@ namespace Garlezo.Inspections.Device.Tests.Jobs
 			var rooms = Values(phone.Command("select orderBySpinner 2"), "duePreArrivalList", "DuePreArrivalItemRoomNumber");
 			phone.Command("type editText Oak");
 			phone.Command("key editText Enter");
-			Assert.Equal("Oak", Preference("SearchFilter"));
+			Assert.Equal("Oak", App.Preference("SearchFilter"));
 			phone.Command("type editText O");
 			Assert.Equal(rooms, Values(phone.Command("key editText Del"), "duePreArrivalList", "DuePreArrivalItemRoomNumber"));
-			Assert.Equal("", Preference("SearchFilter"));
+			Assert.Equal("", App.Preference("SearchFilter"));
 			Assert.Empty(phone.Crashes);
 		}
 
@@ -86,8 +85,8 @@ namespace Garlezo.Inspections.Device.Tests.Jobs
 
 			Assert.True(Sorted(Values(screen, "dueList", "listitem_dueInspection_roomTextView").Select(DisplayOrder), true));
 			Assert.True(Sorted(Values(phone.Command("tap sortDirectionImage"), "dueList", "listitem_dueInspection_roomTextView").Select(DisplayOrder), false));
-			Assert.Equal("Room", Preference("OrderBySelection"));
-			Assert.Equal("Desc", Preference("SortDirection"));
+			Assert.Equal("Room", App.Preference("OrderBySelection"));
+			Assert.Equal("Desc", App.Preference("SortDirection"));
 			phone.Command("tap overdueTextView");
 			Assert.True(Sorted(Values(phone.Command("tap sortDirectionImage"), "overdueList", "roomNo").Select(DisplayOrder), false));
 			phone.Command("tap adhocInspectionsButton");
@@ -100,7 +99,7 @@ namespace Garlezo.Inspections.Device.Tests.Jobs
 			Assert.Contains("image=sortDescendingSelected", screen);
 			Assert.True(Sorted(Values(screen, "duePreArrivalList", "DuePreArrivalItemBlockName"), false));
 			Assert.True(Sorted(Values(phone.Command("select orderBySpinner 3"), "duePreArrivalList", "DuePreArrivalItemAreaName"), true));
-			Assert.Equal("Area", Preference("PreOrderBySelection"));
+			Assert.Equal("Area", App.Preference("PreOrderBySelection"));
 			Assert.Empty(phone.Crashes);
 		}
 
@@ -158,8 +157,8 @@ namespace Garlezo.Inspections.Device.Tests.Jobs
 
 			Inspect(phone, "dueList", student, student);
 
-			Assert.Equal(1L, App.Device($"SELECT COUNT(*) FROM InspectionsToDo WHERE StudentName = '{student}' AND IsOverDue = 0 AND IsOpen = 1"));
-			Assert.Equal(1L, App.Device($"SELECT COUNT(*) FROM Review r JOIN InspectionsToDo t ON t.AllocationId = r.allocationId AND t.InspectionId = r.inspectionId WHERE t.StudentName = '{student}' AND t.IsOverDue = 0 AND r.isOpen = 1"));
+			Assert.Equal(1L, App.Device("SELECT COUNT(*) FROM InspectionsToDo WHERE StudentName = @p0 AND IsOverDue = 0 AND IsOpen = 1", student));
+			Assert.Equal(1L, App.Device("SELECT COUNT(*) FROM Review r JOIN InspectionsToDo t ON t.AllocationId = r.allocationId AND t.InspectionId = r.inspectionId WHERE t.StudentName = @p0 AND t.IsOverDue = 0 AND r.isOpen = 1", student));
 			Assert.Contains($"\"{student}\"", phone.Command("tap openTextView"));
 			Inspect(phone, "openList", "Amelia Hughes", "Amelia Hughes");
 			Assert.Equal(reviews + 1, App.Device("SELECT COUNT(*) FROM Review"));
@@ -237,7 +236,7 @@ namespace Garlezo.Inspections.Device.Tests.Jobs
 
 		private static long DisplayOrder(string room)
 		{
-			return (long)App.Device($"SELECT DisplayOrder FROM ResidentialRoom WHERE name = '{room}'");
+			return (long)App.Device("SELECT DisplayOrder FROM ResidentialRoom WHERE name = @p0", room);
 		}
 
 		private static bool Sorted<T>(IEnumerable<T> values, bool ascending)
@@ -245,12 +244,6 @@ namespace Garlezo.Inspections.Device.Tests.Jobs
 			var list = values.ToList();
 			var sorted = ascending ? list.OrderBy(v => v).ToList() : list.OrderByDescending(v => v).ToList();
 			return list.Count > 1 && list.Select((v, i) => Comparer<T>.Default.Compare(v, sorted[i]) == 0).All(same => same);
-		}
-
-		private static string Preference(string key)
-		{
-			var file = Path.Combine(TestDatabase.Folder, "shared_prefs", "default_preferences.xml");
-			return Regex.Match(File.ReadAllText(file), $"<string name=\"{key}\">([^<]*)</string>").Groups[1].Value;
 		}
 	}
 }

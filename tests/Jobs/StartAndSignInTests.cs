@@ -25,7 +25,7 @@ namespace Garlezo.Inspections.Device.Tests.Jobs
 			var screen = phone.Command("tap userListView 0");
 
 			Assert.StartsWith("[Main]", screen);
-			Assert.NotEqual("", App.Device("SELECT userId FROM User LIMIT 1").ToString());
+			Assert.Equal(App.Device("SELECT userId FROM User WHERE name = 'Aisha Khan'").ToString(), App.Preference("UserId"));
 			Assert.Empty(phone.Crashes);
 		}
 

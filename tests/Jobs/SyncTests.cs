@@ -120,7 +120,7 @@ namespace Garlezo.Inspections.Device.Tests.Jobs
 			phone.Command("tap btnSyncAll");
 			Assert.Contains("Sync Successful", phone.Command("wait"));
 
-			Assert.Equal(1L, App.Store("SELECT COUNT(*) FROM Review WHERE isOpen = 1 AND allocationId = 1007 AND reviewId = '" + reviewId + "'"));
+			Assert.Equal(1L, App.Store("SELECT COUNT(*) FROM Review WHERE isOpen = 1 AND allocationId = 1007 AND reviewId = @p0", reviewId));
 			Assert.True((bool)App.Store("SELECT IsOpen FROM InspectionsToDo WHERE InspectionId = 1 AND AllocationId = 1007"));
 			Assert.Empty(phone.Crashes);
 		}
