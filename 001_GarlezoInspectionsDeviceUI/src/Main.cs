@@ -171,25 +171,7 @@ namespace Garlezo.Inspections.Device.UI
 
                 Platform.Init(this, bundle);
 
-                // The bundled seed databases are copied only when missing, so existing on-device
-                // data is never overwritten on launch.
-                if (!databaseProvider.DoesDatabaseExist())
-                {
-                    using var input = Assets.Open("Inspections.s3db");
-                    using var output = File.Create(databaseProvider.DatabaseName);
-                    input.CopyTo(output);
-                    // The using declarations would also close the stream at the end of the block.
-                    // The explicit Close flushes the file before the images database is checked.
-                    output.Close();
-                }
-
-                if (!databaseProvider.DoesImagesDatabaseExist())
-                {
-                    using var input = Assets.Open("Inspections-Images.s3db");
-                    using var output = File.Create(databaseProvider.ImagesDatabaseName);
-                    input.CopyTo(output);
-                    output.Close();
-                }
+                CopySeedDatabases(this, databaseProvider);
 
                 AndHUD.Shared.Dismiss(this);
 
@@ -245,6 +227,32 @@ namespace Garlezo.Inspections.Device.UI
                 errorProvider.WriteErrorToDB(exception);
                 Log.Error(ApplicationName, $"Exception: {exception.Message} : {exception.InnerException} : {exception.StackTrace}");
                 throw;
+            }
+        }
+
+        /// <summary>
+        /// Copies the bundled seed databases only when missing, so existing on-device data is
+        /// never overwritten on launch. UserSelection, the first screen to read the database, and
+        /// Main both call it.
+        /// </summary>
+        internal static void CopySeedDatabases(Activity activity, IDatabaseProvider databaseProvider)
+        {
+            if (!databaseProvider.DoesDatabaseExist())
+            {
+                using var input = activity.Assets.Open("Inspections.s3db");
+                using var output = File.Create(databaseProvider.DatabaseName);
+                input.CopyTo(output);
+                // The using declarations would also close the stream at the end of the block.
+                // The explicit Close flushes the file before the images database is checked.
+                output.Close();
+            }
+
+            if (!databaseProvider.DoesImagesDatabaseExist())
+            {
+                using var input = activity.Assets.Open("Inspections-Images.s3db");
+                using var output = File.Create(databaseProvider.ImagesDatabaseName);
+                input.CopyTo(output);
+                output.Close();
             }
         }
 

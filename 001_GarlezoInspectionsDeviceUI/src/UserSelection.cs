@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using Android.App;
 using Android.Content;
 using Android.Content.PM;
@@ -38,24 +37,10 @@ namespace Garlezo.Inspections.Device.UI
         {
             base.OnCreate(bundle);
 
-            // This is the first screen that reads the database, so the bundled seed databases are
-            // copied here when missing, as Main does. Otherwise the first query would leave an
-            // empty database file that Main then takes as present.
-            if (!databaseProvider.DoesDatabaseExist())
-            {
-                using var input = Assets.Open("Inspections.s3db");
-                using var output = File.Create(databaseProvider.DatabaseName);
-                input.CopyTo(output);
-                output.Close();
-            }
-
-            if (!databaseProvider.DoesImagesDatabaseExist())
-            {
-                using var input = Assets.Open("Inspections-Images.s3db");
-                using var output = File.Create(databaseProvider.ImagesDatabaseName);
-                input.CopyTo(output);
-                output.Close();
-            }
+            // This is the first screen that reads the database, so the seed databases are copied
+            // here as in Main. Otherwise the first query would leave an empty database file that
+            // Main then takes as present.
+            Main.CopySeedDatabases(this, databaseProvider);
 
             SetContentView(Resource.Layout.UserSelection);
 
