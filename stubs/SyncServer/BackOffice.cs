@@ -47,7 +47,7 @@ namespace Garlezo.Inspections.SyncServer
             "DELETE FROM Application WHERE residentialRoomId NOT IN (SELECT residentialRoomId FROM ResidentialRoom)",
             "DELETE FROM AllocationInspection WHERE AllocationId NOT IN (SELECT allocationId FROM Application)",
             "DELETE FROM InspectionsToDo WHERE ResidentialRoomId NOT IN (SELECT residentialRoomId FROM ResidentialRoom)",
-            "DELETE FROM Review WHERE residentialRoomId NOT IN (SELECT residentialRoomId FROM ResidentialRoom)",
+            "DELETE FROM Review WHERE residentialRoomId NOT IN (SELECT residentialRoomId FROM ResidentialRoom) AND allocationId NOT IN (SELECT allocationId FROM Application)",
             "DELETE FROM Task WHERE reviewId NOT IN (SELECT reviewId FROM Review)",
             "DELETE FROM Charge WHERE reviewId NOT IN (SELECT reviewId FROM Review)",
             "DELETE FROM ResidentialRoomTask WHERE taskId NOT IN (SELECT taskId FROM Task)",
@@ -339,7 +339,24 @@ namespace Garlezo.Inspections.SyncServer
                         Execute(connection, $"UPDATE InspectionsToDo SET IsCompleted = 1, IsOpen = 0, ReviewId = (SELECT r.reviewId {Reviewed} AND r.isCompleted = 1) WHERE EXISTS (SELECT 1 {Reviewed} AND r.isCompleted = 1)");
                         Execute(connection, $"UPDATE InspectionsToDo SET IsOpen = 1, ReviewId = (SELECT r.reviewId {Reviewed} AND r.isOpen = 1), StartDate = (SELECT r.startDate {Reviewed} AND r.isOpen = 1) WHERE IsCompleted = 0 AND EXISTS (SELECT 1 {Reviewed} AND r.isOpen = 1)");
                         Execute(connection, "UPDATE InspectionsToDo SET IsOpen = 0, ReviewId = @p0, StartDate = @p1 WHERE IsCompleted = 0 AND EXISTS (SELECT 1 FROM up.Review r WHERE r.isDeleted = 1 AND r.reviewId = InspectionsToDo.ReviewId)", Guid.Empty.ToByteArray(), "1899-12-30 00:00:00");
+
+                        // A completed review's condition history moves its items' current conditions.
+                        const string Changed = "FROM InventoryItemConditionHistory h JOIN up.Review r ON r.reviewId = h.reviewId AND r.isCompleted = 1 WHERE h.inventoryItemId = InventoryItemCondition.inventoryItemId " +
+                                               "AND (h.residentialRoomId = InventoryItemCondition.residentialRoomId OR h.communalRoomId = InventoryItemCondition.communalRoomId)";
+                        Execute(connection, $"UPDATE InventoryItemCondition SET conditionId = (SELECT h.newConditionId {Changed}) WHERE EXISTS (SELECT 1 {Changed})");
                     }
+
+                    // The device uploads its custom tasks with action 0 and without their custom actions:
+                    // each gets a custom action row again, on its item or (item 0) on the room.
+                    object task;
+                    while ((task = Scalar(connection, "SELECT rowid FROM Task WHERE inventoryItemActionId = 0 LIMIT 1")) != null)
+                    {
+                        Execute(connection, "INSERT INTO ActionInventoryItem (inventoryItemActionId, actionId, inventoryItemId, IsCustomAction) SELECT (SELECT MAX(inventoryItemActionId) + 1 FROM ActionInventoryItem), " +
+                                            "(SELECT MAX(actionId) FROM Action WHERE name = t.name), IFNULL(t.taskInventoryItemId, 0), '1' FROM Task t WHERE t.rowid = @p0", task);
+                        Execute(connection, "UPDATE Task SET inventoryItemActionId = (SELECT MAX(inventoryItemActionId) FROM ActionInventoryItem) WHERE rowid = @p0", task);
+                    }
+
+                    Execute(connection, "DELETE FROM ActionInventoryItem WHERE IsCustomAction = '1' AND inventoryItemActionId NOT IN (SELECT inventoryItemActionId FROM Task)");
 
                     Execute(connection, "INSERT INTO SyncDevice (deviceId, lastHash) VALUES (@p0, @p1) ON CONFLICT (deviceId) DO UPDATE SET lastHash = excluded.lastHash", deviceId ?? string.Empty, hash);
                     transaction.Commit();

@@ -105,10 +105,11 @@ JOIN Block b ON b.blockId = r.blockId
 JOIN Student s ON s.KxStudentId = a.KxStudentId
 WHERE i.inspectionId = 1 OR (i.inspectionId = 2 AND r.blockId IN (2, 3));
 
--- Amelia's interim was started on another device yesterday and is still open.
+-- Amelia's interim was started on another device yesterday and is still open. Like the app, a review
+-- of an allocation carries room -1; a pre-arrival review carries allocation -1 and the room.
 INSERT INTO Review (reviewId, startDate, inspectionId, allocationId, residentialRoomId, academicYearId, inspectedByUserId,
                     isCompleted, isOpen, isAdHoc, tennantPresent, isSynced, isDeleted, operationalNotes, summaryNotes, pendingNotes, completedDate, signatureData)
-VALUES ('b1a7c3d2-0001-4e5f-8a9b-000000000001', datetime('now', '-1 day'), 1, 1001, 101, 1, 1,
+VALUES ('b1a7c3d2-0001-4e5f-8a9b-000000000001', datetime('now', '-1 day'), 1, 1001, -1, 1, 1,
         0, 1, 0, 0, 1, 0, '', '', '', NULL, NULL);
 UPDATE InspectionsToDo SET IsOpen = 1, ReviewId = 'b1a7c3d2-0001-4e5f-8a9b-000000000001', StartDate = datetime('now', '-1 day')
 WHERE InspectionId = 1 AND AllocationId = 1001;
@@ -116,7 +117,7 @@ WHERE InspectionId = 1 AND AllocationId = 1001;
 -- Ben's welcome week check is done, with an outstanding repair and its charge.
 INSERT INTO Review (reviewId, startDate, inspectionId, allocationId, residentialRoomId, academicYearId, inspectedByUserId,
                     isCompleted, isOpen, isAdHoc, tennantPresent, isSynced, isDeleted, operationalNotes, summaryNotes, pendingNotes, completedDate, signatureData)
-VALUES ('b1a7c3d2-0002-4e5f-8a9b-000000000002', datetime('now', '-65 days'), 5, 1002, 102, 1, 2,
+VALUES ('b1a7c3d2-0002-4e5f-8a9b-000000000002', datetime('now', '-65 days'), 5, 1002, -1, 1, 2,
         1, 0, 0, 0, 1, 0, 'Desk drawer runner broken.', 'Room in good order apart from the desk.', '', datetime('now', '-65 days', '+1 hour'), NULL);
 
 -- Birch B1 had its pre-arrival check five days ago.
@@ -203,7 +204,7 @@ VALUES ('d3c9e5f4-0001-4a71-8cbd-000000000001', 'c2b8d4e3-0001-4f60-9bac-0000000
 -- curtains are marked poor and a room-level custom charge is added for a missing smoke alarm cover.
 INSERT INTO Review (reviewId, startDate, inspectionId, allocationId, residentialRoomId, academicYearId, inspectedByUserId,
                     isCompleted, isOpen, isAdHoc, tennantPresent, isSynced, isDeleted, operationalNotes, summaryNotes, pendingNotes, completedDate, signatureData)
-VALUES ('b1a7c3d2-0004-4e5f-8a9b-000000000004', datetime('now', '-2 days'), 3, 1006, 202, 1, 1,
+VALUES ('b1a7c3d2-0004-4e5f-8a9b-000000000004', datetime('now', '-2 days'), 3, 1006, -1, 1, 1,
         0, 1, 1, 0, 1, 0, 'Reported by the student.', '', '', NULL, NULL);
 INSERT INTO InventoryItemConditionHistory (residentialRoomId, communalRoomId, inventoryItemId, oldConditionId, newConditionId, reviewId, isSynced)
 VALUES (202, NULL, 6, 3, 4, 'b1a7c3d2-0004-4e5f-8a9b-000000000004', 1);
