@@ -235,7 +235,7 @@ namespace Garlezo.Inspections.Device.Tests.Jobs
 			screen = phone.Command("tap infoTextView");
 			Assert.Contains("\"Device Name: Test tablet\"", screen);
 			Assert.Contains("\"Sync Service URL: http://127.0.0.1:8085/SyncService.asmx\"", screen);
-			Assert.Contains("Application Version: ", screen);
+			Assert.Contains("\"Application Version: 1.0.0.0\"", screen);
 			phone.Command("tap xTextView");
 			App.Store("UPDATE Configuration SET Value = 'false' WHERE Name = 'SyncLockDevice'");
 			phone.Command("tap syncTextView");
