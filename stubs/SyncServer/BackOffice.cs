@@ -351,9 +351,8 @@ namespace Garlezo.Inspections.SyncServer
                     object task;
                     while ((task = Scalar(connection, "SELECT rowid FROM Task WHERE inventoryItemActionId = 0 LIMIT 1")) != null)
                     {
-                        Execute(connection, "INSERT INTO ActionInventoryItem (inventoryItemActionId, actionId, inventoryItemId, IsCustomAction) SELECT (SELECT MAX(inventoryItemActionId) + 1 FROM ActionInventoryItem), " +
-                                            "(SELECT MAX(actionId) FROM Action WHERE name = t.name), IFNULL(t.taskInventoryItemId, 0), '1' FROM Task t WHERE t.rowid = @p0", task);
-                        Execute(connection, "UPDATE Task SET inventoryItemActionId = (SELECT MAX(inventoryItemActionId) FROM ActionInventoryItem) WHERE rowid = @p0", task);
+                        Execute(connection, "INSERT INTO ActionInventoryItem (actionId, inventoryItemId, IsCustomAction) SELECT (SELECT MAX(actionId) FROM Action WHERE name = t.name), IFNULL(t.taskInventoryItemId, 0), '1' FROM Task t WHERE t.rowid = @p0", task);
+                        Execute(connection, "UPDATE Task SET inventoryItemActionId = last_insert_rowid() WHERE rowid = @p0", task);
                     }
 
                     Execute(connection, "DELETE FROM ActionInventoryItem WHERE IsCustomAction = '1' AND inventoryItemActionId NOT IN (SELECT inventoryItemActionId FROM Task)");
