@@ -17,11 +17,7 @@ namespace Garlezo.Inspections.Device.UI.Adapters
     /// </summary>
     public class InspectionReviewListAdapterCharges : BaseAdapter
     {
-        /// <summary>
-        /// Static, so every instance shares one list and the newest constructor call replaces it
-        /// for all adapters still bound to a view.
-        /// </summary>
-        private static Collection<Charge> chargesList;
+        private Collection<Charge> chargesList;
         private Activity context;
 
         public InspectionReviewListAdapterCharges(Activity context, Guid reviewId, int residentialRoomId, int inspectionId, int inspectionTypeId)
@@ -67,7 +63,7 @@ namespace Garlezo.Inspections.Device.UI.Adapters
             var holder = new ViewHolder();
             holder.Initialize(view);
             view.Tag = holder;
-            holder.Bind(position);
+            holder.Bind(chargesList, position);
 
             // Even positions are white and odd ones light grey. The total row takes whichever
             // colour its position gives.
@@ -112,7 +108,7 @@ namespace Garlezo.Inspections.Device.UI.Adapters
                 }
             }
 
-            public void Bind(int position)
+            public void Bind(Collection<Charge> chargesList, int position)
             {
                 var charge = chargesList[position];
 

@@ -21,14 +21,9 @@ namespace Garlezo.Inspections.Device.UI.Adapters
     public class InspectionReviewListAdapterCommunalRoom : BaseAdapter
     {
 
-        /// <summary>
-        /// These fields are static so the nested ViewHolder can read them in Bind without holding a
-        /// reference to the adapter. Constructing another adapter replaces them for every instance,
-        /// including ones already attached to a list.
-        /// </summary>
-        static Collection<InventoryItem> items;
-        static int communalRoomId;
-        static Guid reviewId;
+        Collection<InventoryItem> items;
+        int communalRoomId;
+        Guid reviewId;
         Activity context;
         InspectionConditionDescriptions conditionDescriptions;
         public InspectionReviewListAdapterCommunalRoom(Activity context, int roomId, Guid newReviewId, int inspectionId, int residentialRoomId)
@@ -172,7 +167,7 @@ namespace Garlezo.Inspections.Device.UI.Adapters
 
             // Bind runs before the background is chosen. The two are independent: Bind sets text
             // and colours, and this method sets only the row background.
-            holder.Bind(position);
+            holder.Bind(items, position, communalRoomId, reviewId);
             var item = items[position];
             // Task rows get a light green background. Inventory rows alternate white and light
             // grey by position. Charge rows (-1) get no background set and keep the layout's.
@@ -227,7 +222,7 @@ namespace Garlezo.Inspections.Device.UI.Adapters
             /// underlined in dark grey. If the review recorded a different condition, the title and
             /// the new condition turn red and the previous condition stays underlined in grey.
             /// </summary>
-            public void Bind(int position)
+            public void Bind(Collection<InventoryItem> items, int position, int communalRoomId, Guid reviewId)
             {
                 var item = items[position];
                 this.itemName.Text = item.Name;
@@ -247,7 +242,7 @@ namespace Garlezo.Inspections.Device.UI.Adapters
                     this.replaceCondition.SetText(conditionDescriptions.GetConditionDescription(ConditionId.Replace), TextView.BufferType.Normal);
                     this.replaceCondition.SetTextColor(Color.Rgb(145, 145, 145));
 
-                    // The updated condition is looked up per row on each bind, using the static
+                    // The updated condition is looked up per row on each bind, using the adapter's
                     // room and review ids.
                     ConditionProvider conditionProvider = new ConditionProvider();
                     int updatedCondition = conditionProvider.GetInventoryItemUpdatedCondition(RoomType.CommunalRoom, communalRoomId, reviewId, item.InventoryItemID);

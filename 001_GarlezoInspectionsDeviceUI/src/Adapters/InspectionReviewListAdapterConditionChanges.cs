@@ -15,10 +15,7 @@ namespace Garlezo.Inspections.Device.UI.Adapters
     /// </summary>
     public class InspectionReviewListAdapterConditionChanges : BaseAdapter
     {
-        /// <summary>
-        /// Static, so the most recently built adapter decides the rows that every instance shows.
-        /// </summary>
-        private static Collection<Condition> conditionsList;
+        private Collection<Condition> conditionsList;
         private Activity context;
 
         public InspectionReviewListAdapterConditionChanges(Activity context, Guid reviewId)
@@ -50,7 +47,7 @@ namespace Garlezo.Inspections.Device.UI.Adapters
             var holder = new ViewHolder();
             holder.Initialize(view);
             view.Tag = holder;
-            holder.Bind(position);
+            holder.Bind(conditionsList, position);
 
             // Alternating white and light grey rows match the charges list.
             if (position % 2 == 0)
@@ -78,10 +75,8 @@ namespace Garlezo.Inspections.Device.UI.Adapters
                 this.updatedCondition = (TextView)view.FindViewById(Resource.Id.updated_condition);
             }
 
-            public void Bind(int position)
+            public void Bind(Collection<Condition> conditionsList, int position)
             {
-                // The position must be within the shared list, which can be replaced if another
-                // adapter is built later.
                 var condition = conditionsList[position];
 
                 this.itemName.Text = condition.InventoryItemName;

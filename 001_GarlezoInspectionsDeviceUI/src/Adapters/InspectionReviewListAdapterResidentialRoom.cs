@@ -26,14 +26,9 @@ namespace Garlezo.Inspections.Device.UI.Adapters
     /// </summary>
     public class InspectionReviewListAdapterResidentialRoom : BaseAdapter
     {
-        /// <summary>
-        /// These three are static because the nested ViewHolder reads them in Bind without an
-        /// adapter reference. The values from the most recently constructed adapter are the ones
-        /// every holder sees.
-        /// </summary>
-        private static Collection<InventoryItem> items;
-        private static Guid reviewId;
-        private static int residentialRoomId;
+        private Collection<InventoryItem> items;
+        private Guid reviewId;
+        private int residentialRoomId;
         private Activity context;
         private InspectionConditionDescriptions conditionDescriptions;
 
@@ -153,7 +148,7 @@ namespace Garlezo.Inspections.Device.UI.Adapters
              var holder = new ViewHolder();
              holder.Initialize(view, conditionDescriptions);
              view.Tag = holder;
-             holder.Bind(position);
+             holder.Bind(items, position, reviewId, residentialRoomId);
              InventoryItem item = items[position];
              // Task rows get the green tint whatever their position. Real items alternate white
              // and light grey by position. Charge rows match neither branch and keep the layout
@@ -175,8 +170,8 @@ namespace Garlezo.Inspections.Device.UI.Adapters
          }
 
          /// <summary>
-         /// Holds the row's six text views. Bind reads the static items, reviewId and
-         /// residentialRoomId of the adapter.
+         /// Holds the row's six text views. Bind is given the adapter's items, reviewId and
+         /// residentialRoomId.
          /// </summary>
          private class ViewHolder : Java.Lang.Object
          {
@@ -204,7 +199,7 @@ namespace Garlezo.Inspections.Device.UI.Adapters
              /// The item's condition is then marked by dark grey text with an underline, or the
              /// review's change is shown in red.
              /// </summary>
-             public void Bind(int position)
+             public void Bind(Collection<InventoryItem> items, int position, Guid reviewId, int residentialRoomId)
              {
                  InventoryItem item = items[position];
                  if (item.ConditionID > -1)

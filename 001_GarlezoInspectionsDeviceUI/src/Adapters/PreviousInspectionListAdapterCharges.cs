@@ -16,11 +16,7 @@ namespace Garlezo.Inspections.Device.UI.Adapters
     /// </summary>
     public class PreviousInspectionListAdapterCharges : BaseAdapter
     {
-        /// <summary>
-        /// Static, so creating a second adapter replaces the list that an earlier adapter and its
-        /// rows read from.
-        /// </summary>
-        private static Collection<Charge> chargesList;
+        private Collection<Charge> chargesList;
         private Activity context;
 
         public PreviousInspectionListAdapterCharges(Activity context, Guid reviewId, int residentialRoomId, int inspectionId, int inspectionTypeId)
@@ -77,7 +73,7 @@ namespace Garlezo.Inspections.Device.UI.Adapters
 
             view.Tag = viewHolder;
 
-            viewHolder.Bind(position);
+            viewHolder.Bind(chargesList, position);
 
             if ((position % 2) == 0)
             {
@@ -108,7 +104,7 @@ namespace Garlezo.Inspections.Device.UI.Adapters
                 chargeDescription = (TextView)view.FindViewById(Resource.Id.PreviousInspectionChargesItemDescription);
             }
 
-            public void Bind(int position)
+            public void Bind(Collection<Charge> chargesList, int position)
             {
                 var charge = chargesList[position];
 

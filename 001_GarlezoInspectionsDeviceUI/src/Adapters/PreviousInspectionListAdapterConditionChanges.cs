@@ -15,11 +15,7 @@ namespace Garlezo.Inspections.Device.UI.Adapters
     /// </summary>
     public class PreviousInspectionListAdapterConditionChanges : BaseAdapter
     {
-        /// <summary>
-        /// Static and shared by all instances and their view holders; the most recently constructed
-        /// adapter decides what every instance shows.
-        /// </summary>
-        private static Collection<Condition> conditionsList;
+        private Collection<Condition> conditionsList;
 
         private Activity context;
 
@@ -60,7 +56,7 @@ namespace Garlezo.Inspections.Device.UI.Adapters
 
             view.Tag = viewHolder;
 
-            viewHolder.Bind(position);
+            viewHolder.Bind(conditionsList, position);
 
             // Alternating stripe: even positions white, odd light grey.
             if ((position % 2) == 0)
@@ -88,10 +84,8 @@ namespace Garlezo.Inspections.Device.UI.Adapters
                 updatedCondition = (TextView)view.FindViewById(Resource.Id.PreviousInspectionConditionChangesItemUpdatedCondition);
             }
 
-            public void Bind(int position)
+            public void Bind(Collection<Condition> conditionsList, int position)
             {
-                // Reads the static list, so the row shows data from whichever adapter was
-                // constructed last.
                 var condition = conditionsList[position];
 
                 itemName.Text = condition.InventoryItemName;
