@@ -57,9 +57,9 @@ namespace Garlezo.Inspections.Device.UI.Adapters
         public override int GroupCount => conditionNotes.Count;
 
         /// <summary>
-        /// Ids are positions, so they are stable only while the note list is not reloaded.
+        /// Ids are positions, which shift when the note list is reloaded, so they are not stable.
         /// </summary>
-        public override bool HasStableIds => true;
+        public override bool HasStableIds => false;
 
         public override Java.Lang.Object GetChild(int groupPosition, int childPosition)
         {

@@ -21,12 +21,8 @@ namespace Garlezo.Inspections.Device.UI.Adapters
     public class InspectionReviewStudentCommentExpandableListAdapter
         : BaseExpandableListAdapter
     {
-        /// <summary>
-        /// Static fields are shared by every instance, so building a new adapter replaces the
-        /// comments and context seen by any older one.
-        /// </summary>
-        private static List<StudentComment> studentComments;
-        private static Activity globalContext;
+        private List<StudentComment> studentComments;
+        private Activity globalContext;
         private readonly IStudentCommentProvider studentCommentProvider;
         private readonly int roomId;
         private readonly RoomType roomType;
@@ -38,7 +34,6 @@ namespace Garlezo.Inspections.Device.UI.Adapters
             int inventoryItemId,
             Guid review)
         {
-            // Also used by the nested ViewHolder, which reads the static list.
             globalContext = context;
             studentCommentProvider = new StudentCommentProvider();
             studentComments = studentCommentProvider.GetStudentCommentByRoomAndInventoryItemId(roomId, roomType, inventoryItemId);
@@ -53,9 +48,9 @@ namespace Garlezo.Inspections.Device.UI.Adapters
         public override int GroupCount => studentComments.Count;
 
         /// <summary>
-        /// Claims stable ids while ids are plain positions, which shift when the list is reloaded.
+        /// Ids are plain positions, which shift when the list is reloaded, so they are not stable.
         /// </summary>
-        public override bool HasStableIds => true;
+        public override bool HasStableIds => false;
 
         public override Java.Lang.Object GetChild(int groupPosition, int childPosition) => new ObjectRef<StudentComment>(studentComments[groupPosition]);
 
@@ -89,7 +84,7 @@ namespace Garlezo.Inspections.Device.UI.Adapters
             var holder = new ViewHolder();
             view.Tag = groupPosition;
             holder.Initialize(view);
-            holder.Bind(groupPosition);
+            holder.Bind(studentComments, groupPosition);
             view.SetBackgroundColor(groupPosition % 2 == 0 ? Color.White : Color.Rgb(239, 239, 239));
 
             return view;
@@ -110,7 +105,7 @@ namespace Garlezo.Inspections.Device.UI.Adapters
                 comment = (TextView)view.FindViewById(InspectionsConstants.Resource.Id.lblComment);
             }
 
-            public void Bind(int position)
+            public void Bind(List<StudentComment> studentComments, int position)
             {
                 var studentComment = studentComments[position];
 
