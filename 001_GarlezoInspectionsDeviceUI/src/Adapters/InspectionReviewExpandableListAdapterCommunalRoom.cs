@@ -257,8 +257,8 @@ namespace Garlezo.Inspections.Device.UI.Adapters
         public override long GetGroupId(int groupPosition)
         {
             // Because HasStableIds is true, the inventory item ID acts as the stable group ID.
-            // "Other Actions" carries its default ID.
-            return items[groupPosition].InventoryItemID;
+            // "Other Actions" takes -1, so it does not share ID 0 with "Room Comments".
+            return items[groupPosition].Name == "Other Actions" ? -1 : items[groupPosition].InventoryItemID;
         }
 
         public override long GetChildId(int groupPosition, int childPosition)
@@ -390,9 +390,9 @@ namespace Garlezo.Inspections.Device.UI.Adapters
                 }
 
                 // Acts as a single pass, not a loop, because each branch returns. It runs when
-                // childPosition is less than twice the action count. Any position past that falls
+                // childPosition is at most twice the action count. Any position past that falls
                 // through to the plain itemView at the end.
-                while (childPosition - actions.Count() < actions.Count())
+                while (childPosition - actions.Count() <= actions.Count())
                 {
                     if (childPosition < actions.Count())
                     {
@@ -565,8 +565,8 @@ namespace Garlezo.Inspections.Device.UI.Adapters
                 }
             }
 
-            // Reached only when childPosition is at least twice the action count, or when the add
-            // row is skipped. It returns the view with nothing bound to it.
+            // Reached only when childPosition lies past the rows handled above. It returns the view
+            // with nothing bound to it.
             return itemView;
         }
 
@@ -918,9 +918,9 @@ namespace Garlezo.Inspections.Device.UI.Adapters
                     goodCondition.Click += (sender, args) => GoodConditionClick(item, view);
                     poorCondition.Click += (sender, args) => PoorConditionClick(item, view);
                     replaceCondition.Click += (sender, args) => ReplaceConditionClick(item, view);
-                    addPicture1.Click += (sender, args) => AddImage_Click(item, view, 1);
-                    addPicture2.Click += (sender, args) => AddImage_Click(item, view, 2);
-                    addPicture3.Click += (sender, args) => AddImage_Click(item, view, 3);
+                    addPicture1.Click += async (sender, args) => await AddImage_Click(item, view, 1);
+                    addPicture2.Click += async (sender, args) => await AddImage_Click(item, view, 2);
+                    addPicture3.Click += async (sender, args) => await AddImage_Click(item, view, 3);
                     addPicture1.LongClick += (sender, args) => AddPicture1_LongClick(item, view, 1);
                     addPicture2.LongClick += (sender, args) => AddPicture1_LongClick(item, view, 2);
                     addPicture3.LongClick += (sender, args) => AddPicture1_LongClick(item, view, 3);
