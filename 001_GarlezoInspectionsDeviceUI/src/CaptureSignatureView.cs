@@ -98,8 +98,8 @@ namespace Garlezo.Inspections.Device.UI
     public void Clear()
     {
       ClearCanvas();
-      // Unlike ClearCanvas, this also drops the recorded points.
-      signatureData = new SignatureData();
+      // Unlike ClearCanvas, this also drops the recorded points, from the caller's own object.
+      signatureData.Clear();
     }
 
     protected override void OnSizeChanged(int w, int h, int oldw, int oldh)

@@ -22,6 +22,11 @@ namespace Garlezo.Inspections.Device.UI
             points.Add(new SignaturePoint { State = state, X = x, Y = y });
         }
 
+        public void Clear()
+        {
+            points.Clear();
+        }
+
         public string GetSignatureAsString()
         {
             var text = new StringBuilder();
