@@ -1647,13 +1647,13 @@ namespace Garlezo.Inspections.Device.UI.Adapters
                     poorCondition.Click += delegate { PoorConditionClick(item, view); };
                     replaceCondition.Click += delegate { ReplaceConditionClick(item, view); };
 
-                    addPicture1.Click += delegate {
-                        // The returned task is not awaited, so the click returns as soon as the
-                        // camera flow starts.
-                        AddImage_ClickAsync(item, view, 1);
+                    addPicture1.Click += async delegate {
+                        // The returned task is awaited, so a failure is not lost; the click still
+                        // returns as soon as the camera flow starts.
+                        await AddImage_ClickAsync(item, view, 1);
                     };
-                    addPicture2.Click += delegate {AddImage_ClickAsync(item, view, 2);};
-                    addPicture3.Click += delegate { AddImage_ClickAsync(item, view, 3); };
+                    addPicture2.Click += async delegate {await AddImage_ClickAsync(item, view, 2);};
+                    addPicture3.Click += async delegate { await AddImage_ClickAsync(item, view, 3); };
 
                     addPicture1.LongClick += delegate { AddPicture1_LongClick(item, view, 1); };
                     addPicture2.LongClick += delegate { AddPicture1_LongClick(item, view, 2); };
