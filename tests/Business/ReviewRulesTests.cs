@@ -120,5 +120,34 @@ INSERT INTO InspectionsToDo (InspectionId, InspectionTypeId, AllocationId, Resid
 			Assert.Equal(pending.ToString(), TestDatabase.ScalarIn("InspectionsForSync.s3db", "SELECT group_concat(reviewId) FROM Review"));
 			Assert.Equal(0L, TestDatabase.ScalarIn("InspectionsForSync.s3db", "SELECT count(*) FROM sqlite_master WHERE name = 'InspectionsToDo'"));
 		}
+
+		[Fact]
+		public void ANewReviewWhoseToDoCannotBeUpdatedLeavesNoReviewRow()
+		{
+			TestDatabase.Execute("CREATE TRIGGER ToDoBusy BEFORE UPDATE ON InspectionsToDo BEGIN SELECT RAISE(ABORT, 'database is busy'); END");
+
+			Assert.Throws<Mono.Data.Sqlite.SqliteException>(() => StartReview());
+			Assert.Equal(0L, TestDatabase.Scalar("SELECT count(*) FROM Review"));
+		}
+
+		[Fact]
+		public void AReviewAndTheLastInItsRoomGroupKeepToTheirRooms()
+		{
+			TestDatabase.Execute(@"
+INSERT INTO AcademicYear (academicYearId, name) VALUES (1, '2024');
+INSERT INTO Inspection (inspectionId, name, inspectionTypeId, academicYearId) VALUES (10, 'Pre-arrival', 4, 1);
+INSERT INTO Block (blockId, name) VALUES (1, 'Block A');
+INSERT INTO ResidentialRoom VALUES (29, 'Room 0', 1, 0, 0), (30, 'Room 1', 1, 0, 1), (31, 'Room 2', 1, 0, 2);
+INSERT INTO RoomGroup VALUES (1);
+INSERT INTO RoomGroupResidentialRoom VALUES (1, 30), (1, 31);
+INSERT INTO User (userId, userName, name) VALUES (5, 'tbrown', 'T Brown');");
+			var reviewId = StartReview();
+			var inGroup = reviews.SetupNewReview(DateTime.Now, 10, 21, 5, 31, 1);
+			reviews.SetupNewReview(DateTime.Now, 10, 22, 5, 29, 1);
+			TestDatabase.Execute("UPDATE Review SET isCompleted = 1, completedDate = CASE reviewId WHEN @p0 THEN '2024-01-01' ELSE '2024-02-01' END WHERE reviewId <> @p1", inGroup.ToString(), reviewId.ToString());
+
+			Assert.Equal("Room 1", reviews.GetReviewOnlyById(reviewId).Room.Name);
+			Assert.Equal(inGroup, reviews.GetLastReviewOnlyInRoomGroup(30, 10).Id);
+		}
 	}
 }

@@ -30,7 +30,9 @@ namespace Garlezo.Inspections.Device.Data.Connectors
 						Connection.Open();
 
 						// The new Review starts open, not completed, unsynced, and with no tenant
-						// present. Only the id, dates and keys come from the caller.
+						// present. Only the id, dates and keys come from the caller. Both statements
+						// share a transaction, so a failed attempt leaves no Review row behind.
+						using (SqliteTransaction transaction = Connection.BeginTransaction())
 						using (SqliteCommand command = new SqliteCommand("INSERT INTO Review (reviewId, startDate, inspectionId, allocationId, isCompleted, isOpen, isAdHoc, tennantPresent, inspectedByUserId, isSynced, residentialRoomid, academicYearId) " +
 										"VALUES (@reviewId, @startDate, @inspectionId, @allocationId, 0, 1, @isAdHocInspection, 0, @inspectedByUserId, 0, @residentialRoomid, @academicYearId);", Connection))
 						{
@@ -63,6 +65,7 @@ namespace Garlezo.Inspections.Device.Data.Connectors
 							command.Parameters.AddWithValue("InspectionId", inspectionId);
 							command.Parameters.AddWithValue("AllocationId", allocationId);
 							command.ExecuteNonQuery();
+							transaction.Commit();
 						}
 						Connection.Close();
 						return ret;
@@ -962,7 +965,7 @@ namespace Garlezo.Inspections.Device.Data.Connectors
 		"JOIN Block b ON b.blockId = r.blockId " +
 		"JOIN Inspection i ON Review.inspectionId = i.inspectionId " +
 		"JOIN AcademicYear ay ON ay.academicYearId = i.academicYearId " +
-		"LEFT JOIN Review ON Review.reviewId = @reviewId", Connection))
+		"LEFT JOIN Review ON Review.reviewId = @reviewId AND Review.residentialRoomId = r.residentialRoomId", Connection))
 						{
 							cmdSelect.Parameters.AddWithValue("ReviewId", reviewId.ToString());
 
@@ -1016,7 +1019,7 @@ namespace Garlezo.Inspections.Device.Data.Connectors
 						"JOIN Block b ON b.blockId = r.blockId " +
 						"JOIN Inspection i ON Review.inspectionId = i.inspectionId " +
 						"JOIN AcademicYear ay ON ay.academicYearId = i.academicYearId " +
-						"JOIN Review ON Review.InspectionId " +
+						"JOIN Review ON Review.residentialRoomId = r.residentialRoomId " +
 						"JOIN User ON Review.inspectedByUserId = User.userId " +
 						"JOIN (SELECT rgspecial.roomGroupId AS RoomGroupID FROM RoomGroupResidentialRoom rgspecial WHERE rgspecial.residentialRoomId = @ResidentialRoomID) RGSPECIAL ON RGSPECIAL.roomGroupId = rg.roomGroupId " +
 						"WHERE Review.isCompleted = 1 AND Review.InspectionId = @InspectionId AND Review.IsAdhoc = 0 ORDER BY Review.completedDate DESC LIMIT 1", Connection))
