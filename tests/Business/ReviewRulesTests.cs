@@ -149,5 +149,24 @@ INSERT INTO User (userId, userName, name) VALUES (5, 'tbrown', 'T Brown');");
 			Assert.Equal("Room 1", reviews.GetReviewOnlyById(reviewId).Room.Name);
 			Assert.Equal(inGroup, reviews.GetLastReviewOnlyInRoomGroup(30, 10).Id);
 		}
+
+		[Fact]
+		public void ReviewItemsTakeTheirOwnRoomsConditionOnceAndTheCurrentReviewFirst()
+		{
+			string current = Guid.NewGuid().ToString(), previous = Guid.NewGuid().ToString(), older = Guid.NewGuid().ToString();
+			TestDatabase.Execute(@"
+INSERT INTO InventoryItem VALUES (8, 'Chair', 'Desk chair');
+INSERT INTO InventoryTemplateItem VALUES (1, 1, 7, 1, 1), (2, 1, 8, 2, 1);
+INSERT INTO InventoryTemplateResidentialRoom VALUES (1, 30), (1, 31);
+INSERT INTO InventoryTemplateCommunalRoom VALUES (1, 40), (1, 41);
+INSERT INTO InventoryItemCondition (inventoryItemId, residentialRoomId, communalRoomId, conditionId) VALUES
+  (7, 30, NULL, 3), (7, 31, NULL, 5), (8, 30, NULL, 2), (8, 31, NULL, 5), (7, NULL, 40, 3), (7, NULL, 41, 5), (8, NULL, 40, 2), (8, NULL, 41, 5);
+INSERT INTO InventoryItemConditionHistory (residentialRoomId, communalRoomId, inventoryItemId, newConditionId, reviewId) VALUES
+  (30, NULL, 7, 2, @p1), (30, NULL, 7, 4, @p0), (31, NULL, 8, 5, @p0), (NULL, 41, 7, 5, @p0), (NULL, 40, 8, 4, @p2);", current, previous, older);
+			Func<System.Collections.ObjectModel.Collection<Domain.Entities.InventoryItem>, string> conditions = items => string.Join(" ", items.Select(item => item.InventoryItemID + ":" + item.ConditionID));
+
+			Assert.Equal("7:4 8:2", conditions(InventoryItemConnector.GetByResidentialRoomIdAndReview(30, Guid.Parse(current), Guid.Parse(previous))));
+			Assert.Equal("7:3 8:2", conditions(InventoryItemConnector.GetByCommunalRoomIdAndReview(40, Guid.Parse(current), Guid.Parse(previous))));
+		}
 	}
 }

@@ -230,8 +230,9 @@ namespace Garlezo.Inspections.Device.Data.Connectors
         }
 
         /// <summary>
-        /// Condition comes from the history row when newConditionId is set, else the current
-        /// condition, else 1. This lookup applies no room inclusions or exclusions.
+        /// Condition comes from the room's history row for the current review, else for the
+        /// previous review, else the room's current condition, else 1. This lookup applies no room
+        /// inclusions or exclusions.
         /// </summary>
         public static Collection<InventoryItem> GetByResidentialRoomIdAndReview(int residentialRoomId, System.Guid currentReviewId, System.Guid previousReviewId)
         {
@@ -249,11 +250,12 @@ namespace Garlezo.Inspections.Device.Data.Connectors
                                 "JOIN InventoryTemplateResidentialRoom itrr " +
                                 "ON itrr.inventoryTemplateId = iti.inventoryTemplateId " +
 
-                                "JOIN InventoryItemConditionHistory iich " +
-                                "ON ii.inventoryItemId = iich.inventoryItemId " +
+                                "LEFT JOIN InventoryItemConditionHistory iich " +
+                                "ON ii.inventoryItemId = iich.inventoryItemId AND iich.residentialRoomId = @residentialRoomId " +
+                                "AND iich.reviewId = IFNULL((SELECT reviewId FROM InventoryItemConditionHistory WHERE inventoryItemId = ii.inventoryItemId AND residentialRoomId = @residentialRoomId AND reviewId = @reviewId0), @reviewId1) " +
 
                                 "LEFT JOIN InventoryItemCondition iic " +
-                                "ON ii.inventoryItemId = iic.inventoryItemId " +
+                                "ON ii.inventoryItemId = iic.inventoryItemId AND iic.residentialRoomId = @residentialRoomId " +
 
                                 "WHERE itrr.residentialRoomId = @residentialRoomId " +
                                 "AND IFNULL(iich.reviewId, @currentReviewId) IN (@reviewId0, @reviewId1) " +
@@ -277,10 +279,9 @@ namespace Garlezo.Inspections.Device.Data.Connectors
                         using (var command = new SqliteCommand(sql, connection))
                         {
                             command.Parameters.AddWithValue("ResidentialRoomId", residentialRoomId);
-                            // Bound as a Guid here while the review list is bound as strings; the
-                            // IFNULL comparison only matches if both end up in the same stored
-                            // form.
-                            command.Parameters.AddWithValue("CurrentReviewId", currentReviewId);
+                            // Bound as a string like the review list, so an item with no history
+                            // row matches through the IFNULL comparison.
+                            command.Parameters.AddWithValue("CurrentReviewId", currentReviewId.ToString());
                             for (var index = 0; index < reviewList.Count; index++)
                             {
                                 command.Parameters.AddWithValue("ReviewId" + index, reviewList[index]);
@@ -310,8 +311,8 @@ namespace Garlezo.Inspections.Device.Data.Connectors
         }
 
         /// <summary>
-        /// Like the residential review lookup, but the history join is a left join, so items with
-        /// no history still appear and match through the current review fallback.
+        /// Like the residential review lookup, keyed on the communal room column; items with no
+        /// history for either review still appear with their current condition.
         /// </summary>
         public static Collection<InventoryItem> GetByCommunalRoomIdAndReview(int communalRoomId, System.Guid currentReviewId, System.Guid previousReviewId)
         {
@@ -329,10 +330,11 @@ namespace Garlezo.Inspections.Device.Data.Connectors
                                 "ON itcr.inventoryTemplateId = iti.inventoryTemplateId " +
 
                                 "LEFT JOIN InventoryItemConditionHistory iich " +
-                                "ON ii.inventoryItemId = iich.inventoryItemId " +
+                                "ON ii.inventoryItemId = iich.inventoryItemId AND iich.communalRoomId = @communalRoomId " +
+                                "AND iich.reviewId = IFNULL((SELECT reviewId FROM InventoryItemConditionHistory WHERE inventoryItemId = ii.inventoryItemId AND communalRoomId = @communalRoomId AND reviewId = @reviewId0), @reviewId1) " +
 
                                 "LEFT JOIN InventoryItemCondition iic " +
-                                "ON ii.inventoryItemId = iic.inventoryItemId " +
+                                "ON ii.inventoryItemId = iic.inventoryItemId AND iic.communalRoomId = @communalRoomId " +
 
                                 "WHERE itcr.communalRoomId = @communalRoomId " +
                                 "AND IFNULL(iich.reviewId, @currentReviewId) IN (@reviewId0, @reviewId1) " +
@@ -354,7 +356,7 @@ namespace Garlezo.Inspections.Device.Data.Connectors
                         using (var command = new SqliteCommand(sql, connection))
                         {
                             command.Parameters.AddWithValue("CommunalRoomId", communalRoomId);
-                            command.Parameters.AddWithValue("CurrentReviewId", currentReviewId);
+                            command.Parameters.AddWithValue("CurrentReviewId", currentReviewId.ToString());
                             for (var index = 0; index < reviewList.Count; index++)
                             {
                                 command.Parameters.AddWithValue("ReviewId" + index, reviewList[index]);
