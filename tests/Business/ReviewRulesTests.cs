@@ -168,5 +168,19 @@ INSERT INTO InventoryItemConditionHistory (residentialRoomId, communalRoomId, in
 			Assert.Equal("7:4 8:2", conditions(InventoryItemConnector.GetByResidentialRoomIdAndReview(30, Guid.Parse(current), Guid.Parse(previous))));
 			Assert.Equal("7:3 8:2", conditions(InventoryItemConnector.GetByCommunalRoomIdAndReview(40, Guid.Parse(current), Guid.Parse(previous))));
 		}
+
+		[Fact]
+		public void TasksWithoutAnActionAreFoundAndKeepTheirWholeName()
+		{
+			var reviewId = StartReview();
+			var tasks = new TaskProvider();
+			var adHoc = tasks.AddTaskToReview(reviewId, null, "Scuffed wall", "Paint", 7, RoomType.Residential, 30, false);
+			var communal = tasks.AddTaskToReview(reviewId, null, "Broken blind", "Replace", 7, RoomType.Communal, 40, false);
+			TestDatabase.Execute("UPDATE Task SET outStandingTask = 1");
+
+			Assert.Equal("Paint", tasks.GetByTaskId(adHoc).Title);
+			Assert.Contains(tasks.GetMostRecentTasks(40, 10, reviewId), task => task.Id == communal);
+			Assert.Equal("Paint", tasks.GetOutStandingTasks(30, 2, RoomType.Residential).Single(task => task.Id == adHoc).Title);
+		}
 	}
 }

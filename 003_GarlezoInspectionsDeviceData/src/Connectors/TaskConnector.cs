@@ -83,7 +83,7 @@ namespace Garlezo.Inspections.Device.Data.Connectors
 
             // The counter is reset so that the link insert gets its own four attempts. The two
             // inserts are separate connections with no shared transaction. If this step fails, the
-            // Task row from the first step stays in the table with no ResidentialRoomTask row.
+            // Task row from the first step is removed before the exception is thrown.
             retryCount = 0;
 
             while (retryCount <= maxRetries) {
@@ -105,6 +105,7 @@ namespace Garlezo.Inspections.Device.Data.Connectors
                 }
                 catch {
                     if (retryCount == maxRetries) {
+                        RemoveByTaskId(taskId);
                         throw new SqliteException();
                     }
                     Thread.Sleep(500);
@@ -177,7 +178,7 @@ namespace Garlezo.Inspections.Device.Data.Connectors
             }
 
             // The counter is reset to give the communal link insert its own four attempts. The
-            // Task row from the first step is not rolled back if this insert finally fails.
+            // Task row from the first step is removed if this insert finally fails.
             retryCount = 0;
 
             while (retryCount <= maxRetries)
@@ -203,6 +204,7 @@ namespace Garlezo.Inspections.Device.Data.Connectors
                 {
                     if (retryCount == maxRetries)
                     {
+                        RemoveByTaskId(taskId);
                         throw new SqliteException();
                     }
                     Thread.Sleep(500);
@@ -702,17 +704,16 @@ namespace Garlezo.Inspections.Device.Data.Connectors
                     {
                         conn.Open();
 
-                        // The INNER JOIN to Action on aiti.ActionId drops the rows where the LEFT
-                        // JOIN to ActionInventoryItem found nothing. So a task with no inventory
-                        // action returns no row here. LIMIT 1 keeps a single row when a task has
-                        // several charges.
+                        // Action is left joined like ActionInventoryItem, so a task with no
+                        // inventory action is still found. LIMIT 1 keeps a single row when a task
+                        // has several charges.
                         using (var command =
                                new SqliteCommand(
                                    "SELECT t.taskId AS TaskID, t.name AS TaskName, t.description AS TaskDescription, " +
                                    "t.inventoryItemActionId AS InventoryItemActionId, a.name AS ActionName, " +
                                    "aiti.defaultMinCharge AS ActionMinCharge, aiti.defaultMaxCharge AS ActionMaxCharge, " +
                                    "IFNULL(c.amount, -1)  AS ChargeAmount, t.createBackOfficeTask AS CreateBackOfficeTask, IFNULL(c.Quantity,1) AS Quantity, IFNULL(c.ActualAmount, 0) AS ActualAmount, " +
-                                   "t.TaskInventoryItemID FROM Task t LEFT JOIN ActionInventoryItem aiti ON aiti.inventoryItemActionId = t.inventoryItemActionId INNER JOIN Action a ON a.ActionId" +
+                                   "t.TaskInventoryItemID FROM Task t LEFT JOIN ActionInventoryItem aiti ON aiti.inventoryItemActionId = t.inventoryItemActionId LEFT JOIN Action a ON a.ActionId" +
                                    " = aiti.ActionId LEFT JOIN Charge c ON t.taskId = c.taskId WHERE t.taskId = @taskId LIMIT 1", conn))
                         {
                             command.Parameters.AddWithValue("taskId", taskId.ToString());
@@ -1033,10 +1034,9 @@ namespace Garlezo.Inspections.Device.Data.Connectors
 
                         // substr(name, instr(name,'-')+2) keeps the text after the first '-' and
                         // the space that follows it. For example, "Door - Repaint" becomes
-                        // "Repaint". If there is no '-', instr returns 0 and substr starts at
-                        // position 2, so the first character is dropped.
+                        // "Repaint". A name with no '-' is kept whole.
                         using (var command =
-                               new SqliteCommand("SELECT T.taskId AS TaskID, substr(T.name,instr(T.name,'-')+2) AS TaskName, " +
+                               new SqliteCommand("SELECT T.taskId AS TaskID, CASE WHEN instr(T.name,'-') > 0 THEN substr(T.name,instr(T.name,'-')+2) ELSE T.name END AS TaskName, " +
                                                  "T.description AS TaskDescription, A.name AS ActionName, " +
                                                  "AII.defaultMinCharge AS ActionMinCharge, AII.defaultMaxCharge AS ActionMaxCharge, " +
                                                  "IFNULL(C.amount, -1)  AS ChargeAmount, T.inventoryItemActionId AS InventoryItemActionId, " +
@@ -1094,7 +1094,7 @@ namespace Garlezo.Inspections.Device.Data.Connectors
                         // name trimming, the same charge defaults and the same rule that ad-hoc
                         // tasks match any room.
                         using (var command =
-                               new SqliteCommand("SELECT T.taskId AS TaskID, substr(T.name,instr(T.name,'-')+2) AS TaskName, " +
+                               new SqliteCommand("SELECT T.taskId AS TaskID, CASE WHEN instr(T.name,'-') > 0 THEN substr(T.name,instr(T.name,'-')+2) ELSE T.name END AS TaskName, " +
                                                  "T.description AS TaskDescription, A.name AS ActionName, " +
                                                  "AII.defaultMinCharge AS ActionMinCharge, AII.defaultMaxCharge AS ActionMaxCharge, " +
                                                  "IFNULL(C.amount, -1)  AS ChargeAmount, T.inventoryItemActionId AS InventoryItemActionId, " +

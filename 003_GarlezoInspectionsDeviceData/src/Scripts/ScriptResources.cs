@@ -53,9 +53,9 @@ namespace Garlezo.Inspections.Device.Data.Scripts
 					sb.AppendLine ("        ON CRT.TaskId = T.TaskId");
 					sb.AppendLine ("WHERE");
 					// Keeps only actions on inventory items in this room's inventory template. A
-					// task without an action makes AII.InventoryItemActionId null, and the IN test
-					// fails, so this line drops it even though a later test would allow it.
-					sb.AppendLine ("    AII.InventoryItemActionId IN");
+					// task without an action makes AII.InventoryItemActionId null and is kept, so
+					// the later test decides on it.
+					sb.AppendLine ("    (AII.InventoryItemActionId IS NULL OR AII.InventoryItemActionId IN");
 					sb.AppendLine ("    (");
 					sb.AppendLine ("        SELECT");
 					sb.AppendLine ("            AI.InventoryItemActionId");
@@ -69,7 +69,7 @@ namespace Garlezo.Inspections.Device.Data.Scripts
 					sb.AppendLine ("                ON AI.inventoryItemId = ITI.inventoryItemId");
 					sb.AppendLine ("        WHERE");
 					sb.AppendLine ("            ITCR.CommunalRoomId = @CommunalRoomId");
-					sb.AppendLine ("    )");
+					sb.AppendLine ("    ))");
 					sb.AppendLine ("AND");
 					// A task linked to another communal room is dropped. A task with no action
 					// passes this test whatever room it belongs to.
