@@ -120,5 +120,67 @@ INSERT INTO InspectionsToDo (InspectionId, InspectionTypeId, AllocationId, Resid
 			Assert.Equal(pending.ToString(), TestDatabase.ScalarIn("InspectionsForSync.s3db", "SELECT group_concat(reviewId) FROM Review"));
 			Assert.Equal(0L, TestDatabase.ScalarIn("InspectionsForSync.s3db", "SELECT count(*) FROM sqlite_master WHERE name = 'InspectionsToDo'"));
 		}
+
+		[Fact]
+		public void ANewReviewWhoseToDoCannotBeUpdatedLeavesNoReviewRow()
+		{
+			TestDatabase.Execute("CREATE TRIGGER ToDoBusy BEFORE UPDATE ON InspectionsToDo BEGIN SELECT RAISE(ABORT, 'database is busy'); END");
+
+			Assert.Throws<Mono.Data.Sqlite.SqliteException>(() => StartReview());
+			Assert.Equal(0L, TestDatabase.Scalar("SELECT count(*) FROM Review"));
+		}
+
+		[Fact]
+		public void AReviewAndTheLastInItsRoomGroupKeepToTheirRooms()
+		{
+			TestDatabase.Execute(@"
+INSERT INTO AcademicYear (academicYearId, name) VALUES (1, '2024');
+INSERT INTO Inspection (inspectionId, name, inspectionTypeId, academicYearId) VALUES (10, 'Pre-arrival', 4, 1);
+INSERT INTO Block (blockId, name) VALUES (1, 'Block A');
+INSERT INTO ResidentialRoom VALUES (29, 'Room 0', 1, 0, 0), (30, 'Room 1', 1, 0, 1), (31, 'Room 2', 1, 0, 2);
+INSERT INTO RoomGroup VALUES (1);
+INSERT INTO RoomGroupResidentialRoom VALUES (1, 30), (1, 31);
+INSERT INTO User (userId, userName, name) VALUES (5, 'tbrown', 'T Brown');");
+			var reviewId = StartReview();
+			var inGroup = reviews.SetupNewReview(DateTime.Now, 10, 21, 5, 31, 1);
+			reviews.SetupNewReview(DateTime.Now, 10, 22, 5, 29, 1);
+			TestDatabase.Execute("UPDATE Review SET isCompleted = 1, completedDate = CASE reviewId WHEN @p0 THEN '2024-01-01' ELSE '2024-02-01' END WHERE reviewId <> @p1", inGroup.ToString(), reviewId.ToString());
+
+			Assert.Equal("Room 1", reviews.GetReviewOnlyById(reviewId).Room.Name);
+			Assert.Equal(inGroup, reviews.GetLastReviewOnlyInRoomGroup(30, 10).Id);
+		}
+
+		[Fact]
+		public void ReviewItemsTakeTheirOwnRoomsConditionOnceAndTheCurrentReviewFirst()
+		{
+			string current = Guid.NewGuid().ToString(), previous = Guid.NewGuid().ToString(), older = Guid.NewGuid().ToString();
+			TestDatabase.Execute(@"
+INSERT INTO InventoryItem VALUES (8, 'Chair', 'Desk chair');
+INSERT INTO InventoryTemplateItem VALUES (1, 1, 7, 1, 1), (2, 1, 8, 2, 1);
+INSERT INTO InventoryTemplateResidentialRoom VALUES (1, 30), (1, 31);
+INSERT INTO InventoryTemplateCommunalRoom VALUES (1, 40), (1, 41);
+INSERT INTO InventoryItemCondition (inventoryItemId, residentialRoomId, communalRoomId, conditionId) VALUES
+  (7, 30, NULL, 3), (7, 31, NULL, 5), (8, 30, NULL, 2), (8, 31, NULL, 5), (7, NULL, 40, 3), (7, NULL, 41, 5), (8, NULL, 40, 2), (8, NULL, 41, 5);
+INSERT INTO InventoryItemConditionHistory (residentialRoomId, communalRoomId, inventoryItemId, newConditionId, reviewId) VALUES
+  (30, NULL, 7, 2, @p1), (30, NULL, 7, 4, @p0), (31, NULL, 8, 5, @p0), (NULL, 41, 7, 5, @p0), (NULL, 40, 8, 4, @p2);", current, previous, older);
+			Func<System.Collections.ObjectModel.Collection<Domain.Entities.InventoryItem>, string> conditions = items => string.Join(" ", items.Select(item => item.InventoryItemID + ":" + item.ConditionID));
+
+			Assert.Equal("7:4 8:2", conditions(InventoryItemConnector.GetByResidentialRoomIdAndReview(30, Guid.Parse(current), Guid.Parse(previous))));
+			Assert.Equal("7:3 8:2", conditions(InventoryItemConnector.GetByCommunalRoomIdAndReview(40, Guid.Parse(current), Guid.Parse(previous))));
+		}
+
+		[Fact]
+		public void TasksWithoutAnActionAreFoundAndKeepTheirWholeName()
+		{
+			var reviewId = StartReview();
+			var tasks = new TaskProvider();
+			var adHoc = tasks.AddTaskToReview(reviewId, null, "Scuffed wall", "Paint", 7, RoomType.Residential, 30, false);
+			var communal = tasks.AddTaskToReview(reviewId, null, "Broken blind", "Replace", 7, RoomType.Communal, 40, false);
+			TestDatabase.Execute("UPDATE Task SET outStandingTask = 1");
+
+			Assert.Equal("Paint", tasks.GetByTaskId(adHoc).Title);
+			Assert.Contains(tasks.GetMostRecentTasks(40, 10, reviewId), task => task.Id == communal);
+			Assert.Equal("Paint", tasks.GetOutStandingTasks(30, 2, RoomType.Residential).Single(task => task.Id == adHoc).Title);
+		}
 	}
 }
