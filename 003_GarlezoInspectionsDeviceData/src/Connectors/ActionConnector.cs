@@ -336,7 +336,7 @@ namespace Garlezo.Inspections.Device.Data.Connectors
 
         /// <summary>
         /// Returns the highest inventoryItemActionId plus 3000, for example 120 gives 3120. On an
-        /// empty table MAX is NULL and Convert.ToInt32 gives 0.
+        /// empty table MAX is NULL and 0 is returned.
         /// </summary>
         public static int GetMaxId()
         {
@@ -358,7 +358,7 @@ namespace Garlezo.Inspections.Device.Data.Connectors
                             {
                                 reader.Read();
 
-                                maxId = reader.HasRows ? Convert.ToInt32(reader["InventoryItemActionId"]) : 0;
+                                maxId = reader.HasRows && reader["InventoryItemActionId"] != DBNull.Value ? Convert.ToInt32(reader["InventoryItemActionId"]) : 0;
 
                                 reader.Close();
                             }

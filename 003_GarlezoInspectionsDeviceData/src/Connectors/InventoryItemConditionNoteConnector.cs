@@ -25,6 +25,10 @@ namespace Garlezo.Inspections.Device.Data.Connectors
             // Each call gets at most four attempts with a 500 ms pause between them, so a
             // persistent failure blocks the calling thread for about 1.5 seconds before it
             // surfaces.
+            if (conditionNote.Id == Guid.Empty)
+            {
+                conditionNote.Id = Guid.NewGuid();
+            }
             for (var attempt = 0; attempt < 4; attempt++)
             {
                 {
@@ -35,10 +39,9 @@ namespace Garlezo.Inspections.Device.Data.Connectors
                             connection.Open();
                             using (var command = new SqliteCommand(sql, connection))
                             {
-                                // A fresh Guid is generated here on every attempt, so any Id
-                                // already set on the passed note is ignored and never written back
-                                // to it.
-                                command.Parameters.AddWithValue("ConditionNoteId", Guid.NewGuid().ToString());
+                                // A note without an Id was given a fresh Guid above, written
+                                // back to it.
+                                command.Parameters.AddWithValue("ConditionNoteId", conditionNote.Id.ToString());
                                 command.Parameters.AddWithValue("InventoryItemId", conditionNote.InventoryItemId);
                                 command.Parameters.AddWithValue("ResidentialRoomId", conditionNote.ResidentialRoomId);
                                 command.Parameters.AddWithValue("CommunalRoomId", conditionNote.CommunalRoomId);

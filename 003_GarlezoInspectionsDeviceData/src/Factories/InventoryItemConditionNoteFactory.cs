@@ -25,14 +25,15 @@ namespace Garlezo.Inspections.Device.Data.Factories
             var conditionNotes = new List<InventoryItemConditionNote>();
             while (dataReader.Read())
             {
-                // Every column is converted without a DBNull check. A null ConditionNoteId,
-                // ReviewId or room id makes Guid.Parse or Convert throw and ends the whole list.
+                // A null room id, as the room of the other type has, gives 0. The other columns
+                // are converted without a DBNull check, so a null ConditionNoteId or ReviewId
+                // makes Guid.Parse throw and ends the whole list.
                 var inventoryItemCondition = new InventoryItemConditionNote()
                                                  {
                                                      Id = System.Guid.Parse(System.Convert.ToString(dataReader["ConditionNoteId"])),
                                                      InventoryItemId = System.Convert.ToInt32(dataReader["InventoryItemId"]),
-                                                     ResidentialRoomId = System.Convert.ToInt32(dataReader["ResidentialRoomId"]),
-                                                     CommunalRoomId = System.Convert.ToInt32(dataReader["CommunalRoomId"]),
+                                                     ResidentialRoomId = dataReader.IsDBNull(dataReader.GetOrdinal("ResidentialRoomId")) ? 0 : System.Convert.ToInt32(dataReader["ResidentialRoomId"]),
+                                                     CommunalRoomId = dataReader.IsDBNull(dataReader.GetOrdinal("CommunalRoomId")) ? 0 : System.Convert.ToInt32(dataReader["CommunalRoomId"]),
                                                      Note = System.Convert.ToString(dataReader["Note"]),
                                                      Published = System.Convert.ToBoolean(dataReader["Published"]),
                                                      CreationDate = System.Convert.ToDateTime(dataReader["CreationDate"]),

@@ -15,14 +15,14 @@ namespace Garlezo.Inspections.Device.Data.Factories
 		/// <param name="dataReader">Data reader.</param>
 		public static Review Parse(SqliteDataReader dataReader)
 		{
-			// Empty reader gives a blank Review. Parse needs ParseList to have added at least one
-			// review, since rows with an empty-Guid ReviewId are skipped and indexing [0] on an
-			// empty list throws.
+			// Empty reader gives a blank Review, as does a reader whose rows all carry the
+			// empty-Guid ReviewId, since ParseList skips those rows.
 			if(!dataReader.HasRows){
 				return new Review();
 			}
 
-			return ParseList(dataReader)[0];
+			var reviewList = ParseList(dataReader);
+			return reviewList.Count > 0 ? reviewList[0] : new Review();
 		}
 
 		public static List<Review> ParseList(SqliteDataReader dataReader)

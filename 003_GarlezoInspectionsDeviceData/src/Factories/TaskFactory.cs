@@ -50,9 +50,8 @@ namespace Garlezo.Inspections.Device.Data.Factories
                                                 dataReader["CreateBackOfficeTask"].ToString()) &&
                                             dataReader["CreateBackOfficeTask"].ToString() == "True";
 
-                // Quantity defaults to 1 only when the column is absent; a present but NULL value
-                // makes Convert.ToInt32 throw on the empty string.
-                task.Quantity = dataReader.GetOrdinal("Quantity") != -1
+                // Quantity defaults to 1 when the column is absent or NULL.
+                task.Quantity = dataReader.GetOrdinal("Quantity") != -1 && !String.IsNullOrEmpty(dataReader["Quantity"].ToString())
                     ? Convert.ToInt32(dataReader["Quantity"].ToString())
                     : 1;
 
