@@ -120,5 +120,43 @@ INSERT INTO InspectionsToDo (InspectionId, InspectionTypeId, AllocationId, Resid
 			Assert.Equal(pending.ToString(), TestDatabase.ScalarIn("InspectionsForSync.s3db", "SELECT group_concat(reviewId) FROM Review"));
 			Assert.Equal(0L, TestDatabase.ScalarIn("InspectionsForSync.s3db", "SELECT count(*) FROM sqlite_master WHERE name = 'InspectionsToDo'"));
 		}
+
+		[Fact]
+		public void StripForSyncRunsAgainOnAStrippedCopy()
+		{
+			System.IO.File.Copy(System.IO.Path.Combine(TestDatabase.Folder, "Inspections.s3db"), System.IO.Path.Combine(TestDatabase.Folder, "InspectionsForSync.s3db"), true);
+			var databases = new DatabaseProvider();
+			databases.StripDataForSync();
+
+			databases.StripDataForSync();
+		}
+
+		[Fact]
+		public void FirstLoadOfACommunalRoomCarriesOverEveryAdHocTask()
+		{
+			TestDatabase.Execute(@"
+INSERT INTO Application VALUES (20, 30, 40, NULL);
+INSERT INTO ResidentialRoom VALUES (30, 'Room 1', 50, NULL, 1);
+INSERT INTO Block (blockId, name) VALUES (50, 'Oak');
+INSERT INTO Student (KxStudentId, StudentId) VALUES (40, 'S1');
+INSERT INTO AcademicYear (academicYearId, name) VALUES (1, '2024');
+INSERT INTO Inspection VALUES (10, 'Spring', NULL, NULL, 1, 1);
+INSERT INTO User (userId, userName) VALUES (5, 'staff');
+INSERT INTO RoomGroup VALUES (60);
+INSERT INTO RoomGroupResidentialRoom VALUES (60, 30);
+INSERT INTO CommunalRoom VALUES (70, 'Kitchen');
+INSERT INTO Action VALUES (1, 'Clean oven'), (2, 'Mend tap');
+INSERT INTO ActionInventoryItem (inventoryItemActionId, actionId, inventoryItemId, IsCustomAction) VALUES (3001, 1, 7, '1'), (3002, 2, 7, '1');
+INSERT INTO Review (reviewId, startDate, inspectionId, allocationId, inspectedByUserId, isCompleted, isAdHoc, completedDate)
+  VALUES ('11111111-1111-1111-1111-111111111111', '2024-01-01', 10, 20, 5, 1, 0, '2024-01-02');
+INSERT INTO Task (taskId, reviewId, inventoryItemActionId, name) VALUES ('a1a1a1a1-0000-0000-0000-000000000001', '11111111-1111-1111-1111-111111111111', 3001, 'Clean oven'),
+  ('a1a1a1a1-0000-0000-0000-000000000002', '11111111-1111-1111-1111-111111111111', 3002, 'Mend tap');
+INSERT INTO CommunalRoomTask VALUES (70, 'a1a1a1a1-0000-0000-0000-000000000001'), (70, 'a1a1a1a1-0000-0000-0000-000000000002');");
+			var reviewId = StartReview();
+
+			new CommunalRoomProvider().GetById(70, 30, 10, true, reviewId, Guid.Empty);
+
+			Assert.Equal("Clean oven,Mend tap", TestDatabase.Scalar("SELECT group_concat(name) FROM (SELECT name FROM Task WHERE reviewId = @p0 ORDER BY name)", reviewId.ToString()));
+		}
 	}
 }

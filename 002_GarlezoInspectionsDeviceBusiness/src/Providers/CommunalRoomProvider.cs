@@ -88,13 +88,14 @@ namespace Garlezo.Inspections.Device.Business.Providers
                 }
 
                 var taskStubs = taskProvider.GetAdhocByReviewAndRoomId(lastReviewInRoomGroup.Id, RoomType.Communal, communalRoomId);
+                var adhocTaskExists = taskProvider.CommunalTaskExists(reviewId, communalRoomId, -1);
 
                 foreach (Task task in taskStubs)
                 {
                     Task fullTaskDetails = taskProvider.GetByTaskId(task.Id);
-                    // The existence check uses action id -1 for the whole room, so once any ad hoc
-                    // task exists in this review no further ad hoc tasks are copied.
-                    if (taskProvider.CommunalTaskExists(reviewId, communalRoomId, -1) == false)
+                    // The existence check uses action id -1 for the whole room and is made before
+                    // the copy, so every ad hoc task is copied unless this review already had one.
+                    if (adhocTaskExists == false)
                     {
                         System.Guid taskId = taskProvider.AddTaskToReview
                         (

@@ -32,11 +32,9 @@ namespace Garlezo.Inspections.Device.Data.Connectors {
 							command.ExecuteNonQuery();
 						}
 
-						// DROP TABLE fails if the table is already gone; since all steps share one
-						// connection without a transaction, a retry re-runs earlier steps and
-						// fails again here, so a second call on an already stripped copy exhausts
-						// its retries and throws.
-						using (var command = new SqliteCommand("DROP TABLE CommunalRoom", sqliteConnection)) {
+						// IF EXISTS lets a retry, or a second call on an already stripped copy, run
+						// every step again.
+						using (var command = new SqliteCommand("DROP TABLE IF EXISTS CommunalRoom", sqliteConnection)) {
 							command.ExecuteNonQuery();
 						}
 
@@ -48,19 +46,19 @@ namespace Garlezo.Inspections.Device.Data.Connectors {
 							command.ExecuteNonQuery();
 						}
 
-						using (var command = new SqliteCommand("DROP TABLE InventoryTemplate", sqliteConnection)) {
+						using (var command = new SqliteCommand("DROP TABLE IF EXISTS InventoryTemplate", sqliteConnection)) {
 							command.ExecuteNonQuery();
 						}
 
-						using (var command = new SqliteCommand("DROP TABLE InventoryTemplateCommunalRoom", sqliteConnection)) {
+						using (var command = new SqliteCommand("DROP TABLE IF EXISTS InventoryTemplateCommunalRoom", sqliteConnection)) {
 							command.ExecuteNonQuery();
 						}
 
-						using (var command = new SqliteCommand("DROP TABLE InventoryTemplateItem", sqliteConnection)) {
+						using (var command = new SqliteCommand("DROP TABLE IF EXISTS InventoryTemplateItem", sqliteConnection)) {
 							command.ExecuteNonQuery();
 						}
 
-						using (var command = new SqliteCommand("DROP TABLE InventoryTemplateResidentialRoom", sqliteConnection)) {
+						using (var command = new SqliteCommand("DROP TABLE IF EXISTS InventoryTemplateResidentialRoom", sqliteConnection)) {
 							command.ExecuteNonQuery();
 						}
 
@@ -72,7 +70,7 @@ namespace Garlezo.Inspections.Device.Data.Connectors {
 							command.ExecuteNonQuery();
 						}
 
-						using (var command = new SqliteCommand("DROP TABLE InspectionsToDo", sqliteConnection)) {
+						using (var command = new SqliteCommand("DROP TABLE IF EXISTS InspectionsToDo", sqliteConnection)) {
 							command.ExecuteNonQuery();
 						}
 
