@@ -116,7 +116,7 @@ namespace Garlezo.Inspections.Device.Business.Providers
 
                     provider.StripDataForSync();
 
-                    var binaryReader = new FileStream(filePath, FileMode.Open);
+                    using var binaryReader = new FileStream(filePath, FileMode.Open);
 
                     if (binaryReader.Length == 0)
                     {

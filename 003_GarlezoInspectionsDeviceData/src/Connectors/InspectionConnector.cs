@@ -21,7 +21,7 @@ namespace Garlezo.Inspections.Device.Data.Connectors {
 						connection.Open();
 
 						using (var command = new SqliteCommand(
-							"SELECT i.inspectionId, i.name, i.endDate, i.startDate, it.inspectionTypeId, it.name " +
+							"SELECT i.inspectionId, i.name, i.endDate, i.startDate, it.inspectionTypeId, it.name AS inspectionTypeName " +
 							"FROM Inspection i " +
 							"JOIN InspectionType it ON i.inspectionTypeId = it.inspectionTypeId " +
 							"WHERE inspectionId = @inspectionId", connection)) {
@@ -247,8 +247,8 @@ namespace Garlezo.Inspections.Device.Data.Connectors {
 		}
 
 		/// <summary>
-		/// Date parts only are compared, and date('now') is UTC in SQLite, unlike DateTime.Now used
-		/// by the other queries; near midnight the two can differ by a day.
+		/// Date parts only are compared, against the device's local date as with DateTime.Now used
+		/// by the other queries.
 		/// </summary>
 		public static bool IsValidPreArrivalInspection() {
 			// True only when at least one type 4 inspection is open today; the initial true is
@@ -263,7 +263,7 @@ namespace Garlezo.Inspections.Device.Data.Connectors {
 						using (var command = new SqliteCommand("SELECT * FROM Inspection i" +
 						                                       " INNER JOIN InspectionType it ON i.inspectionTypeId = it.inspectionTypeId" +
 						                                       " WHERE it.InspectionTypeId = 4 AND " +
-						                                       " strftime('%Y-%m-%d', I.StartDate) <= date('now') and strftime('%Y-%m-%d', I.EndDate) >= date('now') ",
+						                                       " strftime('%Y-%m-%d', I.StartDate) <= date('now', 'localtime') and strftime('%Y-%m-%d', I.EndDate) >= date('now', 'localtime') ",
 							connection)) {
 							using (var reader = command.ExecuteReader()) {
 								result = reader.HasRows;

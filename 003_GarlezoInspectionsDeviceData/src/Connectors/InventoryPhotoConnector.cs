@@ -53,9 +53,8 @@ namespace Garlezo.Inspections.Device.Data.Connectors
                             foreach (var photo in photos)
                                 c.Parameters.AddWithValue("@photoId" + index++, photo.Id.ToString());
                             // The count is kept before VACUUM runs. If the VACUUM then fails, the
-                            // retry repeats the DELETE, so the value returned comes from the last
-                            // attempt.
-                            iRet = c.ExecuteNonQuery();
+                            // retry repeats the DELETE, so the counts of the attempts are added.
+                            iRet += c.ExecuteNonQuery();
                         }
 
                         // De-fragment the database.

@@ -44,7 +44,7 @@ namespace Garlezo.Inspections.Device.Data.Factories
                     Inspection.InspectionType = new InspectionType
                     {
                         Id = Convert.ToInt32(dataReader["inspectionTypeId"]),
-                        Name = dataReader["name"].ToString()
+                        Name = dataReader["inspectionTypeName"].ToString()
                     };
                 }
                     

@@ -83,10 +83,10 @@ namespace Garlezo.Inspections.Device.Data.Factories
 				room.IsOverDue = dataReader.GetOrdinal("IsOverDue") != -1 && !string.IsNullOrEmpty(dataReader["IsOverDue"].ToString()) ? dataReader["IsOverDue"].ToString() == "1" ? true : false : false;
 				room.SubBlock = dataReader.GetOrdinal("SubBlockName") != -1 && !string.IsNullOrEmpty(dataReader["SubBlockName"].ToString()) ? dataReader["SubBlockName"].ToString() : string.Empty;
 				room.Area = dataReader.GetOrdinal("Area") != -1 && !string.IsNullOrEmpty(dataReader["Area"].ToString()) ? dataReader["Area"].ToString() : string.Empty;
-				// If SubBlockId fails to convert, TypeId is never read and both keep their
-				// previous values.
+				// A NULL SubBlockId keeps its default and TypeId is still read; if either fails
+				// to convert, the rest keep their previous values.
 				try {
-					room.SubBlockId = System.Convert.ToInt32(dataReader["SubBlockId"].ToString());
+					room.SubBlockId = string.IsNullOrEmpty(dataReader["SubBlockId"].ToString()) ? room.SubBlockId : System.Convert.ToInt32(dataReader["SubBlockId"].ToString());
 					room.TypeId = System.Convert.ToInt32(dataReader["TypeId"].ToString());
 				} catch (Exception) {
 					//just in case one of them is null
