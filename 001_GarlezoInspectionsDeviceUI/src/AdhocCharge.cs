@@ -450,10 +450,10 @@ namespace Garlezo.Inspections.Device.UI
                 return;
 
             int quantity;
-            // A parsed 0 is raised to 1. If parsing fails, quantity is left at 0, which is then
-            // stored.
-            if (int.TryParse(enterQuantityEditText.Text.Trim(), out quantity))
-                quantity = (quantity == 0) ? 1 : quantity;
+            // A parsed 0 is raised to 1. If parsing fails, quantity is left at 0, which is raised
+            // to 1 as well.
+            int.TryParse(enterQuantityEditText.Text.Trim(), out quantity);
+            quantity = (quantity == 0) ? 1 : quantity;
 
             // A failed parse sets chargeValue to 0, even when the price field was hidden. The
             // hidden field still holds the prefilled current price, so that is reparsed and

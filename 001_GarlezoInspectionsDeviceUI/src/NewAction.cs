@@ -561,10 +561,10 @@ namespace Garlezo.Inspections.Device.UI
 
             int quantity;
 
-            // When the quantity text does not parse, quantity keeps the 0 that TryParse leaves in
-            // it and that 0 is stored; only a parsed 0 is raised to 1.
-            if (int.TryParse (customQuantityValue.Text.Trim (), out quantity))
-                quantity = quantity == 0 ? 1 : quantity;
+            // When the quantity text does not parse, TryParse leaves 0 in quantity; that 0, like a
+            // parsed 0, is raised to 1, matching the unit price shown.
+            int.TryParse (customQuantityValue.Text.Trim (), out quantity);
+            quantity = quantity == 0 ? 1 : quantity;
 
             // The parse writes straight into chargeValue, so text that fails to parse sets the
             // unit charge to 0 rather than keeping the previous value. In quantity-only mode the

@@ -165,6 +165,9 @@ namespace Garlezo.Inspections.Device.Tests.Jobs
 			Assert.Contains("#textGuidePrice TextView \"£50.00 - £250.00\"", screen);
 			Assert.Contains("#textCharge TextView \"£250.00\"", screen);
 			Assert.DoesNotContain("#textRemoveAction", screen);
+			phone.Command("tap textQuantityCustom");
+			phone.Command("type customQuantity ");
+			Assert.Contains("#textQuantity TextView \"1\"", phone.Command("tap textOk"));
 			phone.Command("tap textChargeCustom");
 			phone.Command("type customValue ");
 			Assert.StartsWith("[NewAction] dialog", phone.Command("tap textOk"));
