@@ -681,30 +681,30 @@ namespace Garlezo.Inspections.Device.UI
             var ok = false;
             var localPath = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), "Inspections.s3db");
 
-            if (System.IO.File.Exists(localPath))
-            {
-                try
-                {
-                    // The old local database is deleted before the new one is fetched. If the
-                    // fetch or the hash check then fails, the device is left with no local
-                    // database.
-                    System.IO.File.Delete(localPath);
-                }
-                catch (Exception exception)
-                {
-                    this.sync.WriteSyncError(this.deviceId, exception.Message);
-                    return false;
-                }
-            }
-
             var cipher = Convert.FromBase64String(this.sync.StartSendNewDatabase(this.sessionId.Value, this.deviceId, out hash));
 
             var hashTest = MD5.Create();
             var testHash = hashTest.ComputeHash(cipher);
             // The file is written only when the MD5 of the decoded bytes matches the hash the
-            // server sent; on a mismatch nothing is written and false is returned.
+            // server sent; on a mismatch nothing is written, the local database is kept and false
+            // is returned.
             if (testHash.SequenceEqual(hash))
             {
+                if (System.IO.File.Exists(localPath))
+                {
+                    try
+                    {
+                        // The old local database is deleted only once the new one has been
+                        // fetched and checked.
+                        System.IO.File.Delete(localPath);
+                    }
+                    catch (Exception exception)
+                    {
+                        this.sync.WriteSyncError(this.deviceId, exception.Message);
+                        return false;
+                    }
+                }
+
                 var fileStream = System.IO.File.Create(localPath, cipher.Length);
                 fileStream.Write(cipher, 0, cipher.Length);
                 fileStream.Close();
