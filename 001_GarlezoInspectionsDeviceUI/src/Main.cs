@@ -270,16 +270,25 @@ namespace Garlezo.Inspections.Device.UI
             }
             else // ... otherwise, normal execution
             {
-                // The due, overdue and open adapters are not null-checked, unlike the others
-                // below.
-                dueListAdapter.NotifyDataSetInvalidated();
-                dueListAdapter.NotifyDataSetChanged();
+                // Every adapter is null-checked: OnCreate may not have bound the lists yet, or
+                // this screen was created locked.
+                if (dueListAdapter != null)
+                {
+                    dueListAdapter.NotifyDataSetInvalidated();
+                    dueListAdapter.NotifyDataSetChanged();
+                }
 
-                overdueListAdapter.NotifyDataSetInvalidated();
-                overdueListAdapter.NotifyDataSetChanged();
+                if (overdueListAdapter != null)
+                {
+                    overdueListAdapter.NotifyDataSetInvalidated();
+                    overdueListAdapter.NotifyDataSetChanged();
+                }
 
-                openListAdapter.NotifyDataSetInvalidated();
-                openListAdapter.NotifyDataSetChanged();
+                if (openListAdapter != null)
+                {
+                    openListAdapter.NotifyDataSetInvalidated();
+                    openListAdapter.NotifyDataSetChanged();
+                }
 
                 if (adhocListAdapter != null)
                 {
@@ -312,11 +321,15 @@ namespace Garlezo.Inspections.Device.UI
                 }
             }
 
-            // The sync view is looked up again because either layout may have been set above. The
-            // handler is replaced, so one tap starts one sync.
+            // The sync view is looked up again because either layout may have been set above; it
+            // is null while OnCreate has set no layout yet. The handler is replaced, so one tap
+            // starts one sync.
             syncTextView = (TextView) FindViewById(Resource.Id.syncTextView);
-            syncTextView.Click -= SyncTextViewClick;
-            syncTextView.Click += SyncTextViewClick;
+            if (syncTextView != null)
+            {
+                syncTextView.Click -= SyncTextViewClick;
+                syncTextView.Click += SyncTextViewClick;
+            }
 
             // This dismisses the "Opening Inspection" HUD shown before a detail activity starts,
             // once this screen is back in front.
@@ -1110,7 +1123,7 @@ namespace Garlezo.Inspections.Device.UI
 
         private void CancelDialogTextClick(object sender, EventArgs e)
         {
-            inspectionTypeDialog.Hide();
+            inspectionTypeDialog.Dismiss();
         }
 
         private void SyncTextViewClick(object sender, EventArgs e)
