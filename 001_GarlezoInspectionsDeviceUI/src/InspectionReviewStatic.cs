@@ -224,7 +224,7 @@ namespace Garlezo.Inspections.Device.UI
 				  CommunalRoomButtonClick(communalRoom.Id, reviewId);
 				};
 				
-				RelativeLayout.LayoutParams relativeLayoutParams = new RelativeLayout.LayoutParams(buttonWidth, RelativeLayout.LayoutParams.MatchParent);
+				RelativeLayout.LayoutParams relativeLayoutParams = new RelativeLayout.LayoutParams(buttonWidth, buttonHeight);
 
 				relativeLayoutParams.AddRule(LayoutRules.Below, previousViewId);
 				rootViewLayout.AddView(tmpButton, relativeLayoutParams);
@@ -244,7 +244,7 @@ namespace Garlezo.Inspections.Device.UI
 			noteButton.Id = int.MaxValue;
 			noteButton.Click += new EventHandler(NoteButtonClick);
 
-			RelativeLayout.LayoutParams noteLayoutParams = new RelativeLayout.LayoutParams(buttonWidth, RelativeLayout.LayoutParams.MatchParent);
+			RelativeLayout.LayoutParams noteLayoutParams = new RelativeLayout.LayoutParams(buttonWidth, buttonHeight);
 
 			noteLayoutParams.AddRule(LayoutRules.Below, previousViewId);
 			rootViewLayout.AddView(noteButton, noteLayoutParams);
