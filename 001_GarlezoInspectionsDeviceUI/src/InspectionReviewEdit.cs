@@ -321,11 +321,11 @@ namespace Garlezo.Inspections.Device.UI
             reportToStudentEditText.Visibility = ViewStates.Invisible;
             staffUseText.Visibility = ViewStates.Invisible;
             staffUseEditText.Visibility = ViewStates.Invisible;
-            studentRoomButton.SetBackgroundColor(Color.Rgb(59, 59, 59));
-            studentRoomButton.SetTextColor(Color.Rgb(237, 237, 237));
             var selected = (Button)FindViewById(selectedButtonId);
             selected.SetBackgroundColor(Color.Rgb(237, 237, 237));
             selected.SetTextColor(Color.Rgb(59, 59, 59));
+            studentRoomButton.SetBackgroundColor(Color.Rgb(59, 59, 59));
+            studentRoomButton.SetTextColor(Color.Rgb(237, 237, 237));
             selectedButtonId = studentRoomButton.Id;
         }
 
@@ -361,11 +361,11 @@ namespace Garlezo.Inspections.Device.UI
             reportToStudentEditText.Visibility = ViewStates.Visible;
             staffUseText.Visibility = ViewStates.Visible;
             staffUseEditText.Visibility = ViewStates.Visible;
-            noteButton.SetBackgroundColor(Color.Rgb(59, 59, 59));
-            noteButton.SetTextColor(Color.Rgb(237, 237, 237));
             var oldbutton = (Button)FindViewById(selectedButtonId);
             oldbutton.SetBackgroundColor(Color.Rgb(237, 237, 237));
             oldbutton.SetTextColor(Color.Rgb(59, 59, 59));
+            noteButton.SetBackgroundColor(Color.Rgb(59, 59, 59));
+            noteButton.SetTextColor(Color.Rgb(237, 237, 237));
             selectedButtonId = noteButton.Id;
             // For ad hoc inspections the note to the student cannot be edited.
             if (inspectionTypeId == (int)InspectionTypeCode.ADHOC)
