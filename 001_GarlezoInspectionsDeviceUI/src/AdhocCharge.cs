@@ -238,9 +238,9 @@ namespace Garlezo.Inspections.Device.UI
             // means no inventory item, so null is stored as the task's item.
             InventoryItem item = new ObjectRef<InventoryItem>(items[spinner.SelectedItemPosition]).Value;
 
-            // Called from the worker thread.
+            // The keyboard is hidden on the UI thread.
             InputMethodManager imm = (InputMethodManager)GetSystemService(InputMethodService);
-            imm.HideSoftInputFromWindow(titleEditText.WindowToken, 0);
+            RunOnUiThread(() => imm.HideSoftInputFromWindow(titleEditText.WindowToken, 0));
             
             // New action id is one past the current maximum. Two saves racing could read the same
             // maximum.
