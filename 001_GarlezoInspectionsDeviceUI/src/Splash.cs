@@ -23,7 +23,8 @@ namespace Garlezo.Inspections.Device.UI
       prefEditor.Commit();
       
       // get the context out of the config file and place it into shared prefs
-      XDocument configDoc = XDocument.Load(Resources.OpenRawResource(Resource.Raw.config));
+      using var configStream = Resources.OpenRawResource(Resource.Raw.config);
+      XDocument configDoc = XDocument.Load(configStream);
       
       // A missing Config or Context element throws here.
       string context = configDoc.Element("Config").Element("Context").Value;

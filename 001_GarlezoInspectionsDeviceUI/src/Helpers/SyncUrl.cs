@@ -59,7 +59,8 @@ namespace Garlezo.Inspections.Device.UI.Helpers
         /// </summary>
         private static string ReadConfig(Resources res, string name)
         {
-            var configDoc = XDocument.Load(res.OpenRawResource(Resource.Raw.config));
+            using var configStream = res.OpenRawResource(Resource.Raw.config);
+            var configDoc = XDocument.Load(configStream);
 
             return configDoc.Element("Config")?.Element(name)?.Value;
         }
