@@ -238,9 +238,9 @@ namespace Garlezo.Inspections.Device.UI
             // means no inventory item, so null is stored as the task's item.
             InventoryItem item = new ObjectRef<InventoryItem>(items[spinner.SelectedItemPosition]).Value;
 
-            // Called from the worker thread.
+            // The keyboard is hidden on the UI thread.
             InputMethodManager imm = (InputMethodManager)GetSystemService(InputMethodService);
-            imm.HideSoftInputFromWindow(titleEditText.WindowToken, 0);
+            RunOnUiThread(() => imm.HideSoftInputFromWindow(titleEditText.WindowToken, 0));
             
             // New action id is one past the current maximum. Two saves racing could read the same
             // maximum.
@@ -450,10 +450,10 @@ namespace Garlezo.Inspections.Device.UI
                 return;
 
             int quantity;
-            // A parsed 0 is raised to 1. If parsing fails, quantity is left at 0, which is then
-            // stored.
-            if (int.TryParse(enterQuantityEditText.Text.Trim(), out quantity))
-                quantity = (quantity == 0) ? 1 : quantity;
+            // A parsed 0 is raised to 1. If parsing fails, quantity is left at 0, which is raised
+            // to 1 as well.
+            int.TryParse(enterQuantityEditText.Text.Trim(), out quantity);
+            quantity = (quantity == 0) ? 1 : quantity;
 
             // A failed parse sets chargeValue to 0, even when the price field was hidden. The
             // hidden field still holds the prefilled current price, so that is reparsed and
