@@ -14,6 +14,19 @@ namespace Garlezo.Inspections.Device.Tests
 	/// </summary>
 	public static class TestDatabase
 	{
+		/// <summary>
+		/// Student 40's allocation 20 to Room 1 (30) in block Oak (50), and inspection 10 of
+		/// academic year 1.
+		/// </summary>
+		public const string Allocation = @"
+INSERT INTO Application VALUES (20, 30, 40, NULL);
+INSERT INTO ResidentialRoom VALUES (30, 'Room 1', 50, NULL, 1);
+INSERT INTO Block (blockId, name) VALUES (50, 'Oak');
+INSERT INTO Student (KxStudentId, StudentId) VALUES (40, 'S1');
+INSERT INTO AcademicYear (academicYearId, name) VALUES (1, '2024');
+INSERT INTO Inspection VALUES (10, 'Spring', NULL, NULL, 1, 1);
+";
+
 		public static string Folder
 		{
 			get { return Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments); }

@@ -196,13 +196,7 @@ INSERT INTO InventoryItemConditionHistory (residentialRoomId, communalRoomId, in
 		[Fact]
 		public void FirstLoadOfACommunalRoomCarriesOverEveryAdHocTask()
 		{
-			TestDatabase.Execute(@"
-INSERT INTO Application VALUES (20, 30, 40, NULL);
-INSERT INTO ResidentialRoom VALUES (30, 'Room 1', 50, NULL, 1);
-INSERT INTO Block (blockId, name) VALUES (50, 'Oak');
-INSERT INTO Student (KxStudentId, StudentId) VALUES (40, 'S1');
-INSERT INTO AcademicYear (academicYearId, name) VALUES (1, '2024');
-INSERT INTO Inspection VALUES (10, 'Spring', NULL, NULL, 1, 1);
+			TestDatabase.Execute(TestDatabase.Allocation + @"
 INSERT INTO User (userId, userName) VALUES (5, 'staff');
 INSERT INTO RoomGroup VALUES (60);
 INSERT INTO RoomGroupResidentialRoom VALUES (60, 30);

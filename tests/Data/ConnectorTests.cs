@@ -52,13 +52,7 @@ namespace Garlezo.Inspections.Device.Tests.Data
 		[Fact]
 		public void AReviewWithTheEmptyIdReadsAsBlank()
 		{
-			TestDatabase.Execute(@"
-INSERT INTO Application VALUES (20, 30, 40, NULL);
-INSERT INTO ResidentialRoom VALUES (30, 'Room 1', 50, NULL, 1);
-INSERT INTO Block (blockId, name) VALUES (50, 'Oak');
-INSERT INTO Student (KxStudentId, StudentId) VALUES (40, 'S1');
-INSERT INTO AcademicYear (academicYearId, name) VALUES (1, '2024');
-INSERT INTO Inspection VALUES (10, 'Spring', NULL, NULL, 1, 1);
+			TestDatabase.Execute(TestDatabase.Allocation + @"
 INSERT INTO Review (reviewId, inspectionId, allocationId, startDate) VALUES ('00000000-0000-0000-0000-000000000000', 10, 20, '2024-01-01');");
 
 			Assert.Equal(Guid.Empty, ReviewConnector.GetById(Guid.Empty).Id);
