@@ -253,7 +253,7 @@ namespace Garlezo.Inspections.Device.UI
                     {
                         // Order matters: the task id returned here keys the charge entry created
                         // next.
-                        Guid newTaskId = taskProvider.AddTaskToReview(reviewId, maxActionId, actionDescription, title, null, RoomType.Personal, roomId, true);
+                        Guid newTaskId = taskProvider.AddTaskToReview(reviewId, maxActionId, actionDescription, title, null, RoomType.Residential, roomId, true);
                         chargeProvider.CreateChargeEntry(newTaskId, title, actionDescription, chargeValue, chargeQuantity, reviewId);
                         actionProvider.CreateCustomAction(title, item.InventoryItemID, maxActionId);
                         RunOnUiThread(() =>
@@ -263,7 +263,7 @@ namespace Garlezo.Inspections.Device.UI
                     }
                     else if (item.InventoryItemID != 0 && !string.IsNullOrEmpty(titleEditText.Text))
                     {
-                        Guid newTaskId = taskProvider.AddTaskToReview(reviewId, maxActionId, actionDescription, title, item.InventoryItemID, RoomType.Personal, roomId, true);
+                        Guid newTaskId = taskProvider.AddTaskToReview(reviewId, maxActionId, actionDescription, title, item.InventoryItemID, RoomType.Residential, roomId, true);
                         chargeProvider.CreateChargeEntry(newTaskId, title, actionDescription, chargeValue, chargeQuantity, reviewId);
                         actionProvider.CreateCustomAction(title, item.InventoryItemID, maxActionId);
                         RunOnUiThread(() =>

@@ -82,7 +82,7 @@ namespace Garlezo.Inspections.Device.UI
             inspectionTypeId = Intent.GetIntExtra("inspectionTypeId", 0);
 
             /// Get Review first then Room
-            if(inspectionTypeId == 4)
+            if(inspectionTypeId == (int)Inspection.InspectionTypes.PreArrival)
             {
                 review = reviewProvider.GetReviewOnlyById(reviewId);
                 // The room is attached to the review here because BindTextViews reads

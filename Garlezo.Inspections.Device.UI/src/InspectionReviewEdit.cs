@@ -131,7 +131,7 @@ namespace Garlezo.Inspections.Device.UI
 
             // Ad hoc inspections load the review and room without their related data. The room
             // name replaces the student name, so the header and adapters show the room.
-            if (inspectionTypeId == (int)InspectionTypeCode.ADHOC)
+            if (inspectionTypeId == (int)InspectionTypeCode.PreArrival)
             {
                 review = reviewProvider.GetReviewOnlyById(reviewId);
                 review.Room = roomProvider.GetRoomOnlyById(residentialRoomId);
@@ -368,7 +368,7 @@ namespace Garlezo.Inspections.Device.UI
             noteButton.SetTextColor(Color.Rgb(237, 237, 237));
             selectedButtonId = noteButton.Id;
             // For ad hoc inspections the note to the student cannot be edited.
-            if (inspectionTypeId == (int)InspectionTypeCode.ADHOC)
+            if (inspectionTypeId == (int)InspectionTypeCode.PreArrival)
             {
                 reportToStudentEditText.Enabled = false;
             }

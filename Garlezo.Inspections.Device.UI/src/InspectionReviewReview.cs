@@ -121,9 +121,9 @@ namespace Garlezo.Inspections.Device.UI
 
             tenantPresentCheckbox = FindViewById<CheckBox>(Resource.Id.TenantPresentCheckbox);
 
-            // Laundry inspections load only the review and room records, without their related
+            // Pre-arrival inspections load only the review and room records, without their related
             // data. The tenant checkbox is hidden because there is no tenant to sign.
-            if (inspectionTypeId == (int)InspectionType.Laundry)
+            if (inspectionTypeId == (int)InspectionType.PreArrival)
             {
                 review = reviewProvider.GetReviewOnlyById(reviewId);
                 review.Room = roomProvider.GetRoomOnlyById(residentialRoomId);

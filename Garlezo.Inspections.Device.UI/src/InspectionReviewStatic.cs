@@ -115,7 +115,7 @@ namespace Garlezo.Inspections.Device.UI
 			// The review is read again from the providers on every resume, so the note boxes show
 			// stored values rather than those loaded in OnCreate. This branch must match the one
 			// in OnCreate.
-			if(inspection.InspectionType.Id == (int)Inspection.InspectionTypes.Allocated)
+			if(inspection.InspectionType.Id == (int)Inspection.InspectionTypes.PreArrival)
 			{
 			  review = reviewProvider.GetReviewOnlyById(reviewId);
 			  review.Room = roomProvider.GetRoomOnlyById(residentialRoomId);
@@ -154,7 +154,7 @@ namespace Garlezo.Inspections.Device.UI
 			// and room are loaded.
 			inspection = inspectionProvider.GetByID(inspectionId);
 			
-			if(inspection.InspectionType.Id == (int)Inspection.InspectionTypes.Allocated)
+			if(inspection.InspectionType.Id == (int)Inspection.InspectionTypes.PreArrival)
 			{
 				review = reviewProvider.GetReviewOnlyById(reviewId);
 				review.Room = roomProvider.GetRoomOnlyById(residentialRoomId);
@@ -271,7 +271,7 @@ namespace Garlezo.Inspections.Device.UI
 			previousInspectionsText = (TextView)FindViewById(Resource.Id.PreviousInspectionsText);
 			previousInspectionsText.Click += new EventHandler(PreviousInspectionsTextClick);
 			// Gone rather than Invisible, so allocated inspections do not keep the link's space.
-			previousInspectionsText.Visibility = inspection.InspectionType.Id == (int)Inspection.InspectionTypes.Allocated ? Android.Views.ViewStates.Gone : Android.Views.ViewStates.Visible;
+			previousInspectionsText.Visibility = inspection.InspectionType.Id == (int)Inspection.InspectionTypes.PreArrival ? Android.Views.ViewStates.Gone : Android.Views.ViewStates.Visible;
 		}
 		
 		private void BindEditTexts()
@@ -396,7 +396,7 @@ namespace Garlezo.Inspections.Device.UI
 		  selectedButtonId = noteButton.Id;
 
 		  // For allocated inspections only the staff note box can be edited.
-		  if(inspection.InspectionType.Id == (int)Inspection.InspectionTypes.Allocated)
+		  if(inspection.InspectionType.Id == (int)Inspection.InspectionTypes.PreArrival)
 		  {
 				reportToStudentEditText.Enabled = false;
 			}
@@ -445,11 +445,11 @@ namespace Garlezo.Inspections.Device.UI
 
 		    ThreadStart backgroundThread = delegate
 		    {
-		      // Allocated inspections pass allocation -1 and the room id; other types pass the
-		      // allocation id and room -1. The last argument is true only for Offsite. reviewId is
+		      // Pre-arrival inspections pass allocation -1 and the room id; other types pass the
+		      // allocation id and room -1. The last argument is true only for ad hoc. reviewId is
 		      // replaced on this worker thread before the intent carries it.
-		      reviewId = reviewProvider.SetupNewReview(DateTime.Now, inspectionId, inspection.InspectionType.Id == (int)Inspection.InspectionTypes.Allocated ? - 1 : allocationId, inspectedByUserId, 
-					            inspection.InspectionType.Id == (int)Inspection.InspectionTypes.Allocated ? residentialRoomId : - 1, academicYearId, inspection.InspectionType.Id == (int)Inspection.InspectionTypes.Offsite);
+		      reviewId = reviewProvider.SetupNewReview(DateTime.Now, inspectionId, inspection.InspectionType.Id == (int)Inspection.InspectionTypes.PreArrival ? - 1 : allocationId, inspectedByUserId, 
+					            inspection.InspectionType.Id == (int)Inspection.InspectionTypes.PreArrival ? residentialRoomId : - 1, academicYearId, inspection.InspectionType.Id == (int)Inspection.InspectionTypes.AdHoc);
 
 		      Android.Content.Intent intent = new Android.Content.Intent();
 

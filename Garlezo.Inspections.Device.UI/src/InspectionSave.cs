@@ -77,9 +77,9 @@ namespace Garlezo.Inspections.Device.UI
             allocationId = Intent.GetIntExtra("allocationId", 0);
             inspectionTypeId = Intent.GetIntExtra("inspectionTypeId", 0);
 
-            // Laundry inspections have no tenant, so the header shows "Room" in place of a student
+            // Pre-arrival inspections have no tenant, so the header shows "Room" in place of a student
             // name and only the base review and room records are loaded.
-            if (inspectionTypeId == (int)InspectionType.Laundry) {
+            if (inspectionTypeId == (int)InspectionType.PreArrival) {
                 review = reviewProvider.GetReviewOnlyById(reviewId);
                 review.Room = roomProvider.GetRoomOnlyById(residentialRoomId);
                 studentName = "Room";
@@ -133,7 +133,7 @@ namespace Garlezo.Inspections.Device.UI
             intent.PutExtra("reviewId", Convert.ToString(this.reviewId));
             intent.PutExtra("residentialRoomId", this.residentialRoomId);
             intent.PutExtra("studentId", this.studentId);
-            intent.PutExtra("studentName", inspectionTypeId == (int)InspectionType.Laundry ? this.roomName : studentName);
+            intent.PutExtra("studentName", inspectionTypeId == (int)InspectionType.PreArrival ? this.roomName : studentName);
             intent.PutExtra("roomName", this.roomName);
             intent.PutExtra("academicYear", this.academicYear);
             intent.PutExtra("allocationId", this.allocationId);

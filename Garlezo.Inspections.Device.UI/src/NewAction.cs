@@ -124,9 +124,9 @@ namespace Garlezo.Inspections.Device.UI
             SetContentView(Resource.Layout.NewAction);
             AndHUD.Shared.Dismiss(this);
 
-            // Joinery inspections load only the review and room records themselves; other
+            // Pre-arrival inspections load only the review and room records themselves; other
             // inspection types use the full lookups.
-            if (inspectionTypeId == (int)Inspections.Device.Domain.Enums.InspectionType.Joinery)
+            if (inspectionTypeId == (int)Inspections.Device.Domain.Enums.InspectionType.PreArrival)
             {
                 review = reviewProvider.GetReviewOnlyById(reviewId);
                 // Room is always loaded by the residential room id, even when the action is on a

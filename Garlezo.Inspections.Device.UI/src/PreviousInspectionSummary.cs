@@ -99,7 +99,7 @@ namespace Garlezo.Inspections.Device.UI
             // For type 4, only the review record is fetched, and its Room is filled in separately
             // from the room id that was passed in. The tenant-present box is hidden for this type.
             // Every other type loads the review through GetById.
-            if (this.inspectionTypeId == 4)
+            if (this.inspectionTypeId == (int)Inspection.InspectionTypes.PreArrival)
             {
                 this.review = this.reviewProvider.GetReviewOnlyById(this.reviewId);
                 this.review.Room = this.roomProvider.GetRoomOnlyById(this.residentialRoomId);

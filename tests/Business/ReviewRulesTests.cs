@@ -60,7 +60,7 @@ INSERT INTO InspectionsToDo (InspectionId, InspectionTypeId, AllocationId, Resid
 			var conditions = new ConditionProvider();
 			var reviewId = StartReview();
 
-			conditions.CreateInventoryItemConditionHistory(RoomType.ResidentialRoom, 30, reviewId, 7, 3, 4);
+			conditions.CreateInventoryItemConditionHistory(RoomType.Residential, 30, reviewId, 7, 3, 4);
 			Assert.Equal(4, conditions.GetInventoryItemUpdatedCondition(RoomType.Residential, 30, reviewId, 7));
 			Assert.Equal("Poor", conditions.GetConditionsByReviewId(reviewId).Single().NewConditionName);
 

@@ -6,9 +6,9 @@ namespace Garlezo.Inspections.Device.Business.Cache
 	public enum InspectionTypeCode
 	{
 		/// <summary>
-		/// 4: InspectionReviewEdit loads the review without its student under this code, the same
-		/// branch InspectionCancel takes for inspectionTypeId == 4 (room-only inspections).
+		/// 4, the room-only pre-arrival type: InspectionReviewEdit loads the review without its
+		/// student under this code.
 		/// </summary>
-		ADHOC = 4
+		PreArrival = 4
 	}
 }

@@ -55,13 +55,13 @@ namespace Garlezo.Inspections.Device.Business.Providers
         }
        
         /// <summary>
-        /// Inspection type 3 never loads custom actions and gets an empty collection instead.
+        /// An ad hoc inspection (type 3) never loads custom actions and gets an empty collection instead.
         /// </summary>
         public Collection<Garlezo.Inspections.Device.Domain.Entities.Task> GetCustomActionByCommunalRoom(Guid reviewId, int roomId, int inspectionId, int inspectionTypeId)
         {
             Collection<Garlezo.Inspections.Device.Domain.Entities.Task> tasks = new Collection<Domain.Entities.Task>();
 
-            if (inspectionTypeId != 3)
+            if (inspectionTypeId != (int)Inspection.InspectionTypes.AdHoc)
             {
                 tasks = TaskConnector.GetCustomActionByCommunalRoom(reviewId, roomId, inspectionId);
             }

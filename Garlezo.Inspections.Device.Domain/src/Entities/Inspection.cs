@@ -15,7 +15,7 @@ namespace Garlezo.Inspections.Device.Domain.Entities
 		public DateTime? StartDate { get; set; }
 
 		/// <summary>
-		/// Inspection type ids that InspectionReviewStatic branches on.
+		/// Inspection type ids that the screens branch on.
 		/// </summary>
 		public enum InspectionTypes
 		{
@@ -23,13 +23,13 @@ namespace Garlezo.Inspections.Device.Domain.Entities
 			/// 3, the ad hoc type: InspectionReviewStatic passes it as SetupNewReview's ad hoc
 			/// flag, and InspectionConnector's ad hoc queries select inspectionTypeId = 3.
 			/// </summary>
-			Offsite = 3,
+			AdHoc = 3,
 
 			/// <summary>
 			/// 4, the room-only pre-arrival type: InspectionReviewStatic starts it without an
 			/// allocation, as RoomConnector's pre-arrival queries select inspectionTypeId = 4.
 			/// </summary>
-			Allocated = 4
+			PreArrival = 4
 		}
 	}
 }

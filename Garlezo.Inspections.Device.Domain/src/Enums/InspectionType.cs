@@ -12,14 +12,9 @@ namespace Garlezo.Inspections.Device.Domain.Enums
 		Interim = 1,
 
 		/// <summary>
-		/// 4, the room-only pre-arrival type: InspectionSave and InspectionReviewReview load the
-		/// review without its student, as the literal 4 branches in InspectionCancel do.
+		/// 4, the room-only pre-arrival type: InspectionSave, InspectionReviewReview and NewAction
+		/// load the review without its student.
 		/// </summary>
-		Laundry = 4,
-
-		/// <summary>
-		/// 4 as well: NewAction loads the review only, as the literal 4 branches do.
-		/// </summary>
-		Joinery = 4
+		PreArrival = 4
 	}
 }

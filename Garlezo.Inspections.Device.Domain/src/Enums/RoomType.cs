@@ -1,15 +1,11 @@
 namespace Garlezo.Inspections.Device.Domain.Enums
 {
 	/// <summary>
-	/// The kind of room an item, note or task belongs to. The screens also spell the two kinds
-	/// ResidentialRoom/Personal and CommunalRoom; each spelling is the same value.
+	/// The kind of room an item, note or task belongs to.
 	/// </summary>
 	public enum RoomType
 	{
 		Residential,
-		Communal,
-		ResidentialRoom = Residential,
-		Personal = Residential,
-		CommunalRoom = Communal
+		Communal
 	}
 }

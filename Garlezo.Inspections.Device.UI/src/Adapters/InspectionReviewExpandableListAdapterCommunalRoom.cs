@@ -113,7 +113,7 @@ namespace Garlezo.Inspections.Device.UI.Adapters
             // Inspection type 4 loads the review and room with the "Only" provider calls, and
             // every other type uses GetById. The same value 4 also hides the published checkbox in
             // AddTextViewClick.
-            if(inspectionTypeId==4)
+            if(inspectionTypeId == (int)Inspection.InspectionTypes.PreArrival)
             {
                 review = reviewProvider.GetReviewOnlyById(reviewId);
                 review.Room = roomProvider.GetRoomOnlyById(residentialRoomId);
@@ -1357,7 +1357,7 @@ namespace Garlezo.Inspections.Device.UI.Adapters
             addConditionNoteDialog.Window.SetBackgroundDrawable(new ColorDrawable(Color.Transparent));
             // For inspection type 4 the published checkbox is hidden, but its checked value is
             // still set from configuration and saved.
-            if (inspectionTypeId == 4)
+            if (inspectionTypeId == (int)Inspection.InspectionTypes.PreArrival)
             {
                 CheckBox publishedCheckBox = (CheckBox)addConditionNoteDialog.FindViewById(Resource.Id.published);
                 publishedCheckBox.Visibility = ViewStates.Invisible;

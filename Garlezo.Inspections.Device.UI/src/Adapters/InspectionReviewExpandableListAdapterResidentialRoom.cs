@@ -123,7 +123,7 @@ namespace Garlezo.Inspections.Device.UI.Adapters
             // Inspection type 4 loads the review and the previous review with the "Only" provider
             // calls; every other type uses the full loads. The same id also hides the publish
             // checkbox in AddTextViewClick.
-            if (inspectionTypeId == 4)
+            if (inspectionTypeId == (int)Inspection.InspectionTypes.PreArrival)
             {
                 review = reviewProvider.GetReviewOnlyById(reviewId);
                 lastInspectionLastReview = reviewProvider.GetLastReviewOnlyInRoomGroup(residentialRoomId, review.InspectionID);
@@ -878,7 +878,7 @@ namespace Garlezo.Inspections.Device.UI.Adapters
             addConditionNoteDialog.Window.SetBackgroundDrawable(new Android.Graphics.Drawables.ColorDrawable(
                 Color.Transparent));
 
-            if (inspectionTypeId == 4)
+            if (inspectionTypeId == (int)Inspection.InspectionTypes.PreArrival)
             {
                 Android.Widget.CheckBox check = (Android.Widget.CheckBox)addConditionNoteDialog.FindViewById(Resource.Id.conditionNoteAddPublish);
                 // Invisible keeps the checkbox's space in the layout. Its Checked value is still

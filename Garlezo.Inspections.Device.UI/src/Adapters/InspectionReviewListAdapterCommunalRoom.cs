@@ -65,7 +65,7 @@ namespace Garlezo.Inspections.Device.UI.Adapters
 
             // Tasks are fetched before the review check but are only used when the review id is
             // not empty.
-            Collection<Task> taskItems = taskProvider.GetAdhocByReviewAndRoomId(reviewId, RoomType.CommunalRoom, roomId);
+            Collection<Task> taskItems = taskProvider.GetAdhocByReviewAndRoomId(reviewId, RoomType.Communal, roomId);
 
             Collection<InventoryItemAction> actions = communalRoom.Actions;
             // With an empty review id, no charges or tasks are appended and only the room's
@@ -245,7 +245,7 @@ namespace Garlezo.Inspections.Device.UI.Adapters
                     // The updated condition is looked up per row on each bind, using the adapter's
                     // room and review ids.
                     ConditionProvider conditionProvider = new ConditionProvider();
-                    int updatedCondition = conditionProvider.GetInventoryItemUpdatedCondition(RoomType.CommunalRoom, communalRoomId, reviewId, item.InventoryItemID);
+                    int updatedCondition = conditionProvider.GetInventoryItemUpdatedCondition(RoomType.Communal, communalRoomId, reviewId, item.InventoryItemID);
                     // ConditionId.Unknown from the provider means no condition was recorded for
                     // this item in the current review. A red row therefore needs both a recorded
                     // condition and one that differs from the item's stored condition.

@@ -60,8 +60,8 @@ namespace Garlezo.Inspections.Device.UI.Adapters
             // The current review id is passed alongside it, so both reviews take part in the
             // lookup.
             Review review = reviewProvider.GetLastReviewInRoomGroup(residentialRoomId, inspectionId);
-            items = inventoryItemProvider.GetByRoomIdAndReviewIdWithNumberUsed(roomId, RoomType.ResidentialRoom, reviewId, review.Id);
-            Collection<Task> tasks = taskProvider.GetAdhocByReviewAndRoomId(reviewId, RoomType.ResidentialRoom, roomId);
+            items = inventoryItemProvider.GetByRoomIdAndReviewIdWithNumberUsed(roomId, RoomType.Residential, reviewId, review.Id);
+            Collection<Task> tasks = taskProvider.GetAdhocByReviewAndRoomId(reviewId, RoomType.Residential, roomId);
             Collection<InventoryItemAction> inventoryItemActions = actionProvider.GetByResidentialRoomId(roomId);
             // Charge and task rows are only added for a real review. With Guid.Empty the list
             // holds just the inventory items from the query.
@@ -228,7 +228,7 @@ namespace Garlezo.Inspections.Device.UI.Adapters
                          // A new provider and a condition query are made every time a row is
                          // bound.
                          var conditionProvider = new ConditionProvider();
-                         int replaceRoomCondition = conditionProvider.GetInventoryItemUpdatedCondition(RoomType.ResidentialRoom, residentialRoomId, reviewId, item.InventoryItemID);
+                         int replaceRoomCondition = conditionProvider.GetInventoryItemUpdatedCondition(RoomType.Residential, residentialRoomId, reviewId, item.InventoryItemID);
                          // An update of 0 means no condition was recorded for this item in this
                          // review. An update equal to the stored condition is treated the same, so
                          // the row only turns red when the condition really changed.
