@@ -60,9 +60,9 @@ namespace Garlezo.Inspections.Device.Business.Providers
 
                 // Tasks are taken from the last review performed anywhere in the room group, not
                 // just in this room.
-                var last_activeTasks = taskProvider.GetMostRecentTasks(communalRoom.Id, inspectionId, lastReviewInRoomGroup.Id);
+                var lastActiveTasks = taskProvider.GetMostRecentTasks(communalRoom.Id, inspectionId, lastReviewInRoomGroup.Id);
 
-                foreach (Task task in last_activeTasks)
+                foreach (Task task in lastActiveTasks)
                 {
                     // Action ids 0 and -1 are skipped here; -1 marks ad hoc tasks, which the
                     // second loop copies separately.

@@ -97,7 +97,7 @@ namespace Garlezo.Inspections.Device.Business.Providers
             return ConditionConnector.GetResidentialInventoryItemUpdatedCondition(
                     roomId,
                     reviewId,
-                    inventoryItemId); ;
+                    inventoryItemId);
         }
 
         public Collection<Condition> GetConditionsByReviewId(System.Guid reviewID)

@@ -106,7 +106,7 @@ namespace Garlezo.Inspections.Device.Business.Providers
                 var databasePath = Path.Combine(global::System.Environment.GetFolderPath(global::System.Environment.SpecialFolder.Personal), "Inspections.s3db"); 
                 var filePath = Path.Combine(global::System.Environment.GetFolderPath(global::System.Environment.SpecialFolder.Personal), "InspectionsForSync.s3db");
 
-                if (File.Exists((databasePath)))
+                if (File.Exists(databasePath))
                 {
                     // The copy overwrites any earlier sync file, so each run starts from the
                     // current data.
@@ -116,20 +116,20 @@ namespace Garlezo.Inspections.Device.Business.Providers
 
                     provider.StripDataForSync();
 
-                    using var binaryReader = new FileStream(filePath, FileMode.Open);
+                    using var fileStream = new FileStream(filePath, FileMode.Open);
 
-                    if (binaryReader.Length == 0)
+                    if (fileStream.Length == 0)
                     {
                         databaseHash = new byte[0];
                         return string.Empty;
                     }
 
-                    var data = new byte[binaryReader.Length];
+                    var data = new byte[fileStream.Length];
 
                     // The length is converted to Int32, so a file of 2 GB or more throws an
                     // OverflowException.
-                    binaryReader.Read(data, 0, Convert.ToInt32(binaryReader.Length));
-                    binaryReader.Close();
+                    fileStream.Read(data, 0, Convert.ToInt32(fileStream.Length));
+                    fileStream.Close();
 
                     var result = System.Convert.ToBase64String(data);
 
