@@ -29,11 +29,11 @@ namespace Garlezo.Inspections.Device.Data.Factories
 
 		public static List<AcademicYear> ParseList(SqliteDataReader dataReader)
 		{
-			var AcademicYears = new List<AcademicYear>();
+			var academicYears = new List<AcademicYear>();
 
 			while (dataReader.Read())
 			{
-				var AcademicYear = new AcademicYear
+				var academicYear = new AcademicYear
 				{
 					Id = Convert.ToInt32(dataReader["academicYearId"]),
 					Name = Convert.ToString(dataReader["name"]),
@@ -41,10 +41,10 @@ namespace Garlezo.Inspections.Device.Data.Factories
 					End = Convert.ToDateTime(dataReader["endDate"])
 				};
 
-				AcademicYears.Add(AcademicYear);
+				academicYears.Add(academicYear);
 			}
 
-			return AcademicYears;
+			return academicYears;
 		}
 	}
 }

@@ -24,29 +24,28 @@ namespace Garlezo.Inspections.Device.Data.Factories
 				return new InventoryItemAction();
 			}
 
-			var Actions = ParseList(dataReader);
-			return Actions[0];
+			return ParseList(dataReader)[0];
 		}
 
 
 		public static Collection<InventoryItemAction> ParseList(SqliteDataReader dataReader)
 		{
-			var Actions = new Collection<InventoryItemAction>();
+			var actions = new Collection<InventoryItemAction>();
 
 			while (dataReader.Read())
 			{
-				var Action = new InventoryItemAction
+				var action = new InventoryItemAction
 				{
 					InventoryItemActionId = Convert.ToInt32(dataReader["inventoryItemActionId"]),
 					Name = Convert.ToString(dataReader["Name"]),
-					DefaultMaxCharge = string.IsNullOrEmpty(dataReader["DefaultMaxCharge"].ToString()) ? -1 : Convert.ToDecimal((dataReader["DefaultMaxCharge"].ToString())),
-					DefaultMinCharge = string.IsNullOrEmpty(dataReader["DefaultMinCharge"].ToString()) ? -1 : Convert.ToDecimal((dataReader["DefaultMinCharge"].ToString())),
+					DefaultMaxCharge = string.IsNullOrEmpty(dataReader["DefaultMaxCharge"].ToString()) ? -1 : Convert.ToDecimal(dataReader["DefaultMaxCharge"].ToString()),
+					DefaultMinCharge = string.IsNullOrEmpty(dataReader["DefaultMinCharge"].ToString()) ? -1 : Convert.ToDecimal(dataReader["DefaultMinCharge"].ToString()),
 					InventoryItemID = (dataReader.GetOrdinal("InventoryItemID") != -1) && (!string.IsNullOrEmpty(dataReader["InventoryItemID"].ToString())) ? Convert.ToInt32(dataReader["InventoryItemID"]) : -1
 				};
-				Actions.Add(Action);
+				actions.Add(action);
 			}
 
-			return Actions;
+			return actions;
 		}
 	}
 }

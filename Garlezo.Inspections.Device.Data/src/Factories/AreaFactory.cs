@@ -26,21 +26,21 @@ namespace Garlezo.Inspections.Device.Data.Factories
 
 		public static List<Area> ParseList(SqliteDataReader dataReader)
 		{
-			var Areas = new List<Area>();
+			var areas = new List<Area>();
 
 			while (dataReader.Read())
 			{
-				var Area = new Area
+				var area = new Area
 				{
 					Id = Convert.ToInt32(dataReader["areaId"]),
 					Name = Convert.ToString(dataReader["Name"]),
 					SiteId = Convert.ToInt32(dataReader["siteId"])
 				};
 
-				Areas.Add(Area);
+				areas.Add(area);
 			}
 
-			return Areas;
+			return areas;
 		}
 	}
 }

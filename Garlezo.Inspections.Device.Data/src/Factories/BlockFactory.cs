@@ -25,11 +25,11 @@ namespace Garlezo.Inspections.Device.Data.Factories
 
         public static List<Block> ParseList(SqliteDataReader dataReader)
         {
-            var Blocks = new List<Block>();
+            var blocks = new List<Block>();
 
             while (dataReader.Read())
             {
-                var Block = new Block
+                var block = new Block
                 {
                     Id = Convert.ToInt32(dataReader["blockId"]),
                     Name = Convert.ToString(dataReader["Name"]),
@@ -37,10 +37,10 @@ namespace Garlezo.Inspections.Device.Data.Factories
                     ParentId = Convert.ToInt32(dataReader["parentId"])
                 };
 
-                Blocks.Add(Block);
+                blocks.Add(block);
             }
 
-            return Blocks;
+            return blocks;
         }
     }
 }

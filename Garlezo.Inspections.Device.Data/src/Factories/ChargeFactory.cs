@@ -26,11 +26,11 @@ namespace Garlezo.Inspections.Device.Data.Factories
 
 		public static Collection<Charge> ParseList(SqliteDataReader dataReader)
 		{
-			var Charges = new Collection<Charge>();
+			var charges = new Collection<Charge>();
 			
 			while (dataReader.Read())
 			{
-				var Charge = new Charge
+				var charge = new Charge
 				                 {
 					                 Id = Guid.Parse(!string.IsNullOrEmpty(Convert.ToString(dataReader["ChargeId"])) ? Convert.ToString(dataReader["ChargeId"]) : Convert.ToString(Guid.Empty)),
 					                 Name =	!string.IsNullOrEmpty(Convert.ToString(dataReader["TaskName"])) ? Convert.ToString(dataReader["TaskName"]) : dataReader.HasColumn("ActionName") ? Convert.ToString(dataReader["ActionName"]) : string.Empty,
@@ -41,10 +41,10 @@ namespace Garlezo.Inspections.Device.Data.Factories
 				                 };
 				
 				
-				Charges.Add(Charge);
+				charges.Add(charge);
 			}
 
-			return Charges;
+			return charges;
 		}
 		
 		/// <summary>
@@ -53,11 +53,11 @@ namespace Garlezo.Inspections.Device.Data.Factories
 		/// </summary>
 		public static Collection<ChargeBasicDetails> ParseListBasicDetails(SqliteDataReader dataReader)
 		{
-			var Charges = new Collection<ChargeBasicDetails>();
+			var chargeDetailsList = new Collection<ChargeBasicDetails>();
 			
 			while (dataReader.Read())
 			{
-				var Charge = new ChargeBasicDetails
+				var chargeDetails = new ChargeBasicDetails
 				{
 					Id = Guid.Parse(!string.IsNullOrEmpty(Convert.ToString(dataReader["ChargeId"])) ? Convert.ToString(dataReader["ChargeId"]) : Convert.ToString(Guid.Empty)),
 					Name =	!string.IsNullOrEmpty(Convert.ToString(dataReader["ChargeName"])) ? Convert.ToString(dataReader["ChargeName"]) : string.Empty,
@@ -69,10 +69,10 @@ namespace Garlezo.Inspections.Device.Data.Factories
 				};
 				
 				
-				Charges.Add(Charge);
+				chargeDetailsList.Add(chargeDetails);
 			}
 
-			return Charges;
+			return chargeDetailsList;
 		}
 	}
 }

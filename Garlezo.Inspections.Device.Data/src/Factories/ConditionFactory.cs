@@ -27,11 +27,11 @@ namespace Garlezo.Inspections.Device.Data.Factories
 
 		public static Collection<Condition> ParseList(SqliteDataReader dataReader)
 		{
-			var Conditions = new Collection<Condition>();
+			var conditions = new Collection<Condition>();
 
 			while (dataReader.Read())
 			{
-				var Condition = new Condition
+				var condition = new Condition
 				{
 					OldConditionID = (dataReader.GetOrdinal("OldConditionID") != -1) ? Convert.ToInt32(dataReader["OldConditionID"]) : -1,
 					NewConditionID = (dataReader.GetOrdinal("NewConditionID") != -1) ? Convert.ToInt32(dataReader["NewConditionID"]) : -1,
@@ -48,10 +48,10 @@ namespace Garlezo.Inspections.Device.Data.Factories
 										? (dataReader.IsDBNull(dataReader.GetOrdinal("ConditionNote")) ? string.Empty : dataReader["ConditionNote"].ToString())
 										: string.Empty
 				};
-				Conditions.Add(Condition);
+				conditions.Add(condition);
 			}
 
-			return Conditions;
+			return conditions;
 		}
 	}
 }

@@ -25,11 +25,11 @@ namespace Garlezo.Inspections.Device.Data.Factories
 
         public static List<Inspection> ParseList(SqliteDataReader dataReader)
         {
-            var Inspections = new List<Inspection>();
+            var inspections = new List<Inspection>();
 
             while (dataReader.Read() == true)
             {
-                var Inspection = new Inspection
+                var inspection = new Inspection
                 {
                     Id = Convert.ToInt32(dataReader["inspectionId"]),
                     EndDate = string.IsNullOrEmpty(dataReader["endDate"].ToString()) ? (DateTime?)null : Convert.ToDateTime(dataReader["endDate"].ToString()),
@@ -41,17 +41,17 @@ namespace Garlezo.Inspections.Device.Data.Factories
                 // InspectionType keeps its default value.
                 if (dataReader.HasColumn("inspectionTypeId") == true && !string.IsNullOrEmpty(dataReader["inspectionTypeId"].ToString()))
                 {
-                    Inspection.InspectionType = new InspectionType
+                    inspection.InspectionType = new InspectionType
                     {
                         Id = Convert.ToInt32(dataReader["inspectionTypeId"]),
                         Name = dataReader["inspectionTypeName"].ToString()
                     };
                 }
                     
-                Inspections.Add(Inspection);
+                inspections.Add(inspection);
             }
 
-            return Inspections;
+            return inspections;
         }
     }
 }

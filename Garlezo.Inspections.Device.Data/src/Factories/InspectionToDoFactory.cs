@@ -24,11 +24,11 @@ namespace Garlezo.Inspections.Device.Data.Factories
 
         public static List<InspectionToDo> ParseList(SqliteDataReader dataReader)
         {
-			var InspectionToDos = new List<InspectionToDo>();
+			var inspectionToDos = new List<InspectionToDo>();
 
             while (dataReader.Read() == true)
             {
-				var InspectionToDo = new InspectionToDo
+				var inspectionToDo = new InspectionToDo
                 {
                     Id = Convert.ToInt32(dataReader["inspectionId"]),
                     ResidentialRoomId = Convert.ToInt32(dataReader["ResidentialRoomId"]),
@@ -36,9 +36,9 @@ namespace Garlezo.Inspections.Device.Data.Factories
                     AllocationId = Convert.ToInt32(dataReader["AllocationId"]),
                 };
 
-                InspectionToDos.Add(InspectionToDo);
+                inspectionToDos.Add(inspectionToDo);
             }
-			return InspectionToDos;
+			return inspectionToDos;
         }
     }
 }

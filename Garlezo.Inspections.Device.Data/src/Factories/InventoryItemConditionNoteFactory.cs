@@ -28,7 +28,7 @@ namespace Garlezo.Inspections.Device.Data.Factories
                 // A null room id, as the room of the other type has, gives 0. The other columns
                 // are converted without a DBNull check, so a null ConditionNoteId or ReviewId
                 // makes Guid.Parse throw and ends the whole list.
-                var inventoryItemCondition = new InventoryItemConditionNote()
+                var conditionNote = new InventoryItemConditionNote()
                                                  {
                                                      Id = System.Guid.Parse(System.Convert.ToString(dataReader["ConditionNoteId"])),
                                                      InventoryItemId = System.Convert.ToInt32(dataReader["InventoryItemId"]),
@@ -40,7 +40,7 @@ namespace Garlezo.Inspections.Device.Data.Factories
                                                      CreationUser = System.Convert.ToInt32(dataReader["CreationUser"]),
                                                      ReviewId = System.Guid.Parse(System.Convert.ToString(dataReader["ReviewId"])),
                                                  };
-                conditionNotes.Add(inventoryItemCondition);
+                conditionNotes.Add(conditionNote);
             }
 
             return conditionNotes;

@@ -15,8 +15,7 @@ namespace Garlezo.Inspections.Device.Data.Factories
             if (!dataReader.HasRows)
                 return new Domain.Message();
 
-            var messageList = ParseList(dataReader);
-            return messageList[0];
+            return ParseList(dataReader)[0];
         }
 
         /// <summary>
@@ -36,8 +35,8 @@ namespace Garlezo.Inspections.Device.Data.Factories
                     message.Id = Convert.ToInt32(dataReader["messageId"]);
                     message.ActivationDate = Convert.ToDateTime(dataReader["ActivationDate"]);
                     message.ExpirationDate = Convert.ToDateTime(dataReader["ExpirationDate"]);
-                    message.Title = Convert.ToString(dataReader["Title"].ToString());
-                    message.Text = Convert.ToString(dataReader["Text"].ToString());
+                    message.Title = dataReader["Title"].ToString();
+                    message.Text = dataReader["Text"].ToString();
                     message.Deleted = Convert.ToBoolean(dataReader["Deleted"].ToString());
                     messageList.Add(message);
                 }

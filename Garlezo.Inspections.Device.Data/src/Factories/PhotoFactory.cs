@@ -22,7 +22,7 @@ namespace Garlezo.Inspections.Device.Data.Factories
 
 	    public static Collection<Photo> ParseList(SqliteDataReader dataReader)
 		{
-			var Photos = new Collection<Photo>();
+			var photos = new Collection<Photo>();
 			while (dataReader.Read())
 			{
 				var photo = new Photo();
@@ -51,9 +51,9 @@ namespace Garlezo.Inspections.Device.Data.Factories
                 photo.Thumbnail = (byte[])dataReader["thumbnail"];
                 photo.Image = (byte[])dataReader["photo"];
 
-				Photos.Add(photo);
+				photos.Add(photo);
 			}
-			return Photos;
+			return photos;
 		}
 
         /// <summary>

@@ -58,7 +58,8 @@ namespace Garlezo.Inspections.Device.Data.Factories
         }
 
 		/// <summary>
-		/// ResidentialRoomId, BlockName, RoomName and DisplayOrder must be present and non-null.
+		/// ResidentialRoomId, BlockName, RoomName and DisplayOrder must be present, and
+		/// ResidentialRoomId and DisplayOrder non-null.
 		/// The other columns fall back to -1, empty text, false or the default Guid.
 		/// </summary>
 		public static List<Room> ParseList(SqliteDataReader dataReader){

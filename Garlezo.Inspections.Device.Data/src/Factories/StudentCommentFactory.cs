@@ -18,8 +18,7 @@ namespace Garlezo.Inspections.Device.Data.Factories
             {
                 return new Domain.StudentComment();
             }
-            var roomList = ParseList(dataReader);
-            return roomList[0];
+            return ParseList(dataReader)[0];
         }
 
         /// <summary>

@@ -17,8 +17,7 @@ namespace Garlezo.Inspections.Device.Data.Factories
             if (!dataReader.HasRows)
                 return new Domain.Task();
 
-            var taskList = ParseList(dataReader);
-            return taskList[0];
+            return ParseList(dataReader)[0];
         }
 
         public static Collection<Domain.Task> ParseList(SqliteDataReader dataReader)

@@ -14,8 +14,7 @@ namespace Garlezo.Inspections.Device.Data.Factories
             if (!dataReader.HasRows)
                 return new Domain.User();
 
-            var userList = ParseList(dataReader);
-            return userList[0];
+            return ParseList(dataReader)[0];
         }
 
         public static List<Domain.User> ParseList(SqliteDataReader dataReader)
