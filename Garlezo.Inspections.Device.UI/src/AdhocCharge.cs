@@ -236,7 +236,7 @@ namespace Garlezo.Inspections.Device.UI
         {
             // Reads the spinner position from the worker thread. An item with InventoryItemID 0
             // means no inventory item, so null is stored as the task's item.
-            InventoryItem item = new ObjectRef<InventoryItem>(items[spinner.SelectedItemPosition]).Value;
+            InventoryItem item = items[spinner.SelectedItemPosition];
 
             // The keyboard is hidden on the UI thread.
             InputMethodManager imm = (InputMethodManager)GetSystemService(InputMethodService);
@@ -320,7 +320,7 @@ namespace Garlezo.Inspections.Device.UI
         /// </summary>
         private void ApplyAction()
         {
-            InventoryItem item = new ObjectRef<InventoryItem>(items[spinner.SelectedItemPosition]).Value;
+            InventoryItem item = items[spinner.SelectedItemPosition];
 
             if (item.InventoryItemID == 0 && !string.IsNullOrEmpty(titleEditText.Text))
             {
@@ -481,7 +481,7 @@ namespace Garlezo.Inspections.Device.UI
             // shows the unit price. Example: quantity 3 at 2.50 shows £7.50.
             if (chargeQuantity > 1 && chargeValue > 0)
             {
-                chargeText.Text = currencySymbol + ((decimal)chargeQuantity * chargeValue).ToString("0.00");
+                chargeText.Text = currencySymbol + (chargeQuantity * chargeValue).ToString("0.00");
             }
             else
             {

@@ -85,7 +85,7 @@ namespace Garlezo.Inspections.Device.UI
       return bitmap;
     }
 
-    public string BitmapAs64BitEncodedString(Bitmap.CompressFormat format)
+    public string BitmapAsBase64String(Bitmap.CompressFormat format)
     {
       MemoryStream myMemStream = new MemoryStream();
 

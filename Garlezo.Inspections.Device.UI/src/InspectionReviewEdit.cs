@@ -129,7 +129,7 @@ namespace Garlezo.Inspections.Device.UI
             // FindViewById.
             SetContentView(Resource.Layout.inspection_review_edit);
 
-            // Ad hoc inspections load the review and room without their related data. The room
+            // Pre-arrival inspections load the review and room without their related data. The room
             // name replaces the student name, so the header and adapters show the room.
             if (inspectionTypeId == (int)InspectionTypeCode.PreArrival)
             {
@@ -367,7 +367,7 @@ namespace Garlezo.Inspections.Device.UI
             noteButton.SetBackgroundColor(Color.Rgb(59, 59, 59));
             noteButton.SetTextColor(Color.Rgb(237, 237, 237));
             selectedButtonId = noteButton.Id;
-            // For ad hoc inspections the note to the student cannot be edited.
+            // For pre-arrival inspections the note to the student cannot be edited.
             if (inspectionTypeId == (int)InspectionTypeCode.PreArrival)
             {
                 reportToStudentEditText.Enabled = false;

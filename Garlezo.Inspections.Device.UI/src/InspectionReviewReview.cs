@@ -421,7 +421,7 @@ namespace Garlezo.Inspections.Device.UI
                                                           reviewProvider.SetAsTenantPresent(reviewId, signature);
                                                       }
                                                       reviewProvider.SetAsCompleted(reviewId, allocationId, review.InspectionID, true, "");
-                                                      conditionProvider.PersistConditonData(reviewId, residentialRoomId);
+                                                      conditionProvider.PersistConditionData(reviewId, residentialRoomId);
                                                   });
             thd.Start();
 

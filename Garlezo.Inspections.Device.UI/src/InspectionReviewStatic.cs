@@ -158,7 +158,7 @@ namespace Garlezo.Inspections.Device.UI
 			{
 				review = reviewProvider.GetReviewOnlyById(reviewId);
 				review.Room = roomProvider.GetRoomOnlyById(residentialRoomId);
-				// For allocated inspections the name heading shows the room name instead of the
+				// For pre-arrival inspections the name heading shows the room name instead of the
 				// passed student name.
 				studentName = review.Room.Name;
 			}
@@ -270,7 +270,7 @@ namespace Garlezo.Inspections.Device.UI
 			
 			previousInspectionsText = (TextView)FindViewById(Resource.Id.PreviousInspectionsText);
 			previousInspectionsText.Click += new EventHandler(PreviousInspectionsTextClick);
-			// Gone rather than Invisible, so allocated inspections do not keep the link's space.
+			// Gone rather than Invisible, so pre-arrival inspections do not keep the link's space.
 			previousInspectionsText.Visibility = inspection.InspectionType.Id == (int)Inspection.InspectionTypes.PreArrival ? Android.Views.ViewStates.Gone : Android.Views.ViewStates.Visible;
 		}
 		
@@ -395,7 +395,7 @@ namespace Garlezo.Inspections.Device.UI
 
 		  selectedButtonId = noteButton.Id;
 
-		  // For allocated inspections only the staff note box can be edited.
+		  // For pre-arrival inspections only the staff note box can be edited.
 		  if(inspection.InspectionType.Id == (int)Inspection.InspectionTypes.PreArrival)
 		  {
 				reportToStudentEditText.Enabled = false;

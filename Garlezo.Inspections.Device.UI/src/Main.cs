@@ -443,7 +443,7 @@ namespace Garlezo.Inspections.Device.UI
             donePreArrivalListAdapter = new DonePreArrivalListAdapter(this, editText.Text, GetSortOrder(), GetSortDirection());
             donePreArrivalListView = (ListView) FindViewById(Resource.Id.donePreArrivalList);
             donePreArrivalListView.Adapter = donePreArrivalListAdapter;
-            donePreArrivalListView.ItemClick += DonePreArrivaListViewItemClick;
+            donePreArrivalListView.ItemClick += DonePreArrivalListViewItemClick;
             donePreArrivalListView.Visibility = ViewStates.Invisible;
         }
 
@@ -479,7 +479,7 @@ namespace Garlezo.Inspections.Device.UI
             // The pre-arrival button shows only when the provider reports valid pre-arrival
             // inspections. Otherwise it stays in the layout but is hidden.
             preArrivalInspectionsButton.Visibility = inspectionProvider.IsValidPreArrivalInspection() ? ViewStates.Visible : ViewStates.Invisible;
-            // This repeats the gravity already set at line 394.
+            // This repeats the gravity already set above.
             completedInspectionsButton.Gravity = GravityFlags.Left;
         }
 
@@ -499,10 +499,10 @@ namespace Garlezo.Inspections.Device.UI
 
             inspectionTypeAndCount = (TextView) FindViewById(Resource.Id.inspectionTypeAndCount);
             // dueListAdapter is read here, so BindLists must run before BindTextViews.
-            inspectionTypeAndCount.Text = $"{"Total Inspections Due: "}{Convert.ToString(dueListAdapter.Count)}";
+            inspectionTypeAndCount.Text = $"Total Inspections Due: {Convert.ToString(dueListAdapter.Count)}";
 
             academicYearText = (TextView)FindViewById(Resource.Id.academicYearText);
-            academicYearText.Text = $"{"Academic Year: "}{academicYear.Name}";
+            academicYearText.Text = $"Academic Year: {academicYear.Name}";
 
             duePreArrivalTextView = (TextView) FindViewById(Resource.Id.duePreArrivalTextView);
             duePreArrivalTextView.Click += DuePreArrivalTextViewClick;
@@ -629,7 +629,7 @@ namespace Garlezo.Inspections.Device.UI
             var allButLayoutPreArrival = (LinearLayout) FindViewById(Resource.Id.allButPreArrival);
             allButLayoutPreArrival.Visibility = ViewStates.Invisible;
 
-            inspectionTypeAndCount.Text = $"{"Total Inspections Due: "}{Convert.ToString(dueListAdapter.Count)}";
+            inspectionTypeAndCount.Text = $"Total Inspections Due: {Convert.ToString(dueListAdapter.Count)}";
 
             // Clearing the text does not rebuild the visible list or remove the stored
             // "SearchFilter".
@@ -711,7 +711,7 @@ namespace Garlezo.Inspections.Device.UI
             var allButLayoutPreArrival = (LinearLayout) FindViewById(Resource.Id.allButPreArrival);
             allButLayoutPreArrival.Visibility = ViewStates.Invisible;
 
-            inspectionTypeAndCount.Text = $"{"Total Adhoc Inspections: "}{Convert.ToString(adhocListAdapter.Count)}";
+            inspectionTypeAndCount.Text = $"Total Adhoc Inspections: {Convert.ToString(adhocListAdapter.Count)}";
 
             editText.Text = string.Empty;
             sortDirectionImage.Enabled = true;
@@ -781,7 +781,7 @@ namespace Garlezo.Inspections.Device.UI
             var allButLayoutPreArrival = (LinearLayout) FindViewById(Resource.Id.allButPreArrival);
             allButLayoutPreArrival.Visibility = ViewStates.Invisible;
 
-            inspectionTypeAndCount.Text = $"{"Total Completed Inspections: "}{Convert.ToString(completedListAdapter.Count)}";
+            inspectionTypeAndCount.Text = $"Total Completed Inspections: {Convert.ToString(completedListAdapter.Count)}";
 
             editText.Text = string.Empty;
             sortDirectionImage.Enabled = true;
@@ -983,23 +983,22 @@ namespace Garlezo.Inspections.Device.UI
 
         private void OpenListViewItemClick(object sender, AdapterView.ItemClickEventArgs e)
         {
-            // Open-list items wrap a room. The item's own Id is sent as reviewId, and the room
-            // values come from its Room property. A local variable is used here instead of the
-            // room field.
-            var room = openListAdapter.GetItemAtPosition(e.Position);
+            // Open-list items are reviews. The review's Id is sent as reviewId, and the room
+            // values come from its Room property.
+            var review = openListAdapter.GetItemAtPosition(e.Position);
 
             AndHUD.Shared.Show(this, "Opening Inspection", -1, MaskType.Clear);
             new Thread(() =>
             {
                 var intent = new Intent();
-                intent.PutExtra("reviewId", $"{room.Id}");
-                intent.PutExtra("residentialRoomId", room.Room.Id);
-                intent.PutExtra("allocationId", room.Room.AllocationId);
-                intent.PutExtra("studentId", room.Room.StudentId);
+                intent.PutExtra("reviewId", $"{review.Id}");
+                intent.PutExtra("residentialRoomId", review.Room.Id);
+                intent.PutExtra("allocationId", review.Room.AllocationId);
+                intent.PutExtra("studentId", review.Room.StudentId);
                 intent.PutExtra("academicYear", academicYear.Name);
-                intent.PutExtra("studentName", room.Room.StudentName);
+                intent.PutExtra("studentName", review.Room.StudentName);
                 intent.PutExtra("academicYearId", academicYear.Id);
-                intent.PutExtra("inspectionId", room.Room.InspectionId);
+                intent.PutExtra("inspectionId", review.Room.InspectionId);
                 intent.AddFlags(ActivityFlags.NewTask);
                 intent.SetClass(this, typeof(InspectionReviewStatic));
                 StartActivity(intent);
@@ -1026,16 +1025,16 @@ namespace Garlezo.Inspections.Device.UI
         {
             // Completed entries open a read-only summary, so only the review, room and student are
             // passed.
-            var adhocRoom = completedListAdapter.GetItemAtPosition(e.Position);
+            var review = completedListAdapter.GetItemAtPosition(e.Position);
 
             AndHUD.Shared.Show(this, "Opening Inspection", -1, MaskType.Clear);
             new Thread(() =>
             {
                 var intent = new Intent();
-                intent.PutExtra("reviewId", $"{adhocRoom.Id}");
-                intent.PutExtra("residentialRoomId", adhocRoom.Room.Id);
-                intent.PutExtra("studentId", adhocRoom.Room.StudentId);
-                intent.PutExtra("studentName", adhocRoom.Room.StudentName);
+                intent.PutExtra("reviewId", $"{review.Id}");
+                intent.PutExtra("residentialRoomId", review.Room.Id);
+                intent.PutExtra("studentId", review.Room.StudentId);
+                intent.PutExtra("studentName", review.Room.StudentName);
                 intent.AddFlags(ActivityFlags.NewTask);
                 intent.SetClass(this, typeof(PreviousInspectionSummary));
                 StartActivity(intent);
@@ -1161,7 +1160,7 @@ namespace Garlezo.Inspections.Device.UI
             // the current filter and sort, even for a list that was hidden.
             RefreshLists(editText.Text, this.GetSortDirection(), true);
 
-            inspectionTypeAndCount.Text = $"{"Total Inspections Due: "}{Convert.ToString(dueListAdapter.Count)}";
+            inspectionTypeAndCount.Text = $"Total Inspections Due: {Convert.ToString(dueListAdapter.Count)}";
             dueListView.Visibility = ViewStates.Visible;
             openListView.Visibility = ViewStates.Invisible;
             overdueListView.Visibility = ViewStates.Invisible;
@@ -1174,7 +1173,7 @@ namespace Garlezo.Inspections.Device.UI
 
             RefreshLists(editText.Text, this.GetSortDirection(), true);
 
-            inspectionTypeAndCount.Text = $"{"Total Overdue Inspections: "}{Convert.ToString(overdueListAdapter.Count)}";
+            inspectionTypeAndCount.Text = $"Total Overdue Inspections: {Convert.ToString(overdueListAdapter.Count)}";
             dueListView.Visibility = ViewStates.Invisible;
             openListView.Visibility = ViewStates.Invisible;
             overdueListView.Visibility = ViewStates.Visible;
@@ -1187,7 +1186,7 @@ namespace Garlezo.Inspections.Device.UI
 
             RefreshLists(editText.Text, this.GetSortDirection(), true);
 
-            inspectionTypeAndCount.Text = $"{"Total Open Inspections: "}{Convert.ToString(openListAdapter.Count)}";
+            inspectionTypeAndCount.Text = $"Total Open Inspections: {Convert.ToString(openListAdapter.Count)}";
             openListView.Visibility = ViewStates.Visible;
             overdueListView.Visibility = ViewStates.Invisible;
             dueListView.Visibility = ViewStates.Invisible;
@@ -1400,7 +1399,7 @@ namespace Garlezo.Inspections.Device.UI
             deviceNameTextView.Text = $"Device Name: {configurationProvider.GetConfiguration("DeviceName", null)}";
 
             syncServiceUrlTextView = (TextView) infoDialog.FindViewById(Resource.Id.syncServiceUrlTextView);
-            syncServiceUrlTextView.Text = $"{"Sync Service URL: "}{syncUrl.GetSyncUrl(Resources, configurationProvider)}";
+            syncServiceUrlTextView.Text = $"Sync Service URL: {syncUrl.GetSyncUrl(Resources, configurationProvider)}";
 
             appVersionTextView = (TextView) infoDialog.FindViewById(Resource.Id.appVersionTextView);
             // The version shown is the executing assembly's version.
@@ -1472,7 +1471,7 @@ namespace Garlezo.Inspections.Device.UI
 
             // The header counts only the due pre-arrival list, which is the sub-list shown on
             // entry.
-            inspectionTypeAndCount.Text = $"{"Total Pre-Arrival Inspections Due: "}{Convert.ToString(duePreArrivalListAdapter.Count)}";
+            inspectionTypeAndCount.Text = $"Total Pre-Arrival Inspections Due: {Convert.ToString(duePreArrivalListAdapter.Count)}";
 
             editText.Text = string.Empty;
             sortDirectionImage.Enabled = true;
@@ -1490,7 +1489,7 @@ namespace Garlezo.Inspections.Device.UI
             // and counted.
             RefreshLists(editText.Text, this.GetSortDirection(), false, true);
 
-            inspectionTypeAndCount.Text = $"{"Total Pre-Arrival Inspections Due: "}{Convert.ToString(duePreArrivalListAdapter.Count)}";
+            inspectionTypeAndCount.Text = $"Total Pre-Arrival Inspections Due: {Convert.ToString(duePreArrivalListAdapter.Count)}";
             openPreArrivalListView.Visibility = ViewStates.Invisible;
             donePreArrivalListView.Visibility = ViewStates.Invisible;
             duePreArrivalListView.Visibility = ViewStates.Visible;
@@ -1503,7 +1502,7 @@ namespace Garlezo.Inspections.Device.UI
 
             RefreshLists(editText.Text, this.GetSortDirection(), false, true);
 
-            inspectionTypeAndCount.Text = $"{"Total Pre-Arrival Inspections Open: "}{Convert.ToString(openPreArrivalListAdapter.Count)}";
+            inspectionTypeAndCount.Text = $"Total Pre-Arrival Inspections Open: {Convert.ToString(openPreArrivalListAdapter.Count)}";
             duePreArrivalListView.Visibility = ViewStates.Invisible;
             donePreArrivalListView.Visibility = ViewStates.Invisible;
             openPreArrivalListView.Visibility = ViewStates.Visible;
@@ -1516,7 +1515,7 @@ namespace Garlezo.Inspections.Device.UI
 
             RefreshLists(editText.Text, this.GetSortDirection(), false, true);
 
-            inspectionTypeAndCount.Text = $"{"Total Pre-Arrival Inspections Completed: "}{Convert.ToString(donePreArrivalListAdapter.Count)}";
+            inspectionTypeAndCount.Text = $"Total Pre-Arrival Inspections Completed: {Convert.ToString(donePreArrivalListAdapter.Count)}";
             duePreArrivalListView.Visibility = ViewStates.Invisible;
             openPreArrivalListView.Visibility = ViewStates.Invisible;
             donePreArrivalListView.Visibility = ViewStates.Visible;
@@ -1544,7 +1543,7 @@ namespace Garlezo.Inspections.Device.UI
             }).Start();
         }
 
-        private void DonePreArrivaListViewItemClick(object sender, AdapterView.ItemClickEventArgs e)
+        private void DonePreArrivalListViewItemClick(object sender, AdapterView.ItemClickEventArgs e)
         {
             room = donePreArrivalListAdapter.GetItemAtPosition(e.Position);
 

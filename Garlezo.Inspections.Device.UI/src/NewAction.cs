@@ -92,11 +92,11 @@ namespace Garlezo.Inspections.Device.UI
             configurationProvider = new ConfigurationProvider();
 
 			//Establish what currency symbol to use
-            String somecurrencySymbol = configurationProvider.GetConfiguration("CurrencySymbol");
+            String configuredCurrencySymbol = configurationProvider.GetConfiguration("CurrencySymbol");
             // Falls back to the pound sign when no currency symbol is configured.
-            if (!String.IsNullOrEmpty(somecurrencySymbol))
+            if (!String.IsNullOrEmpty(configuredCurrencySymbol))
             {
-                currencySymbol = somecurrencySymbol;
+                currencySymbol = configuredCurrencySymbol;
             }
         }
 
@@ -592,9 +592,8 @@ namespace Garlezo.Inspections.Device.UI
         void DoNotChargeClick (object sender, EventArgs e)
         {
             chargeText.Text = currencySymbol+ "0.00";
-            // default(int) is 0, which converts to a zero decimal charge; quantity is left as it
-            // was.
-            chargeValue = default(int);
+            // Quantity is left as it was.
+            chargeValue = 0m;
         }
 
         private void DisplayCharge ()

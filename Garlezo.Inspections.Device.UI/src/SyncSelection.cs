@@ -153,24 +153,24 @@ namespace Garlezo.Inspections.Device.UI
                     // Runs after the copy so the stripping works on the sync file and leaves the
                     // live database intact.
                     new DatabaseProvider().StripDataForSync();
-                    var testfile = new System.IO.FileStream(databasePath, System.IO.FileMode.Open);
-                    if (testfile.Length == 0)
+                    var syncFile = new System.IO.FileStream(databasePath, System.IO.FileMode.Open);
+                    if (syncFile.Length == 0)
                     {
-                        testfile.Close();
+                        syncFile.Close();
                         Log.Info("Session", "Upload Completed");
                         databaseHash = new byte[0];
                         return string.Empty;
                     }
 
-                    var buffer = new byte[testfile.Length];
+                    var buffer = new byte[syncFile.Length];
                     // The whole file is read in a single call into one buffer, so files larger
                     // than int.MaxValue bytes are not supported.
-                    testfile.Read(buffer, 0, Convert.ToInt32(testfile.Length));
-                    testfile.Close();
+                    syncFile.Read(buffer, 0, Convert.ToInt32(syncFile.Length));
+                    syncFile.Close();
                     converted = Convert.ToBase64String(buffer);
 
-                    var hash = MD5.Create();
-                    databaseHash = hash.ComputeHash(buffer);
+                    var md5 = MD5.Create();
+                    databaseHash = md5.ComputeHash(buffer);
                 }
                 else
                 {
@@ -681,14 +681,14 @@ namespace Garlezo.Inspections.Device.UI
             var ok = false;
             var localPath = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), "Inspections.s3db");
 
-            var cipher = Convert.FromBase64String(this.sync.StartSendNewDatabase(this.sessionId.Value, this.deviceId, out hash));
+            var databaseBytes = Convert.FromBase64String(this.sync.StartSendNewDatabase(this.sessionId.Value, this.deviceId, out hash));
 
-            var hashTest = MD5.Create();
-            var testHash = hashTest.ComputeHash(cipher);
+            var md5 = MD5.Create();
+            var databaseHash = md5.ComputeHash(databaseBytes);
             // The file is written only when the MD5 of the decoded bytes matches the hash the
             // server sent; on a mismatch nothing is written, the local database is kept and false
             // is returned.
-            if (testHash.SequenceEqual(hash))
+            if (databaseHash.SequenceEqual(hash))
             {
                 if (System.IO.File.Exists(localPath))
                 {
@@ -705,8 +705,8 @@ namespace Garlezo.Inspections.Device.UI
                     }
                 }
 
-                var fileStream = System.IO.File.Create(localPath, cipher.Length);
-                fileStream.Write(cipher, 0, cipher.Length);
+                var fileStream = System.IO.File.Create(localPath, databaseBytes.Length);
+                fileStream.Write(databaseBytes, 0, databaseBytes.Length);
                 fileStream.Close();
                 ok = true;
             }
@@ -873,7 +873,7 @@ namespace Garlezo.Inspections.Device.UI
 
         /// <summary>
         /// Returns a growing run of dots for the progress label. Every tenth call, dotCount steps
-        /// through 1 to 7 and then wraps to 0; for example, dotCount 3 gives 6 characters, " . . ".
+        /// through 1 to 7 and then wraps to 0; for example, dotCount 3 gives 6 characters, " . . .".
         /// </summary>
         private string GetDots(int dotIteration)
         {

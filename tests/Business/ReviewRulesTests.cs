@@ -75,7 +75,7 @@ INSERT INTO InspectionsToDo (InspectionId, InspectionTypeId, AllocationId, Resid
 			var reviewId = StartReview();
 			conditions.CreateInventoryItemConditionHistory(RoomType.Residential, 30, reviewId, 7, 1, 5);
 
-			conditions.PersistConditonData(reviewId, 30);
+			conditions.PersistConditionData(reviewId, 30);
 
 			Assert.Equal(5L, TestDatabase.Scalar("SELECT conditionId FROM InventoryItemCondition WHERE residentialRoomId = 30 AND inventoryItemId = 7"));
 		}

@@ -23,7 +23,7 @@ namespace Garlezo.Inspections.Device.Business.Interfaces
 
         Collection<Condition> GetConditionsByReviewId(Guid reviewID);
 
-        void PersistConditonData(Guid reviewId, int residentialRoomId);
+        void PersistConditionData(Guid reviewId, int residentialRoomId);
 
         void SaveConditionNote(InventoryItem item, Domain.Enums.RoomType roomType, int roomId, string note);
 

@@ -109,7 +109,7 @@ namespace Garlezo.Inspections.Device.Business.Providers
         /// Residential room first, then every communal room in its room group, all from the same
         /// review.
         /// </summary>
-        public void PersistConditonData(System.Guid reviewId, int residentialRoomId)
+        public void PersistConditionData(System.Guid reviewId, int residentialRoomId)
         {
             PersistInventoryItemConditionForFutureReviews(
                 reviewId,
