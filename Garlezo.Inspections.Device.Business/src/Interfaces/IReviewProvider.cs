@@ -15,7 +15,7 @@ namespace Garlezo.Inspections.Device.Business.Interfaces
         /// inspections need not pass it.
         /// </summary>
         Guid SetupNewReview(DateTime startDate, int inspectionId, int allocationId, int inspectedByUserId,
-            int residentialRoomid, int academicYear, bool isAdHocInspection = false);
+            int residentialRoomId, int academicYearId, bool isAdHocInspection = false);
 
         List<Review> GetCompletedReviewsFiltered(string filter);
 

@@ -14,11 +14,11 @@ namespace Garlezo.Inspections.Device.Business.Providers
     {
         /// <summary>
         /// The parameter order differs from the connector's: isAdHocInspection moves ahead of
-        /// residentialRoomid and academicYear.
+        /// residentialRoomId and academicYearId.
         /// </summary>
-        public Guid SetupNewReview(DateTime startDate, int inspectionId, int allocationId, int inspectedByUserId, int residentialRoomid, int academicYear, bool isAdHocInspection = false)
+        public Guid SetupNewReview(DateTime startDate, int inspectionId, int allocationId, int inspectedByUserId, int residentialRoomId, int academicYearId, bool isAdHocInspection = false)
         {
-            return ReviewConnector.SetupNewReview(startDate, inspectionId, allocationId, inspectedByUserId, isAdHocInspection, residentialRoomid, academicYear);
+            return ReviewConnector.SetupNewReview(startDate, inspectionId, allocationId, inspectedByUserId, isAdHocInspection, residentialRoomId, academicYearId);
         }
 
         public List<Review> GetCompletedReviewsFiltered(string filter)

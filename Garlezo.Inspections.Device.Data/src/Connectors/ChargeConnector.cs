@@ -430,9 +430,9 @@ namespace Garlezo.Inspections.Device.Data.Connectors
                         var selectStatement = string.Empty;
                         dbConnection.Open();
 
-                        // For any inspection type other than 3, tasks from communal rooms are
+                        // For any inspection type other than ad hoc, tasks from communal rooms are
                         // added to the review's own tasks.
-                        if (inspectionTypeId != 3)
+                        if (inspectionTypeId != (int)Inspection.InspectionTypes.AdHoc)
                         {
                             // The column aliased ChargeId holds c.taskId, not the charge id. It is
                             // null when the task has no charge.

@@ -77,9 +77,7 @@ namespace Garlezo.Inspections.Device.Data.Connectors
 				}
 			}
 
-			var conditionsFallback = new Collection<Condition>();
-
-			return conditionsFallback;
+			return new Collection<Condition>();
 		}
 
 		/// <summary>
@@ -518,15 +516,13 @@ namespace Garlezo.Inspections.Device.Data.Connectors
 				}
 			}
 
-			var conditionsFallback = new Collection<Condition>();
-
-			return conditionsFallback;
+			return new Collection<Condition>();
 		}
 
 		/// <summary>
-		/// Residentials the review inventory item has condition.
+		/// Whether the review holds a condition for the inventory item in the residential room.
 		/// </summary>
-		/// <returns><c>true</c>, if review inventory item has condition was residentialed, <c>false</c> otherwise.</returns>
+		/// <returns><c>true</c> if the review holds one, <c>false</c> otherwise.</returns>
 		/// <param name="residentialRoomId">Residential room identifier.</param>
 		/// <param name="reviewId">Review identifier.</param>
 		/// <param name="inventoryItemId">Inventory item identifier.</param>
@@ -595,9 +591,9 @@ namespace Garlezo.Inspections.Device.Data.Connectors
 		}
 
 		/// <summary>
-		/// Communals the review inventory item has condition.
+		/// Whether the review holds a condition for the inventory item in the communal room.
 		/// </summary>
-		/// <returns><c>true</c>, if review inventory item has condition was communaled, <c>false</c> otherwise.</returns>
+		/// <returns><c>true</c> if the review holds one, <c>false</c> otherwise.</returns>
 		/// <param name="communalRoomId">Communal room identifier.</param>
 		/// <param name="reviewId">Review identifier.</param>
 		/// <param name="inventoryItemId">Inventory item identifier.</param>
@@ -662,9 +658,9 @@ namespace Garlezo.Inspections.Device.Data.Connectors
 		}
 
 		/// <summary>
-		/// Communals the inventory item has condition.
+		/// Whether the inventory item in the communal room has a condition.
 		/// </summary>
-		/// <returns><c>true</c>, if inventory item has condition was communaled, <c>false</c> otherwise.</returns>
+		/// <returns><c>true</c> if it has one, <c>false</c> otherwise.</returns>
 		/// <param name="communalRoomId">Communal room identifier.</param>
 		/// <param name="inventoryItemId">Inventory item identifier.</param>
 		public static bool CommunalInventoryItemHasCondition(int communalRoomId, int inventoryItemId)
@@ -730,9 +726,9 @@ namespace Garlezo.Inspections.Device.Data.Connectors
 		}
 
 		/// <summary>
-		/// Residentials the inventory item has condition.
+		/// Whether the inventory item in the residential room has a condition.
 		/// </summary>
-		/// <returns><c>true</c>, if inventory item has condition was residentialed, <c>false</c> otherwise.</returns>
+		/// <returns><c>true</c> if it has one, <c>false</c> otherwise.</returns>
 		/// <param name="residentialRoomId">Residential room identifier.</param>
 		/// <param name="inventoryItemId">Inventory item identifier.</param>
 		public static bool ResidentialInventoryItemHasCondition(int residentialRoomId, int inventoryItemId)
@@ -1154,7 +1150,7 @@ namespace Garlezo.Inspections.Device.Data.Connectors
 		public static Condition GetByInventoryItemIdRoomId(int inventoryItemId, RoomType roomType, int roomId)
 		{
 			// This stays default(Condition) until a query has run and been parsed.
-			Condition inventoryItem = default(Condition);
+			Condition condition = default(Condition);
 
 			var i = 0;
 
@@ -1186,7 +1182,7 @@ namespace Garlezo.Inspections.Device.Data.Connectors
 								{
 									// ConditionFactory.Parse reads the aliased columns
 									// InventoryItemID, InventoryItemName and ConditionNote.
-									inventoryItem = ConditionFactory.Parse(theReader);
+									condition = ConditionFactory.Parse(theReader);
 
 									theReader.Close();
 								}
@@ -1206,7 +1202,7 @@ namespace Garlezo.Inspections.Device.Data.Connectors
 
 								using (var theReader = theCommand.ExecuteReader())
 								{
-									inventoryItem = ConditionFactory.Parse(theReader);
+									condition = ConditionFactory.Parse(theReader);
 
 									theReader.Close();
 								}
@@ -1216,7 +1212,7 @@ namespace Garlezo.Inspections.Device.Data.Connectors
 						theConnection.Close();
 					}
 
-					return inventoryItem;
+					return condition;
 				}
 				catch
 				{
@@ -1236,7 +1232,7 @@ namespace Garlezo.Inspections.Device.Data.Connectors
 				}
 			}
 
-			return inventoryItem;
+			return condition;
 		}
 
 		/// <summary>
@@ -1315,9 +1311,7 @@ namespace Garlezo.Inspections.Device.Data.Connectors
 				}
 			}
 
-			var conditionsFallback = new Collection<Condition>();
-
-			return conditionsFallback;
+			return new Collection<Condition>();
 		}
 
 		#endregion

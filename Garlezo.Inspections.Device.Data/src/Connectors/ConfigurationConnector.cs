@@ -12,10 +12,9 @@ namespace Garlezo.Inspections.Device.Data.Connectors {
 	/// </summary>
 	public class ConfigurationConnector : DataConnector {
 		public static string GetConfiguration(String settingName) {
-			String query = String.Empty;
-			// Only the fourth failure (i == 3) is rethrown; earlier ones are swallowed, so a
-			// missing setting and a transient error on an earlier attempt both end up as a retry,
-			// not an exception.
+			String settingValue = String.Empty;
+			// Only the fourth failure (i == 3) is rethrown; earlier ones are swallowed and retried.
+			// A missing setting is no failure: no row is read and String.Empty is returned.
 			for (var i = 0; i < 4; i++) {
 				try {
 					using (var connection = new SqliteConnection(ConnectionString)) {
@@ -25,13 +24,13 @@ namespace Garlezo.Inspections.Device.Data.Connectors {
 							command.Parameters.AddWithValue("SettingName", settingName);
 							using (var reader = command.ExecuteReader()) {
 								if (reader.Read())
-									query = string.IsNullOrEmpty(reader["Value"].ToString()) ? string.Empty : reader["Value"].ToString();
+									settingValue = string.IsNullOrEmpty(reader["Value"].ToString()) ? string.Empty : reader["Value"].ToString();
 								reader.Close();
 							}
 						}
 						connection.Close();
 					}
-					return query;
+					return settingValue;
 				}
 				catch (Exception) {
 					if (i == 3)
@@ -39,7 +38,7 @@ namespace Garlezo.Inspections.Device.Data.Connectors {
 					Thread.Sleep(500);
 				}
 			}
-			return query;
+			return settingValue;
 		}
 
 		public static void InsertConfigurationValue(string name, string value) {

@@ -11,11 +11,11 @@ namespace Garlezo.Inspections.Device.Data.Connectors {
 		/// database behind ConnectionString.
 		/// </summary>
 		public static void StripDataForSync() {
-			var dbSqliteCon = $"Data Source={Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "InspectionsForSync.s3db")}; Pooling=True;Max Pool Size=100;";
+			var connectionString = $"Data Source={Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "InspectionsForSync.s3db")}; Pooling=True;Max Pool Size=100;";
 
 			for (var i = 0; i < 4; i++) {
 				try {
-					using (var sqliteConnection = new SqliteConnection(dbSqliteCon)) {
+					using (var sqliteConnection = new SqliteConnection(connectionString)) {
 						sqliteConnection.Open();
 
 						// This must run before the custom actions are deleted below, otherwise the

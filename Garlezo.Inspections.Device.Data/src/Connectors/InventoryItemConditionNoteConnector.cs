@@ -130,11 +130,11 @@ namespace Garlezo.Inspections.Device.Data.Connectors
         {
             // Only a column name chosen from two fixed strings is spliced into the SQL; the room
             // id itself still goes in as a parameter.
-            var parameter = roomType == RoomType.Communal ? "CommunalRoomId" : "ResidentialRoomId";
+            var roomColumn = roomType == RoomType.Communal ? "CommunalRoomId" : "ResidentialRoomId";
             var sql = "SELECT ConditionNoteId, " +
                               "InventoryItemId, ResidentialRoomId, CommunalRoomId, Note, Published, CreationDate, CreationUser, ReviewId " +
                       "FROM InventoryItemConditionNote " +
-                      $"WHERE InventoryItemId = @InventoryItemId AND {parameter} = @RoomId AND IsDeleted = 0 ORDER BY CreationDate DESC";
+                      $"WHERE InventoryItemId = @InventoryItemId AND {roomColumn} = @RoomId AND IsDeleted = 0 ORDER BY CreationDate DESC";
 
             for (var attempt = 0; attempt < 4; attempt++)
             {
@@ -151,9 +151,9 @@ namespace Garlezo.Inspections.Device.Data.Connectors
 
                             using (var reader = command.ExecuteReader())
                             {
-                                var InventoryItemConditionNotes = InventoryItemConditionNoteFactory.ParseList(reader);
+                                var conditionNotes = InventoryItemConditionNoteFactory.ParseList(reader);
                                 reader.Close();
-                                return InventoryItemConditionNotes;
+                                return conditionNotes;
                             }
                         }
                     }

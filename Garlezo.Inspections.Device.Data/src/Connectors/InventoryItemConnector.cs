@@ -388,10 +388,8 @@ namespace Garlezo.Inspections.Device.Data.Connectors
         /// The three queries are combined with UNION, which removes duplicate values, and are
         /// ordered highest first, so the factory presumably reads the largest count.
         /// </summary>
-        public static string GetNumberInRoomString(int roomId, int inventoryTemplateId, int inventoryItemId, string itemName, bool shortOnly)
+        public static string GetNumberInRoomString(int roomId, int inventoryTemplateItemId, int inventoryItemId, string itemName, bool shortOnly)
         {
-            // Despite the parameter name, the template id is compared against
-            // InventoryTemplateItemId, not a template's own id.
             const string sql = "SELECT NumberInRoom FROM InventoryTemplateItem " +
             "WHERE InventoryTemplateItemId=@InventoryTemplateId AND InventoryItemId=@InventoryItemId " +
             "UNION " +
@@ -413,7 +411,7 @@ namespace Garlezo.Inspections.Device.Data.Connectors
 
                         using (var command = new SqliteCommand(sql, connection))
                         {
-                            command.Parameters.AddWithValue("InventoryTemplateId", inventoryTemplateId);
+                            command.Parameters.AddWithValue("InventoryTemplateId", inventoryTemplateItemId);
                             command.Parameters.AddWithValue("InventoryItemId", inventoryItemId);
                             command.Parameters.AddWithValue("RoomId", roomId);
 

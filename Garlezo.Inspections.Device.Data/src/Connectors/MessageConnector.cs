@@ -41,8 +41,7 @@ namespace Garlezo.Inspections.Device.Data.Connectors
                         // Activation is checked against tomorrow's date, so messages set to start
                         // tomorrow are already shown today. Expiry is checked against today, so a
                         // message stays visible through its expiry day.
-                        var tomorrow = DateTime.Now.AddDays(1);
-                        string tomorrowDate = tomorrow.Date.ToString("yyyy-MM-dd");
+                        string tomorrowDate = DateTime.Now.AddDays(1).Date.ToString("yyyy-MM-dd");
                         string todayDate = DateTime.Now.Date.ToString("yyyy-MM-dd");
 
                         using (var getMessagesCommand = new SqliteCommand(sql, connection))

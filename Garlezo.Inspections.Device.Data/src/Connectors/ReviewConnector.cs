@@ -15,7 +15,7 @@ namespace Garlezo.Inspections.Device.Data.Connectors
 	public class ReviewConnector : DataConnector
 	{
 		public static Guid SetupNewReview(DateTime startDate, int inspectionId, int allocationId, int inspectedByUserId, 
-			bool isAdHocInspection, int residentialRoomid, int academicYear)
+			bool isAdHocInspection, int residentialRoomId, int academicYearId)
 		{
 			var ret = Guid.Empty;
 
@@ -25,16 +25,16 @@ namespace Garlezo.Inspections.Device.Data.Connectors
 			{
 				try
 				{
-					using (SqliteConnection Connection = new SqliteConnection(ConnectionString))
+					using (SqliteConnection connection = new SqliteConnection(ConnectionString))
 					{
-						Connection.Open();
+						connection.Open();
 
 						// The new Review starts open, not completed, unsynced, and with no tenant
 						// present. Only the id, dates and keys come from the caller. Both statements
 						// share a transaction, so a failed attempt leaves no Review row behind.
-						using (SqliteTransaction transaction = Connection.BeginTransaction())
+						using (SqliteTransaction transaction = connection.BeginTransaction())
 						using (SqliteCommand command = new SqliteCommand("INSERT INTO Review (reviewId, startDate, inspectionId, allocationId, isCompleted, isOpen, isAdHoc, tennantPresent, inspectedByUserId, isSynced, residentialRoomid, academicYearId) " +
-										"VALUES (@reviewId, @startDate, @inspectionId, @allocationId, 0, 1, @isAdHocInspection, 0, @inspectedByUserId, 0, @residentialRoomid, @academicYearId);", Connection))
+										"VALUES (@reviewId, @startDate, @inspectionId, @allocationId, 0, 1, @isAdHocInspection, 0, @inspectedByUserId, 0, @residentialRoomid, @academicYearId);", connection))
 						{
 							// A fresh id is generated on every attempt, so the id returned is the
 							// one from the attempt that succeeded.
@@ -48,8 +48,8 @@ namespace Garlezo.Inspections.Device.Data.Connectors
 							// bool.
 							command.Parameters.AddWithValue("IsAdhocInspection", isAdHocInspection ? "1" : "0");
 							command.Parameters.AddWithValue("InspectedByUserId", inspectedByUserId);
-							command.Parameters.AddWithValue("residentialRoomid", residentialRoomid);
-							command.Parameters.AddWithValue("academicYearId", academicYear);
+							command.Parameters.AddWithValue("residentialRoomid", residentialRoomId);
+							command.Parameters.AddWithValue("academicYearId", academicYearId);
 							command.ExecuteNonQuery();
 							command.Parameters.Clear();
 							// The matching to-do row is pointed at the new review after the Review
@@ -67,7 +67,7 @@ namespace Garlezo.Inspections.Device.Data.Connectors
 							command.ExecuteNonQuery();
 							transaction.Commit();
 						}
-						Connection.Close();
+						connection.Close();
 						return ret;
 					}
 				}
@@ -99,11 +99,11 @@ namespace Garlezo.Inspections.Device.Data.Connectors
 			{
 				try
 				{
-					using (SqliteConnection Connection = new SqliteConnection(ConnectionString))
+					using (SqliteConnection connection = new SqliteConnection(ConnectionString))
 					{
 
 						List<Domain.Entities.Review> ret;
-						Connection.Open();
+						connection.Open();
 
 						using (SqliteCommand cmdSelect = new SqliteCommand("SELECT " +
 							"a.allocationId AS AllocationID, r.residentialRoomId AS ResidentialRoomID, " +
@@ -116,7 +116,7 @@ namespace Garlezo.Inspections.Device.Data.Connectors
 							"JOIN   Student s ON a.KxStudentId = s.KxStudentId " +
 							"JOIN Review ON Review.allocationId = a.allocationId " +
 							"WHERE Review.isCompleted = 1 AND (StudentName LIKE @filter OR StudentId LIKE @filter OR RoomName LIKE @filter OR BlockName LIKE @filter) " +
-							"ORDER BY completedDate DESC", Connection))
+							"ORDER BY completedDate DESC", connection))
 						{
 							cmdSelect.Parameters.AddWithValue("filter", filterString);
 
@@ -126,7 +126,7 @@ namespace Garlezo.Inspections.Device.Data.Connectors
 								dataReader.Close();
 							}
 						}
-						Connection.Close();
+						connection.Close();
 						return ret;
 					}
 				}
@@ -153,10 +153,10 @@ namespace Garlezo.Inspections.Device.Data.Connectors
 				try
 				{
 					List<Guid> ret = new List<Guid>();
-					using (SqliteConnection Connection = new SqliteConnection(ConnectionString))
+					using (SqliteConnection connection = new SqliteConnection(ConnectionString))
 					{
-						Connection.Open();
-						using (SqliteCommand command = new SqliteCommand("select reviewId from Review where isCompleted = 1", Connection))
+						connection.Open();
+						using (SqliteCommand command = new SqliteCommand("select reviewId from Review where isCompleted = 1", connection))
 						{
 							using (var dataReader = command.ExecuteReader())
 							{
@@ -175,7 +175,7 @@ namespace Garlezo.Inspections.Device.Data.Connectors
 								dataReader.Close();
 							}
 						}
-						Connection.Close();
+						connection.Close();
 					}
 					return ret;
 				}
@@ -201,10 +201,10 @@ namespace Garlezo.Inspections.Device.Data.Connectors
 			{
 				try
 				{
-					using (SqliteConnection Connection = new SqliteConnection(ConnectionString))
+					using (SqliteConnection connection = new SqliteConnection(ConnectionString))
 					{
 						Review ret;
-						Connection.Open();
+						connection.Open();
 
 						using (SqliteCommand cmdSelect = new SqliteCommand("SELECT   a.allocationId AS AllocationID, " +
 		 "r.residentialRoomId AS ResidentialRoomID, r.name AS RoomName, b.name AS BlockName, r.DisplayOrder AS DisplayOrder, " +
@@ -219,7 +219,7 @@ namespace Garlezo.Inspections.Device.Data.Connectors
 		"JOIN Inspection i ON Review.inspectionId = i.inspectionId " +
 		"JOIN AcademicYear ay ON ay.academicYearId = i.academicYearId " +
 		"LEFT JOIN Review ON Review.allocationId = a.allocationId " +
-		"WHERE Review.reviewId = @reviewId", Connection))
+		"WHERE Review.reviewId = @reviewId", connection))
 						{
 							cmdSelect.Parameters.AddWithValue("ReviewId", reviewId.ToString());
 
@@ -229,7 +229,7 @@ namespace Garlezo.Inspections.Device.Data.Connectors
 								dataReader.Close();
 							}
 						}
-						Connection.Close();
+						connection.Close();
 						return ret;
 					}
 				}
@@ -255,10 +255,10 @@ namespace Garlezo.Inspections.Device.Data.Connectors
 			{
 				try
 				{
-					using (SqliteConnection Connection = new SqliteConnection(ConnectionString))
+					using (SqliteConnection connection = new SqliteConnection(ConnectionString))
 					{
 						Review ret;
-						Connection.Open();
+						connection.Open();
 
 						using (SqliteCommand cmdSelect = new SqliteCommand("SELECT " +
 						"a.allocationId AS AllocationID, r.residentialRoomId AS ResidentialRoomID, " +
@@ -277,7 +277,7 @@ namespace Garlezo.Inspections.Device.Data.Connectors
 						"JOIN Review ON Review.allocationId = a.allocationId " +
 						"JOIN User ON Review.inspectedByUserId = User.userId " +
 						"JOIN (SELECT rgspecial.roomGroupId AS RoomGroupID FROM RoomGroupResidentialRoom rgspecial WHERE rgspecial.residentialRoomId = @ResidentialRoomID) RGSPECIAL ON RGSPECIAL.roomGroupId = rg.roomGroupId " +
-						"WHERE Review.isCompleted = 1 AND Review.InspectionId = @InspectionId AND Review.IsAdhoc = 0 ORDER BY Review.completedDate DESC LIMIT 1", Connection))
+						"WHERE Review.isCompleted = 1 AND Review.InspectionId = @InspectionId AND Review.IsAdhoc = 0 ORDER BY Review.completedDate DESC LIMIT 1", connection))
 						{
 							cmdSelect.Parameters.AddWithValue("ResidentialRoomId", residentialRoomId);
 							cmdSelect.Parameters.AddWithValue("InspectionId", inspectionId);
@@ -288,7 +288,7 @@ namespace Garlezo.Inspections.Device.Data.Connectors
 								dataReader.Close();
 							}
 						}
-						Connection.Close();
+						connection.Close();
 						return ret;
 					}
 				}
@@ -313,17 +313,17 @@ namespace Garlezo.Inspections.Device.Data.Connectors
 			{
 				try
 				{
-					using (SqliteConnection Connection = new SqliteConnection(ConnectionString))
+					using (SqliteConnection connection = new SqliteConnection(ConnectionString))
 					{
-						Connection.Open();
-						using (SqliteCommand cmdUpdate = new SqliteCommand("UPDATE Review SET operationalNotes = @operationalNotes, summaryNotes = @summaryNotes WHERE reviewId = @reviewId", Connection))
+						connection.Open();
+						using (SqliteCommand cmdUpdate = new SqliteCommand("UPDATE Review SET operationalNotes = @operationalNotes, summaryNotes = @summaryNotes WHERE reviewId = @reviewId", connection))
 						{
 							cmdUpdate.Parameters.AddWithValue("OperationalNotes", operationalNotes);
 							cmdUpdate.Parameters.AddWithValue("SummaryNotes", summaryNotes);
 							cmdUpdate.Parameters.AddWithValue("ReviewId", reviewId.ToString());
 							cmdUpdate.ExecuteNonQuery();
 						}
-						Connection.Close();
+						connection.Close();
 					}
 					break;
 				}
@@ -347,11 +347,11 @@ namespace Garlezo.Inspections.Device.Data.Connectors
 			{
 				try
 				{
-					using (SqliteConnection Connection = new SqliteConnection(ConnectionString))
+					using (SqliteConnection connection = new SqliteConnection(ConnectionString))
 					{
-						Connection.Open();
+						connection.Open();
 
-						using (SqliteCommand cmdUpdate = new SqliteCommand("UPDATE Review SET operationalNotes = @operationalNotes, summaryNotes = @summaryNotes, isSynced = @isSynced WHERE reviewId = @reviewId", Connection))
+						using (SqliteCommand cmdUpdate = new SqliteCommand("UPDATE Review SET operationalNotes = @operationalNotes, summaryNotes = @summaryNotes, isSynced = @isSynced WHERE reviewId = @reviewId", connection))
 						{
 							cmdUpdate.Parameters.AddWithValue("OperationalNotes", operationalNotes);
 							cmdUpdate.Parameters.AddWithValue("SummaryNotes", summaryNotes);
@@ -359,7 +359,7 @@ namespace Garlezo.Inspections.Device.Data.Connectors
 							cmdUpdate.Parameters.AddWithValue("isSynced", 0);
 							cmdUpdate.ExecuteNonQuery();
 						}
-						Connection.Close();
+						connection.Close();
 					}
 					break;
 				}
@@ -384,21 +384,21 @@ namespace Garlezo.Inspections.Device.Data.Connectors
 			{
 				try
 				{
-					using (SqliteConnection Connection = new SqliteConnection(ConnectionString))
+					using (SqliteConnection connection = new SqliteConnection(ConnectionString))
 					{
-						Connection.Open();
+						connection.Open();
 
-						using (SqliteCommand cmdInsert = new SqliteCommand("UPDATE InspectionsToDo SET IsCompleted=@IsCompleted, IsOpen=@IsOpen WHERE ReviewId=@ReviewId", Connection))
+						using (SqliteCommand cmdUpdate = new SqliteCommand("UPDATE InspectionsToDo SET IsCompleted=@IsCompleted, IsOpen=@IsOpen WHERE ReviewId=@ReviewId", connection))
 						{
-							cmdInsert.Parameters.Add(new SqliteParameter("isCompleted", 1));
+							cmdUpdate.Parameters.Add(new SqliteParameter("isCompleted", 1));
 							// The cast to object is there because a plain int 0 argument binds to
 							// a different SqliteParameter constructor overload than the intended
 							// value one.
-							cmdInsert.Parameters.Add(new SqliteParameter("isOpen", (object)0));
-							cmdInsert.Parameters.AddWithValue("@ReviewID", reviewId.ToString());
-							cmdInsert.ExecuteNonQuery();
+							cmdUpdate.Parameters.Add(new SqliteParameter("isOpen", (object)0));
+							cmdUpdate.Parameters.AddWithValue("@ReviewID", reviewId.ToString());
+							cmdUpdate.ExecuteNonQuery();
 						}
-						Connection.Close();
+						connection.Close();
 					}
 					break;
 				}
@@ -423,23 +423,23 @@ namespace Garlezo.Inspections.Device.Data.Connectors
 			{
 				try
 				{
-					using (SqliteConnection Connection = new SqliteConnection(ConnectionString))
+					using (SqliteConnection connection = new SqliteConnection(ConnectionString))
 					{
-						Connection.Open();
+						connection.Open();
 
-						using (SqliteCommand cmdInsert = new SqliteCommand("UPDATE Review SET isCompleted = @isCompleted, isOpen = @isOpen, isSynced = @isSynced, pendingNotes = @pendingNotes, completedDate = @completedDate WHERE reviewId = @reviewId", Connection))
+						using (SqliteCommand cmdUpdate = new SqliteCommand("UPDATE Review SET isCompleted = @isCompleted, isOpen = @isOpen, isSynced = @isSynced, pendingNotes = @pendingNotes, completedDate = @completedDate WHERE reviewId = @reviewId", connection))
 						{
-							cmdInsert.Parameters.AddWithValue("reviewId", reviewId.ToString());
-							cmdInsert.Parameters.Add(new SqliteParameter("isCompleted", isCompleted ? 1 : 0));
-							cmdInsert.Parameters.Add(new SqliteParameter("isOpen", isOpen ? 1 : 0));
-							cmdInsert.Parameters.Add(new SqliteParameter("isSynced", isSynced ? 1 : 0));
+							cmdUpdate.Parameters.AddWithValue("reviewId", reviewId.ToString());
+							cmdUpdate.Parameters.Add(new SqliteParameter("isCompleted", isCompleted ? 1 : 0));
+							cmdUpdate.Parameters.Add(new SqliteParameter("isOpen", isOpen ? 1 : 0));
+							cmdUpdate.Parameters.Add(new SqliteParameter("isSynced", isSynced ? 1 : 0));
 							// completedDate drives the DESC ordering in the completed list and the
 							// room-group lookups.
-							cmdInsert.Parameters.AddWithValue("completedDate", completedDate);
-							cmdInsert.Parameters.AddWithValue("pendingNotes", pendingNotes);
-							cmdInsert.ExecuteNonQuery();
+							cmdUpdate.Parameters.AddWithValue("completedDate", completedDate);
+							cmdUpdate.Parameters.AddWithValue("pendingNotes", pendingNotes);
+							cmdUpdate.ExecuteNonQuery();
 						}
-						Connection.Close();
+						connection.Close();
 					}
 					break;
 				}
@@ -457,20 +457,20 @@ namespace Garlezo.Inspections.Device.Data.Connectors
 			{
 				try
 				{
-					using (SqliteConnection Connection = new SqliteConnection(ConnectionString))
+					using (SqliteConnection connection = new SqliteConnection(ConnectionString))
 					{
-						Connection.Open();
+						connection.Open();
 
 						// The NOT EXISTS guard makes this step a no-op when the
 						// allocation/inspection pair is already recorded, so calling it again adds
 						// no duplicate.
-						using (SqliteCommand cmdInsert = new SqliteCommand("INSERT INTO AllocationInspection (AllocationId, InspectionId) SELECT @AllocationId, @InspectionId WHERE NOT EXISTS (SELECT * FROM AllocationInspection WHERE AllocationId = @AllocationId AND InspectionId = @InspectionId)", Connection))
+						using (SqliteCommand cmdInsert = new SqliteCommand("INSERT INTO AllocationInspection (AllocationId, InspectionId) SELECT @AllocationId, @InspectionId WHERE NOT EXISTS (SELECT * FROM AllocationInspection WHERE AllocationId = @AllocationId AND InspectionId = @InspectionId)", connection))
 						{
 							cmdInsert.Parameters.AddWithValue("allocationId", allocationId);
 							cmdInsert.Parameters.AddWithValue("inspectionId", inspectionId);
 							cmdInsert.ExecuteNonQuery();
 						}
-						Connection.Close();
+						connection.Close();
 					}
 					break;
 				}
@@ -497,13 +497,13 @@ namespace Garlezo.Inspections.Device.Data.Connectors
 			{
 				try
 				{
-					using (SqliteConnection Connection = new SqliteConnection(ConnectionString))
+					using (SqliteConnection connection = new SqliteConnection(ConnectionString))
 					{
-						Connection.Open();
+						connection.Open();
 
 						// InspectionId and AllocationId are read first because the to-do row is
 						// keyed by them, not by the review id.
-						using (SqliteCommand command = new SqliteCommand("SELECT InspectionId, AllocationId FROM Review WHERE reviewId = @ReviewId", Connection))
+						using (SqliteCommand command = new SqliteCommand("SELECT InspectionId, AllocationId FROM Review WHERE reviewId = @ReviewId", connection))
 						{
 							command.Parameters.AddWithValue("reviewId", reviewId.ToString());
 
@@ -546,7 +546,7 @@ namespace Garlezo.Inspections.Device.Data.Connectors
 							}
 						}
 
-						Connection.Close();
+						connection.Close();
 					}
 					break;
 				}
@@ -564,17 +564,17 @@ namespace Garlezo.Inspections.Device.Data.Connectors
 			{
 				try
 				{
-					using (SqliteConnection Connection = new SqliteConnection(ConnectionString))
+					using (SqliteConnection connection = new SqliteConnection(ConnectionString))
 					{
-						Connection.Open();
+						connection.Open();
 
-						using (SqliteCommand command = new SqliteCommand("DELETE FROM Task WHERE reviewId = @reviewId", Connection))
+						using (SqliteCommand command = new SqliteCommand("DELETE FROM Task WHERE reviewId = @reviewId", connection))
 						{
 							command.Parameters.AddWithValue("reviewId", reviewId.ToString());
 							command.ExecuteNonQuery();
 						}
 
-						Connection.Close();
+						connection.Close();
 					}
 					break;
 				}
@@ -592,17 +592,17 @@ namespace Garlezo.Inspections.Device.Data.Connectors
 			{
 				try
 				{
-					using (SqliteConnection Connection = new SqliteConnection(ConnectionString))
+					using (SqliteConnection connection = new SqliteConnection(ConnectionString))
 					{
-						Connection.Open();
+						connection.Open();
 
-						using (SqliteCommand command = new SqliteCommand("DELETE FROM InventoryItemConditionHistory WHERE reviewId = @reviewId", Connection))
+						using (SqliteCommand command = new SqliteCommand("DELETE FROM InventoryItemConditionHistory WHERE reviewId = @reviewId", connection))
 						{
 							command.Parameters.AddWithValue("reviewId", reviewId.ToString());
 							command.ExecuteNonQuery();
 						}
 
-						Connection.Close();
+						connection.Close();
 					}
 					break;
 				}
@@ -620,19 +620,19 @@ namespace Garlezo.Inspections.Device.Data.Connectors
 			{
 				try
 				{
-					using (SqliteConnection Connection = new SqliteConnection(ConnectionString))
+					using (SqliteConnection connection = new SqliteConnection(ConnectionString))
 					{
-						Connection.Open();
+						connection.Open();
 
 						// Notes are soft-deleted and unsynced for the same reason as the Review
 						// row. History rows above are removed outright.
-						using (SqliteCommand command = new SqliteCommand("UPDATE InventoryItemConditionNote SET IsDeleted = 1, IsSynced = 0 WHERE reviewId = @ReviewId", Connection))
+						using (SqliteCommand command = new SqliteCommand("UPDATE InventoryItemConditionNote SET IsDeleted = 1, IsSynced = 0 WHERE reviewId = @ReviewId", connection))
 						{
 							command.Parameters.AddWithValue("ReviewId", reviewId.ToString());
 							command.ExecuteNonQuery();
 						}
 
-						Connection.Close();
+						connection.Close();
 					}
 					break;
 				}
@@ -657,17 +657,17 @@ namespace Garlezo.Inspections.Device.Data.Connectors
 			{
 				try
 				{
-					using (var Connection = new SqliteConnection(ConnectionString))
+					using (var connection = new SqliteConnection(ConnectionString))
 					{
 						List<Review> ret;
 
-						Connection.Open();
+						connection.Open();
 
 						using (var cmdSelect = new SqliteCommand(
 							"SELECT R.ReviewId, R.InspectionId, R.StartDate, R.TennantPresent AS TenantPresent, " +
 							"R.isAdhoc, R.OperationalNotes, R.SummaryNotes, I.AcademicYearId, I.Name AS InspectionName, R.InspectedByUserId " +
 							"FROM Review R INNER JOIN Inspection I ON R.InspectionId = I.InspectionId INNER JOIN Application A ON A.allocationId = R.allocationId WHERE A.ResidentialRoomId = @ResidentialRoomId " +
-							"ORDER BY R.StartDate ASC", Connection))
+							"ORDER BY R.StartDate ASC", connection))
 						{
 							cmdSelect.Parameters.AddWithValue("ResidentialRoomId", residentialRoomId);
 
@@ -679,7 +679,7 @@ namespace Garlezo.Inspections.Device.Data.Connectors
 							}
 						}
 
-						Connection.Close();
+						connection.Close();
 
 						return ret;
 					}
@@ -706,17 +706,17 @@ namespace Garlezo.Inspections.Device.Data.Connectors
 			{
 				try
 				{
-					using (var Connection = new SqliteConnection(ConnectionString))
+					using (var connection = new SqliteConnection(ConnectionString))
 					{
 						List<Review> ret;
 
-						Connection.Open();
+						connection.Open();
 
 						using (var cmdSelect = new SqliteCommand(
 							"SELECT R.ReviewId, R.InspectionId, R.StartDate, R.TennantPresent AS TenantPresent, " +
 							"R.isAdhoc, R.OperationalNotes, R.SummaryNotes, I.AcademicYearId, I.Name AS InspectionName, R.InspectedByUserId " +
 							"FROM Review R INNER JOIN Inspection I ON R.InspectionId = I.InspectionId INNER JOIN Application A ON A.allocationId = R.allocationId INNER JOIN Student S ON S.kxStudentId = A.kxStudentId WHERE A.ResidentialRoomId = @ResidentialRoomId AND S.StudentId = @StudentId " +
-							"AND IFNULL(R.IsCompleted, 0) = 1 ORDER BY R.StartDate ASC", Connection))
+							"AND IFNULL(R.IsCompleted, 0) = 1 ORDER BY R.StartDate ASC", connection))
 						{
 							cmdSelect.Parameters.AddWithValue("ResidentialRoomId", residentialRoomId);
 							cmdSelect.Parameters.AddWithValue("StudentId", studentId);
@@ -729,7 +729,7 @@ namespace Garlezo.Inspections.Device.Data.Connectors
 							}
 						}
 
-						Connection.Close();
+						connection.Close();
 
 						return ret;
 					}
@@ -756,11 +756,11 @@ namespace Garlezo.Inspections.Device.Data.Connectors
 			{
 				try
 				{
-					using (var Connection = new SqliteConnection(ConnectionString))
+					using (var connection = new SqliteConnection(ConnectionString))
 					{
 						List<Review> ret;
 
-						Connection.Open();
+						connection.Open();
 
 						using (var cmdSelect = new SqliteCommand(
 							"SELECT " +
@@ -774,7 +774,7 @@ namespace Garlezo.Inspections.Device.Data.Connectors
 							"INNER JOIN Student S ON S.kxStudentId = A.kxStudentId " +
 							"INNER JOIN ResidentialRoom RR ON RR.ResidentialRoomId = A.ResidentialRoomId " +
 							"INNER JOIN Block B ON B.BlockId = RR.BlockId " +
-							"WHERE S.StudentId = @StudentId AND IFNULL(R.IsCompleted, 0) = 1 ORDER BY R.StartDate ASC", Connection))
+							"WHERE S.StudentId = @StudentId AND IFNULL(R.IsCompleted, 0) = 1 ORDER BY R.StartDate ASC", connection))
 						{
 							cmdSelect.Parameters.AddWithValue("StudentId", studentId);
 
@@ -786,7 +786,7 @@ namespace Garlezo.Inspections.Device.Data.Connectors
 							}
 						}
 
-						Connection.Close();
+						connection.Close();
 
 						return ret;
 					}
@@ -813,17 +813,17 @@ namespace Garlezo.Inspections.Device.Data.Connectors
 			{
 				try
 				{
-					using (SqliteConnection Connection = new SqliteConnection(ConnectionString))
+					using (SqliteConnection connection = new SqliteConnection(ConnectionString))
 					{
-						Connection.Open();
+						connection.Open();
 
-						using (SqliteCommand cmdInsert = new SqliteCommand("UPDATE Review SET TennantPresent = 1, signatureData = @signature WHERE ReviewId = @ReviewId", Connection))
+						using (SqliteCommand cmdUpdate = new SqliteCommand("UPDATE Review SET TennantPresent = 1, signatureData = @signature WHERE ReviewId = @ReviewId", connection))
 						{
-							cmdInsert.Parameters.AddWithValue("ReviewId", reviewId.ToString());
-							cmdInsert.Parameters.AddWithValue("signature", signature);
-							cmdInsert.ExecuteNonQuery();
+							cmdUpdate.Parameters.AddWithValue("ReviewId", reviewId.ToString());
+							cmdUpdate.Parameters.AddWithValue("signature", signature);
+							cmdUpdate.ExecuteNonQuery();
 						}
-						Connection.Close();
+						connection.Close();
 					}
 					break;
 				}
@@ -853,11 +853,11 @@ namespace Garlezo.Inspections.Device.Data.Connectors
 			{
 				try
 				{
-					using (SqliteConnection Connection = new SqliteConnection(ConnectionString))
+					using (SqliteConnection connection = new SqliteConnection(ConnectionString))
 					{
-						Connection.Open();
+						connection.Open();
 
-						using (SqliteCommand cmdSelect = new SqliteCommand("SELECT InspectionId, AllocationId, ResidentialRoomId, RoomName, DisplayOrder, BlockName, StudentName, KxStudentId, StudentId, SubBlockId, BlockId, IsOverDue, IsOpen, InspectionName, OperationalNotes, SummaryNotes, StartDate, TenantPresent, AcademicYearId, IsAdhoc, ReviewId FROM InspectionsToDo WHERE IsOpen=1 AND IsCompleted=0 AND (StudentName LIKE @filter OR StudentId LIKE @filter OR RoomName LIKE @filter OR BlockName LIKE @filter) ORDER BY StudentName;", Connection))
+						using (SqliteCommand cmdSelect = new SqliteCommand("SELECT InspectionId, AllocationId, ResidentialRoomId, RoomName, DisplayOrder, BlockName, StudentName, KxStudentId, StudentId, SubBlockId, BlockId, IsOverDue, IsOpen, InspectionName, OperationalNotes, SummaryNotes, StartDate, TenantPresent, AcademicYearId, IsAdhoc, ReviewId FROM InspectionsToDo WHERE IsOpen=1 AND IsCompleted=0 AND (StudentName LIKE @filter OR StudentId LIKE @filter OR RoomName LIKE @filter OR BlockName LIKE @filter) ORDER BY StudentName;", connection))
 						{
 							cmdSelect.Parameters.AddWithValue("filter", filterString);
 
@@ -866,7 +866,7 @@ namespace Garlezo.Inspections.Device.Data.Connectors
 								var ret = ReviewFactory.ParseList(dataReader);
 
 								dataReader.Close();
-								Connection.Close();
+								connection.Close();
 								return ret;
 							}
 						}
@@ -894,9 +894,9 @@ namespace Garlezo.Inspections.Device.Data.Connectors
 			{
 				try
 				{
-					using (SqliteConnection Connection = new SqliteConnection(syncConnectionString))
+					using (SqliteConnection connection = new SqliteConnection(syncConnectionString))
 					{
-						Connection.Open();
+						connection.Open();
 						List<ReviewFullDetails> ret;
 
 						using (SqliteCommand cmdSelect = new SqliteCommand("SELECT reviewId AS ReviewID, " +
@@ -913,7 +913,7 @@ namespace Garlezo.Inspections.Device.Data.Connectors
 									"pendingNotes AS PendingNotes, " +
 									"inspectedByUserId AS InspectedByUserId, " +
 									"completedDate AS CompletedDate " +
-									"FROM Review", Connection))
+									"FROM Review", connection))
 						{
 							using (SqliteDataReader dataReader = cmdSelect.ExecuteReader())
 							{
@@ -922,7 +922,7 @@ namespace Garlezo.Inspections.Device.Data.Connectors
 								dataReader.Close();
 							}
 						}
-						Connection.Close();
+						connection.Close();
 						return ret;
 					}
 				}
@@ -948,10 +948,10 @@ namespace Garlezo.Inspections.Device.Data.Connectors
 			{
 				try
 				{
-					using (SqliteConnection Connection = new SqliteConnection(ConnectionString))
+					using (SqliteConnection connection = new SqliteConnection(ConnectionString))
 					{
 						Review ret;
-						Connection.Open();
+						connection.Open();
 
 						using (SqliteCommand cmdSelect = new SqliteCommand("SELECT " +
 		 "-1 AS AllocationID, r.residentialRoomId AS ResidentialRoomID, " +
@@ -965,7 +965,7 @@ namespace Garlezo.Inspections.Device.Data.Connectors
 		"JOIN Block b ON b.blockId = r.blockId " +
 		"JOIN Inspection i ON Review.inspectionId = i.inspectionId " +
 		"JOIN AcademicYear ay ON ay.academicYearId = i.academicYearId " +
-		"LEFT JOIN Review ON Review.reviewId = @reviewId AND Review.residentialRoomId = r.residentialRoomId", Connection))
+		"LEFT JOIN Review ON Review.reviewId = @reviewId AND Review.residentialRoomId = r.residentialRoomId", connection))
 						{
 							cmdSelect.Parameters.AddWithValue("ReviewId", reviewId.ToString());
 
@@ -975,7 +975,7 @@ namespace Garlezo.Inspections.Device.Data.Connectors
 								dataReader.Close();
 							}
 						}
-						Connection.Close();
+						connection.Close();
 						return ret;
 					}
 				}
@@ -1001,10 +1001,10 @@ namespace Garlezo.Inspections.Device.Data.Connectors
 			{
 				try
 				{
-					using (SqliteConnection Connection = new SqliteConnection(ConnectionString))
+					using (SqliteConnection connection = new SqliteConnection(ConnectionString))
 					{
 						Review ret;
-						Connection.Open();
+						connection.Open();
 
 						using (SqliteCommand cmdSelect = new SqliteCommand("SELECT " +
 						"-1 AS AllocationID, r.residentialRoomId AS ResidentialRoomID, " +
@@ -1022,7 +1022,7 @@ namespace Garlezo.Inspections.Device.Data.Connectors
 						"JOIN Review ON Review.residentialRoomId = r.residentialRoomId " +
 						"JOIN User ON Review.inspectedByUserId = User.userId " +
 						"JOIN (SELECT rgspecial.roomGroupId AS RoomGroupID FROM RoomGroupResidentialRoom rgspecial WHERE rgspecial.residentialRoomId = @ResidentialRoomID) RGSPECIAL ON RGSPECIAL.roomGroupId = rg.roomGroupId " +
-						"WHERE Review.isCompleted = 1 AND Review.InspectionId = @InspectionId AND Review.IsAdhoc = 0 ORDER BY Review.completedDate DESC LIMIT 1", Connection))
+						"WHERE Review.isCompleted = 1 AND Review.InspectionId = @InspectionId AND Review.IsAdhoc = 0 ORDER BY Review.completedDate DESC LIMIT 1", connection))
 						{
 							cmdSelect.Parameters.AddWithValue("ResidentialRoomId", residentialRoomId);
 							cmdSelect.Parameters.AddWithValue("InspectionId", inspectionId);
@@ -1033,7 +1033,7 @@ namespace Garlezo.Inspections.Device.Data.Connectors
 								dataReader.Close();
 							}
 						}
-						Connection.Close();
+						connection.Close();
 						return ret;
 					}
 				}
@@ -1061,12 +1061,12 @@ namespace Garlezo.Inspections.Device.Data.Connectors
 			{
 				try
 				{
-					using (SqliteConnection Connection = new SqliteConnection(ConnectionString))
+					using (SqliteConnection connection = new SqliteConnection(ConnectionString))
 					{
-						Connection.Open();
+						connection.Open();
 
 						using (SqliteCommand cmdSelect = new SqliteCommand("SELECT IT.inspectionTypeId FROM Review RV INNER JOIN Inspection I ON RV.InspectionID = I.InspectionID INNER JOIN  InspectionType IT ON I.inspectionTypeId = IT.inspectionTypeId " +
-							 "WHERE RV.ReviewID = @reviewId", Connection))
+							 "WHERE RV.ReviewID = @reviewId", connection))
 						{
 							cmdSelect.Parameters.AddWithValue("reviewId", reviewId.ToString());
 
@@ -1081,7 +1081,7 @@ namespace Garlezo.Inspections.Device.Data.Connectors
 								dataReader.Close();
 							}
 						}
-						Connection.Close();
+						connection.Close();
 						return ret;
 					}
 				}
@@ -1109,16 +1109,16 @@ namespace Garlezo.Inspections.Device.Data.Connectors
 				{
 					var reviewId = Guid.Empty;
 
-					using (SqliteConnection Connection = new SqliteConnection(ConnectionString))
+					using (SqliteConnection connection = new SqliteConnection(ConnectionString))
 					{
-						Connection.Open();
+						connection.Open();
 						// A failure on any item rolls back every item, so a retry starts from no
 						// rows written instead of a partial batch.
-						using (SqliteTransaction transaction = Connection.BeginTransaction())
+						using (SqliteTransaction transaction = connection.BeginTransaction())
 						{
 							try
 							{
-								using (SqliteCommand command = new SqliteCommand(Connection))
+								using (SqliteCommand command = new SqliteCommand(connection))
 								{
 									foreach (var inspection in inspections)
 									{
@@ -1163,7 +1163,7 @@ namespace Garlezo.Inspections.Device.Data.Connectors
 							transaction.Commit();
 						}
 
-						Connection.Close();
+						connection.Close();
 					}
 					break;
 				}

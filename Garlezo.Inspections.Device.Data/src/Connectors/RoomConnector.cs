@@ -89,7 +89,7 @@ namespace Garlezo.Inspections.Device.Data.Connectors
 		{
 			// The filter is wrapped in % for a contains match; an empty filter gives "%%", which
 			// matches every non-NULL value. Unlike the due and overdue lists, it is not trimmed.
-			var _filter = "%" + filter + "%";
+			var filterString = "%" + filter + "%";
 			for (var attempt = 0; attempt < 4; attempt++)
 			{
 		        try
@@ -115,7 +115,7 @@ namespace Garlezo.Inspections.Device.Data.Connectors
 				
 		                using (var command = new SqliteCommand(selectStatement, connection))
 		                {
-		                    command.Parameters.AddWithValue("filter", _filter);
+		                    command.Parameters.AddWithValue("filter", filterString);
 
 		                    using (var reader = command.ExecuteReader())
 		                    {
@@ -202,7 +202,7 @@ namespace Garlezo.Inspections.Device.Data.Connectors
 		{
 			// Unlike the ad hoc and pre-arrival lists, this trims the filter, and a null filter
 			// throws here, before any retry.
-			var _filter = string.Format("%{0}%", filter.Trim());
+			var filterString = string.Format("%{0}%", filter.Trim());
 			for (var attempt = 0; attempt < 4; attempt++)
 			{
 				try
@@ -236,7 +236,7 @@ namespace Garlezo.Inspections.Device.Data.Connectors
 
 						using (var command = new SqliteCommand(selectStatement, connection))
 						{
-							command.Parameters.AddWithValue("filter", _filter);
+							command.Parameters.AddWithValue("filter", filterString);
 
 							using (var reader = command.ExecuteReader())
 							{
@@ -270,7 +270,7 @@ namespace Garlezo.Inspections.Device.Data.Connectors
 		public static List<Room> GetOverdueInspections(string filter)
 		{
 			// Trimmed like the due list; a null filter throws before the retry loop.
-			var _filter = string.Format("%{0}%", filter.Trim());
+			var filterString = string.Format("%{0}%", filter.Trim());
 			for (var attempt = 0; attempt < 4; attempt++)
 			{
 				try
@@ -304,7 +304,7 @@ namespace Garlezo.Inspections.Device.Data.Connectors
 
 						using (var command = new SqliteCommand(selectStatement, connection))
 						{
-							command.Parameters.AddWithValue("filter", _filter);
+							command.Parameters.AddWithValue("filter", filterString);
 
 							using (var reader = command.ExecuteReader())
 							{
@@ -334,7 +334,7 @@ namespace Garlezo.Inspections.Device.Data.Connectors
 		/// <param name="filter">Filter.</param>
 		public static List<Room> GetDuePreArrivalInspections(string filter)
 		{
-			var _filter = "%" + filter + "%";
+			var filterString = "%" + filter + "%";
 			for (var attempt = 0; attempt < 4; attempt++)
 			{
 				try
@@ -368,7 +368,7 @@ namespace Garlezo.Inspections.Device.Data.Connectors
 
 	                    using (var command = new SqliteCommand(selectStatement, connection))
 			            {
-			            	command.Parameters.AddWithValue("filter", _filter);
+			            	command.Parameters.AddWithValue("filter", filterString);
 
 			                using (var reader = command.ExecuteReader())
 			                {
@@ -451,7 +451,7 @@ namespace Garlezo.Inspections.Device.Data.Connectors
 		/// <param name="filter">Filter.</param>
 		public static List<Room> GetDonePreArrivalInspections(string filter)
 		{
-			var _filter = "%" + filter + "%";
+			var filterString = "%" + filter + "%";
 			for (var attempt = 0; attempt < 4; attempt++)
 			{
 				try
@@ -478,7 +478,7 @@ namespace Garlezo.Inspections.Device.Data.Connectors
 
 	                  using (var command = new SqliteCommand(selectStatement, connection))
 			            {
-			            	command.Parameters.AddWithValue("filter", _filter);
+			            	command.Parameters.AddWithValue("filter", filterString);
 
 			                using (var reader = command.ExecuteReader())
 			                {
@@ -509,7 +509,7 @@ namespace Garlezo.Inspections.Device.Data.Connectors
 		/// <param name="filter">Filter.</param>
 		public static List<Room> GetOpenPreArrivalInspections(string filter)
 		{
-			var _filter = "%" + filter + "%";
+			var filterString = "%" + filter + "%";
 			for (var attempt = 0; attempt < 4; attempt++)
 			{
 				try
@@ -536,7 +536,7 @@ namespace Garlezo.Inspections.Device.Data.Connectors
 
 	                  using (var command = new SqliteCommand(selectStatement, connection))
 			            {
-			            	command.Parameters.AddWithValue("filter", _filter);
+			            	command.Parameters.AddWithValue("filter", filterString);
 
 			                using (var reader = command.ExecuteReader())
 			                {

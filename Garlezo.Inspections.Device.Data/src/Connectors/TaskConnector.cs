@@ -1076,7 +1076,7 @@ namespace Garlezo.Inspections.Device.Data.Connectors
             return new Collection<Task>();
         }
 
-        public static Collection<Task> GetResidentialRoomOutStandingTasks(int residentialroomid)
+        public static Collection<Task> GetResidentialRoomOutStandingTasks(int residentialRoomId)
         {
             var retryCount = 0;
             const int maxRetries = 3;
@@ -1111,7 +1111,7 @@ namespace Garlezo.Inspections.Device.Data.Connectors
                                                  "AND T.TaskInventoryItemId IS NOT NULL " +
                                                  "AND T.completedDate IS NULL; ", conn))
                         {
-                            command.Parameters.AddWithValue("ResidentialRoomId", residentialroomid);
+                            command.Parameters.AddWithValue("ResidentialRoomId", residentialRoomId);
 
                             using (var reader = command.ExecuteReader())
                             {
