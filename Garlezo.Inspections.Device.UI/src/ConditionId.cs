@@ -2,7 +2,7 @@ namespace Garlezo.Inspections.Device.UI
 {
     /// <summary>
     /// The condition ids of the Condition table. Unknown (0) is what the condition queries give
-    /// when an item has no recorded condition. NewCondition is another spelling of New.
+    /// when an item has no recorded condition.
     /// </summary>
     public enum ConditionId
     {
@@ -11,7 +11,6 @@ namespace Garlezo.Inspections.Device.UI
         New = 2,
         Good = 3,
         Poor = 4,
-        Replace = 5,
-        NewCondition = New
+        Replace = 5
     }
 }

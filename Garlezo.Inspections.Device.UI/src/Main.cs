@@ -67,9 +67,9 @@ namespace Garlezo.Inspections.Device.UI
         private readonly OrderByItem[] preOrderByOptions =
         {
             new OrderByItem { OrderBy = SortOrder.Room, Text = "Room" },
-            new OrderByItem { OrderBy = SortOrder.SubArea, Text = "Sub Block" },
+            new OrderByItem { OrderBy = SortOrder.SubBlock, Text = "Sub Block" },
             new OrderByItem { OrderBy = SortOrder.Block, Text = "Block" },
-            new OrderByItem { OrderBy = SortOrder.Site, Text = "Area" }
+            new OrderByItem { OrderBy = SortOrder.Area, Text = "Area" }
         };
 
         private const string applicationName = "KxInspections";

@@ -1,25 +1,14 @@
 namespace Garlezo.Inspections.Device.UI
 {
     /// <summary>
-    /// The key a list is sorted by. Main offers the first five names; the list adapters spell
-    /// the same keys in other ways, so each other spelling is an alias of the same value.
+    /// The key a list is sorted by.
     /// </summary>
     public enum SortOrder
     {
         StudentName,
         Room,
-        SubArea,
+        SubBlock,
         Block,
-        Site,
-        NAME = StudentName,
-        Name = StudentName,
-        APARTMENT_NO = Room,
-        Number = Room,
-        RoomNumber = Room,
-        SubBlock = SubArea,
-        SUB_BLOCK = SubArea,
-        BLOCK = Block,
-        Area = Site,
-        AREA = Site
+        Area
     }
 }

@@ -103,28 +103,28 @@ namespace Garlezo.Inspections.Device.UI.Adapters
         {
             switch (orderBy)
             {
-                case SortOrder.Name:
-                    reviews = sortDirection == SortDirection.Ascending
+                case SortOrder.StudentName:
+                    reviews = sortDirection == SortDirection.Asc
                         ? reviews.OrderBy(x => x.Room.StudentName).ToList()
                         : reviews.OrderByDescending(x => x.Room.StudentName).ToList();
                     break;
 
                 // Number sorts by the room's DisplayOrder.
-                case SortOrder.Number:
-                    reviews = sortDirection == SortDirection.Ascending
+                case SortOrder.Room:
+                    reviews = sortDirection == SortDirection.Asc
                         ? reviews.OrderBy(x => x.Room.DisplayOrder).ToList()
                         : reviews.OrderByDescending(x => x.Room.DisplayOrder).ToList();
                     break;
 
                 case SortOrder.Block:
-                    reviews = sortDirection == SortDirection.Ascending
+                    reviews = sortDirection == SortDirection.Asc
                         ? reviews.OrderBy(x => x.Room.Block).ToList()
                         : reviews.OrderByDescending(x => x.Room.Block).ToList();
                     break;
 
                 // Area, SubBlock and any other order fall back to student name.
                 default:
-                    reviews = sortDirection == SortDirection.Ascending
+                    reviews = sortDirection == SortDirection.Asc
                         ? reviews.OrderBy(x => x.Room.StudentName).ToList()
                         : reviews.OrderByDescending(x => x.Room.StudentName).ToList();
                     break;

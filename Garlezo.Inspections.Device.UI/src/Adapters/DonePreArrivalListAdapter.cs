@@ -82,33 +82,33 @@ namespace Garlezo.Inspections.Device.UI.Adapters
             switch (orderBy)
             {
                 // Number sorts by DisplayOrder rather than by room name.
-                case SortOrder.Number:
-                    rooms = sortDirection == SortDirection.Ascending
+                case SortOrder.Room:
+                    rooms = sortDirection == SortDirection.Asc
                         ? notVacantList.OrderBy(x => x.DisplayOrder).ToList()
                         : notVacantList.OrderByDescending(x => x.DisplayOrder).ToList();
                     break;
 
                 case SortOrder.Block:
-                    rooms = sortDirection == SortDirection.Ascending
+                    rooms = sortDirection == SortDirection.Asc
                         ? notVacantList.OrderBy(x => x.Block).ToList()
                         : notVacantList.OrderByDescending(x => x.Block).ToList();
                     break;
 
                 case SortOrder.SubBlock:
-                    rooms = sortDirection == SortDirection.Ascending
+                    rooms = sortDirection == SortDirection.Asc
                         ? notVacantList.OrderBy(x => x.SubBlock).ToList()
                         : notVacantList.OrderByDescending(x => x.SubBlock).ToList();
                     break;
 
                 case SortOrder.Area:
-                    rooms = sortDirection == SortDirection.Ascending
+                    rooms = sortDirection == SortDirection.Asc
                         ? notVacantList.OrderBy(x => x.Area).ToList()
                         : notVacantList.OrderByDescending(x => x.Area).ToList();
                     break;
 
                 // Any other sort order, Name included, falls back to DisplayOrder.
                 default:
-                    rooms = sortDirection == SortDirection.Ascending
+                    rooms = sortDirection == SortDirection.Asc
                         ? notVacantList.OrderBy(x => x.DisplayOrder).ToList()
                         : notVacantList.OrderByDescending(x => x.DisplayOrder).ToList();
                     break;

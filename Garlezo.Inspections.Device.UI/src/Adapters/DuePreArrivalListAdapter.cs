@@ -92,23 +92,23 @@ namespace Garlezo.Inspections.Device.UI.Adapters
 
             switch (orderBy)
             {
-                case SortOrder.RoomNumber:
+                case SortOrder.Room:
                     // OrderBy is stable, so rooms with equal keys keep the provider's order in
                     // either direction.
-                    this.rooms = sortDirection == SortDirection.Ascending ? dueRooms.OrderBy(x => x.DisplayOrder).ToList() : dueRooms.OrderByDescending(x => x.DisplayOrder).ToList();
+                    this.rooms = sortDirection == SortDirection.Asc ? dueRooms.OrderBy(x => x.DisplayOrder).ToList() : dueRooms.OrderByDescending(x => x.DisplayOrder).ToList();
                     break;
                 case SortOrder.Block:
-                    this.rooms = sortDirection == SortDirection.Ascending ? dueRooms.OrderBy(x => x.Block).ToList() : dueRooms.OrderByDescending(x => x.Block).ToList();
+                    this.rooms = sortDirection == SortDirection.Asc ? dueRooms.OrderBy(x => x.Block).ToList() : dueRooms.OrderByDescending(x => x.Block).ToList();
                     break;
                 case SortOrder.SubBlock:
-                    this.rooms = sortDirection == SortDirection.Ascending ? dueRooms.OrderBy(x => x.SubBlock).ToList() : dueRooms.OrderByDescending(x => x.SubBlock).ToList();
+                    this.rooms = sortDirection == SortDirection.Asc ? dueRooms.OrderBy(x => x.SubBlock).ToList() : dueRooms.OrderByDescending(x => x.SubBlock).ToList();
                     break;
                 case SortOrder.Area:
-                    this.rooms = sortDirection == SortDirection.Ascending ? dueRooms.OrderBy(x => x.Area).ToList() : dueRooms.OrderByDescending(x => x.Area).ToList();
+                    this.rooms = sortDirection == SortDirection.Asc ? dueRooms.OrderBy(x => x.Area).ToList() : dueRooms.OrderByDescending(x => x.Area).ToList();
                     break;
                 // Any other sort value falls back to display order, the same as RoomNumber.
                 default:
-                    this.rooms = sortDirection == SortDirection.Ascending ? dueRooms.OrderBy(x => x.DisplayOrder).ToList() : dueRooms.OrderByDescending(x => x.DisplayOrder).ToList();
+                    this.rooms = sortDirection == SortDirection.Asc ? dueRooms.OrderBy(x => x.DisplayOrder).ToList() : dueRooms.OrderByDescending(x => x.DisplayOrder).ToList();
                     break;
             }
         }

@@ -233,7 +233,7 @@ namespace Garlezo.Inspections.Device.UI.Adapters
                     // set below stand out.
                     this.unspecifiedCondition.SetText(conditionDescriptions.GetConditionDescription(ConditionId.Unspecified), TextView.BufferType.Normal);
                     this.unspecifiedCondition.SetTextColor(Color.Rgb(145, 145, 145));
-                    this.newCondition.SetText(conditionDescriptions.GetConditionDescription(ConditionId.NewCondition), TextView.BufferType.Normal);
+                    this.newCondition.SetText(conditionDescriptions.GetConditionDescription(ConditionId.New), TextView.BufferType.Normal);
                     this.newCondition.SetTextColor(Color.Rgb(145, 145, 145));
                     this.goodCondition.SetText(conditionDescriptions.GetConditionDescription(ConditionId.Good), TextView.BufferType.Normal);
                     this.goodCondition.SetTextColor(Color.Rgb(145, 145, 145));
@@ -258,7 +258,7 @@ namespace Garlezo.Inspections.Device.UI.Adapters
                             //Set new Unspecified condition
                             UnspecifiedConditionSet(item);
                         }
-                        else if (updatedCondition == (int)ConditionId.NewCondition)
+                        else if (updatedCondition == (int)ConditionId.New)
                         {
                             //Set new New condition
                             NewConditionSet(item);
@@ -291,10 +291,10 @@ namespace Garlezo.Inspections.Device.UI.Adapters
                             totalBillString.SetSpan(underlineSpan, 0, totalBillString.Length(), 0);
                             this.unspecifiedCondition.SetText(totalBillString, TextView.BufferType.Normal);
                         }
-                        else if (item.ConditionID == (int)ConditionId.NewCondition)
+                        else if (item.ConditionID == (int)ConditionId.New)
                         {
                             this.newCondition.SetTextColor(Color.Rgb(63, 63, 63));
-                            SpannableString totalBillString = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.NewCondition));
+                            SpannableString totalBillString = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.New));
                             UnderlineSpan underlineSpan = new UnderlineSpan();
                             totalBillString.SetSpan(underlineSpan, 0, totalBillString.Length(), 0);
                             this.newCondition.SetText(totalBillString, TextView.BufferType.Normal);
@@ -363,8 +363,8 @@ namespace Garlezo.Inspections.Device.UI.Adapters
                 // known conditions leaves only the red label marked.
                 switch (item.ConditionID)
                 {
-                    case ((int)ConditionId.NewCondition):
-                        SpannableString newConditioUnderlineString = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.NewCondition));
+                    case ((int)ConditionId.New):
+                        SpannableString newConditioUnderlineString = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.New));
                         // One UnderlineSpan instance is applied to both the red and the grey
                         // strings. Each SpannableString holds its own reference, so both show an
                         // underline.
@@ -401,7 +401,7 @@ namespace Garlezo.Inspections.Device.UI.Adapters
             private void NewConditionSet(InventoryItem item)
             {
                 UnderlineSpan underlineSpan = new UnderlineSpan();
-                SpannableString currentConditioUnderlineString = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.NewCondition));
+                SpannableString currentConditioUnderlineString = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.New));
                 currentConditioUnderlineString.SetSpan(underlineSpan, 0, currentConditioUnderlineString.Length(), 0);
                 this.newCondition.SetTextColor(Color.Rgb(191, 0, 15));
                 this.newCondition.SetText(currentConditioUnderlineString, TextView.BufferType.Normal);
@@ -455,8 +455,8 @@ namespace Garlezo.Inspections.Device.UI.Adapters
                         this.unspecifiedCondition.SetTextColor(Color.Rgb(145, 145, 145));
                         this.unspecifiedCondition.SetText(unspecifiedConditioUnderlineString, TextView.BufferType.Normal);
                         break;
-                    case ((int)ConditionId.NewCondition):
-                        SpannableString newConditioUnderlineString = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.NewCondition));
+                    case ((int)ConditionId.New):
+                        SpannableString newConditioUnderlineString = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.New));
                         newConditioUnderlineString.SetSpan(underlineSpan, 0, newConditioUnderlineString.Length(), 0);
                         this.newCondition.SetTextColor(Color.Rgb(145, 145, 145));
                         this.newCondition.SetText(newConditioUnderlineString, TextView.BufferType.Normal);
@@ -496,8 +496,8 @@ namespace Garlezo.Inspections.Device.UI.Adapters
                         this.unspecifiedCondition.SetTextColor(Color.Rgb(145, 145, 145));
                         this.unspecifiedCondition.SetText(unspecifiedConditioUnderlineString, TextView.BufferType.Normal);
                         break;
-                    case ((int)ConditionId.NewCondition):
-                        SpannableString newConditioUnderlineString = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.NewCondition));
+                    case ((int)ConditionId.New):
+                        SpannableString newConditioUnderlineString = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.New));
                         newConditioUnderlineString.SetSpan(underlineSpan, 0, newConditioUnderlineString.Length(), 0);
                         this.newCondition.SetTextColor(Color.Rgb(145, 145, 145));
                         this.newCondition.SetText(newConditioUnderlineString, TextView.BufferType.Normal);
@@ -537,8 +537,8 @@ namespace Garlezo.Inspections.Device.UI.Adapters
                         this.unspecifiedCondition.SetTextColor(Color.Rgb(145, 145, 145));
                         this.unspecifiedCondition.SetText(unspecifiedConditioUnderlineString, TextView.BufferType.Normal);
                         break;
-                    case ((int)ConditionId.NewCondition):
-                        SpannableString newConditioUnderlineString = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.NewCondition));
+                    case ((int)ConditionId.New):
+                        SpannableString newConditioUnderlineString = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.New));
                         newConditioUnderlineString.SetSpan(underlineSpan, 0, newConditioUnderlineString.Length(), 0);
                         this.newCondition.SetTextColor(Color.Rgb(145, 145, 145));
                         this.newCondition.SetText(newConditioUnderlineString, TextView.BufferType.Normal);

@@ -85,25 +85,25 @@ namespace Garlezo.Inspections.Device.UI.Adapters
 
             switch (orderBy)
             {
-                case SortOrder.NAME:
-                    this.reviews = sortDirection == SortDirection.ASCENDING ? 
+                case SortOrder.StudentName:
+                    this.reviews = sortDirection == SortDirection.Asc ? 
                         results.OrderBy(x => x.Room.StudentName).ToList() : 
                         results.OrderByDescending(x => x.Room.StudentName).ToList();
                     break;
                 // Room number sorting uses DisplayOrder rather than the room name, so the order
                 // follows DisplayOrder values, not the text shown in the row.
-                case SortOrder.APARTMENT_NO:
-                    this.reviews = sortDirection == SortDirection.ASCENDING ?
+                case SortOrder.Room:
+                    this.reviews = sortDirection == SortDirection.Asc ?
                         results.OrderBy(x => x.Room.DisplayOrder).ToList() :
                         results.OrderByDescending(x => x.Room.DisplayOrder).ToList();
                     break;
-                case SortOrder.BLOCK:
-                    this.reviews = sortDirection == SortDirection.ASCENDING ?
+                case SortOrder.Block:
+                    this.reviews = sortDirection == SortDirection.Asc ?
                         results.OrderBy(x => x.Room.Block).ToList() :
                         results.OrderByDescending(x => x.Room.Block).ToList();
                     break;
                 default:
-                    this.reviews = sortDirection == SortDirection.ASCENDING ?
+                    this.reviews = sortDirection == SortDirection.Asc ?
                         results.OrderBy(x => x.Room.StudentName).ToList() :
                         results.OrderByDescending(x => x.Room.StudentName).ToList();
                     break;

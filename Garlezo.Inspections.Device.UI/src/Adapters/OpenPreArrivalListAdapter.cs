@@ -91,30 +91,30 @@ namespace Garlezo.Inspections.Device.UI.Adapters
             switch (orderBy)
             {
                 // Room number sorting uses DisplayOrder, not the displayed room name.
-                case SortOrder.APARTMENT_NO:
-                    this.rooms = sortDirection == SortDirection.ASCENDING ?
+                case SortOrder.Room:
+                    this.rooms = sortDirection == SortDirection.Asc ?
                         results.OrderBy(x => x.DisplayOrder).ToList() :
                         results.OrderByDescending(x => x.DisplayOrder).ToList();
                     break;
-                case SortOrder.BLOCK:
-                    this.rooms = sortDirection == SortDirection.ASCENDING ?
+                case SortOrder.Block:
+                    this.rooms = sortDirection == SortDirection.Asc ?
                         results.OrderBy(x => x.Block).ToList() :
                         results.OrderByDescending(x => x.Block).ToList();
                     break;
                 // Sub-block and area sorts are only offered by this list; the other adapters send
                 // them to their default.
-                case SortOrder.SUB_BLOCK:
-                    this.rooms = sortDirection == SortDirection.ASCENDING ?
+                case SortOrder.SubBlock:
+                    this.rooms = sortDirection == SortDirection.Asc ?
                         results.OrderBy(x => x.SubBlock).ToList() :
                         results.OrderByDescending(x => x.SubBlock).ToList();
                     break;
-                case SortOrder.AREA:
-                    this.rooms = sortDirection == SortDirection.ASCENDING ?
+                case SortOrder.Area:
+                    this.rooms = sortDirection == SortDirection.Asc ?
                         results.OrderBy(x => x.Area).ToList() :
                         results.OrderByDescending(x => x.Area).ToList();
                     break;
                 default:
-                    this.rooms = sortDirection == SortDirection.ASCENDING ?
+                    this.rooms = sortDirection == SortDirection.Asc ?
                         results.OrderBy(x => x.DisplayOrder).ToList() :
                         results.OrderByDescending(x => x.DisplayOrder).ToList();
                     break;

@@ -91,24 +91,24 @@ namespace Garlezo.Inspections.Device.UI.Adapters
 
             switch (orderBy)
             {
-                case SortOrder.NAME:
-                    this.rooms = sortDirection == SortDirection.ASCENDING ?
+                case SortOrder.StudentName:
+                    this.rooms = sortDirection == SortDirection.Asc ?
                         results.OrderBy(x => x.StudentName).ToList() :
                         results.OrderByDescending(x => x.StudentName).ToList();
                     break;
                 // Room number sorting uses DisplayOrder, not the displayed room name.
-                case SortOrder.APARTMENT_NO:
-                    this.rooms = sortDirection == SortDirection.ASCENDING ?
+                case SortOrder.Room:
+                    this.rooms = sortDirection == SortDirection.Asc ?
                         results.OrderBy(x => x.DisplayOrder).ToList() :
                         results.OrderByDescending(x => x.DisplayOrder).ToList();
                     break;
-                case SortOrder.BLOCK:
-                    this.rooms = sortDirection == SortDirection.ASCENDING ?
+                case SortOrder.Block:
+                    this.rooms = sortDirection == SortDirection.Asc ?
                         results.OrderBy(x => x.Block).ToList() :
                         results.OrderByDescending(x => x.Block).ToList();
                     break;
                 default:
-                    this.rooms = sortDirection == SortDirection.ASCENDING ?
+                    this.rooms = sortDirection == SortDirection.Asc ?
                         results.OrderBy(x => x.StudentName).ToList() :
                         results.OrderByDescending(x => x.StudentName).ToList();
                     break;
