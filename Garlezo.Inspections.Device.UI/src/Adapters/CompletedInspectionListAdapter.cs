@@ -72,15 +72,15 @@ namespace Garlezo.Inspections.Device.UI.Adapters
                     parent,
                     false);
 
-            var txtName = view.FindViewById<TextView>(InspectionsConstants.Resource.Id.txtStudentName);
+            var txtStudentName = view.FindViewById<TextView>(InspectionsConstants.Resource.Id.txtStudentName);
             var txtStudentId = view.FindViewById<TextView>(InspectionsConstants.Resource.Id.txtStudentId);
-            var txtName2 = view.FindViewById<TextView>(InspectionsConstants.Resource.Id.lblName);
+            var txtRoomName = view.FindViewById<TextView>(InspectionsConstants.Resource.Id.lblName);
             var txtBlock = view.FindViewById<TextView>(InspectionsConstants.Resource.Id.lblBlock);
 
             // Reads through Room, so every review needs a room attached or this throws.
-            txtName.SetText(review.Room.StudentName, TextView.BufferType.Normal);
+            txtStudentName.SetText(review.Room.StudentName, TextView.BufferType.Normal);
             txtStudentId.SetText(review.Room.StudentId, TextView.BufferType.Normal);
-            txtName2.SetText(review.Room.Name, TextView.BufferType.Normal);
+            txtRoomName.SetText(review.Room.Name, TextView.BufferType.Normal);
             txtBlock.SetText(review.Room.Block, TextView.BufferType.Normal);
 
             if (position % 2 == 0)

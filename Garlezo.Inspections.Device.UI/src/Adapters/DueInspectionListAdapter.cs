@@ -101,23 +101,23 @@ namespace Garlezo.Inspections.Device.UI.Adapters
         private void PopulateRooms(string filter, SortOrder orderBy, SortDirection sortDirection)
         {
             IRoomProvider roomProvider = new RoomProvider();
-            var           rooms2       = roomProvider.GetDueInspections(filter);
+            var           dueRooms       = roomProvider.GetDueInspections(filter);
 
             switch (orderBy)
             {
                 case SortOrder.StudentName:
-                    rooms = sortDirection == SortDirection.Asc ? rooms2.OrderBy(x => x.StudentName).ToList() : rooms2.OrderByDescending(x => x.StudentName).ToList();
+                    rooms = sortDirection == SortDirection.Asc ? dueRooms.OrderBy(x => x.StudentName).ToList() : dueRooms.OrderByDescending(x => x.StudentName).ToList();
                     break;
                 case SortOrder.Room:
                     // Room order uses DisplayOrder rather than the room name.
-                    rooms = sortDirection == SortDirection.Asc ? rooms2.OrderBy(x => x.DisplayOrder).ToList() : rooms2.OrderByDescending(x => x.DisplayOrder).ToList();
+                    rooms = sortDirection == SortDirection.Asc ? dueRooms.OrderBy(x => x.DisplayOrder).ToList() : dueRooms.OrderByDescending(x => x.DisplayOrder).ToList();
                     break;
                 case SortOrder.Block:
-                    rooms = sortDirection == SortDirection.Asc ? rooms2.OrderBy(x => x.Block).ToList() : rooms2.OrderByDescending(x => x.Block).ToList();
+                    rooms = sortDirection == SortDirection.Asc ? dueRooms.OrderBy(x => x.Block).ToList() : dueRooms.OrderByDescending(x => x.Block).ToList();
                     break;
                 // An unknown sort order falls back to sorting by student name.
                 default:
-                    rooms = sortDirection == SortDirection.Asc ? rooms2.OrderBy(x => x.StudentName).ToList() : rooms2.OrderByDescending(x => x.StudentName).ToList();
+                    rooms = sortDirection == SortDirection.Asc ? dueRooms.OrderBy(x => x.StudentName).ToList() : dueRooms.OrderByDescending(x => x.StudentName).ToList();
                     break;
             }
         }

@@ -93,7 +93,7 @@ namespace Garlezo.Inspections.Device.UI.Adapters
         /// Loads the review, room, inventory items, tasks and photos in one pass. It writes the
         /// shared static fields, so it must finish before any group or child view is requested.
         /// </summary>
-        public InspectionReviewExpandableListAdapterCommunalRoom(Activity context, int roomId, System.Guid reviewId, int residentialId, bool firstTimeLoad, string studentsName, int tempinspectionTypeId)
+        public InspectionReviewExpandableListAdapterCommunalRoom(Activity context, int roomId, System.Guid reviewId, int residentialRoomId, bool firstTimeLoad, string studentsName, int tempinspectionTypeId)
         {
             globalContext = context;
             conditionDescriptions = new InspectionConditionDescriptions(new ConditionProvider());
@@ -108,7 +108,6 @@ namespace Garlezo.Inspections.Device.UI.Adapters
 
             communalRoomId = roomId;
             inspectionTypeId = tempinspectionTypeId;
-            var residentialRoomId = residentialId;
 
             // Inspection type 4 loads the review and room with the "Only" provider calls, and
             // every other type uses GetById. The same value 4 also hides the published checkbox in
@@ -836,7 +835,7 @@ namespace Garlezo.Inspections.Device.UI.Adapters
                         conditionProvider.GetInventoryItemUpdatedCondition(RoomType.Communal,
                         communalRoomId, review.Id, item.InventoryItemID);
 
-                    if (updatedCondition != 0 && item.ConditionID != System.Convert.ToInt32(updatedCondition))
+                    if (updatedCondition != (int)ConditionId.Unknown && item.ConditionID != updatedCondition)
                     {
                         itemName.SetTextColor(Color.Rgb(191, 0, 15));
 
@@ -921,9 +920,9 @@ namespace Garlezo.Inspections.Device.UI.Adapters
                     addPicture1.Click += async (sender, args) => await AddImage_Click(item, view, 1);
                     addPicture2.Click += async (sender, args) => await AddImage_Click(item, view, 2);
                     addPicture3.Click += async (sender, args) => await AddImage_Click(item, view, 3);
-                    addPicture1.LongClick += (sender, args) => AddPicture1_LongClick(item, view, 1);
-                    addPicture2.LongClick += (sender, args) => AddPicture1_LongClick(item, view, 2);
-                    addPicture3.LongClick += (sender, args) => AddPicture1_LongClick(item, view, 3);
+                    addPicture1.LongClick += (sender, args) => AddPicture_LongClick(item, view, 1);
+                    addPicture2.LongClick += (sender, args) => AddPicture_LongClick(item, view, 2);
+                    addPicture3.LongClick += (sender, args) => AddPicture_LongClick(item, view, 3);
                 }
             }
 
@@ -944,8 +943,7 @@ namespace Garlezo.Inspections.Device.UI.Adapters
                     case (int)ConditionId.New:
                         var newItemText =
                             new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.New));
-                        // The same UnderlineSpan instance is set on a second SpannableString. This
-                        // is the only spot where this method's span is reused.
+                        // The same UnderlineSpan instance is set on a second SpannableString.
                         newItemText.SetSpan(underlinedText, 0, newItemText.Length(), 0);
                         newCondition.SetTextColor(Color.Rgb(145, 145, 145));
                         newCondition.TextFormatted = newItemText;
@@ -1239,7 +1237,7 @@ namespace Garlezo.Inspections.Device.UI.Adapters
                         {
                             // Quality 20 is used for the full image. The thumbnail is 40 by 40 at
                             // quality 10 and is what Bind decodes into the slots.
-                            SaveImageView(new Photo()
+                            SavePhoto(new Photo()
                             {
                                 InventoryItemId = item.InventoryItemID,
                                 CommunalRoomId = communalRoomId,
@@ -1272,20 +1270,20 @@ namespace Garlezo.Inspections.Device.UI.Adapters
         /// Inserts the photo, or updates the existing one in that slot, and then reloads the shared
         /// photo list. An existing slot is matched by item, display order and communal room.
         /// </summary>
-        private static void SaveImageView(Photo item, int order)
+        private static void SavePhoto(Photo photo, int order)
         {
             IInventoryPhotoConnector inventoryPhotoConnector = new InventoryPhotoConnector();
             IPhotoProvider photoProvider = new PhotoProvider(inventoryPhotoConnector);            
-            var currentItem = photos.FirstOrDefault(t => t.InventoryItemId == item.InventoryItemId && t.DisplayOrder == order && t.CommunalRoomId == item.CommunalRoomId);
-            if (currentItem == null)
+            var existingPhoto = photos.FirstOrDefault(t => t.InventoryItemId == photo.InventoryItemId && t.DisplayOrder == order && t.CommunalRoomId == photo.CommunalRoomId);
+            if (existingPhoto == null)
             {
-                photoProvider.InsertInventoryImage(item);
+                photoProvider.InsertInventoryImage(photo);
             }
             else
             {
                 // Reusing the existing Id turns the save into an overwrite of that slot.
-                item.Id = currentItem.Id;
-                photoProvider.UpdateInventoryImage(item);
+                photo.Id = existingPhoto.Id;
+                photoProvider.UpdateInventoryImage(photo);
             }
             UpdatePhotosCollection();
         }
@@ -1295,7 +1293,7 @@ namespace Garlezo.Inspections.Device.UI.Adapters
         /// is empty, and the catch below swallows that, so a long press on an empty slot does
         /// nothing.
         /// </summary>
-        private static void AddPicture1_LongClick(InventoryItem item, View view, int displayOrder)
+        private static void AddPicture_LongClick(InventoryItem item, View view, int displayOrder)
         {
             try
             {
@@ -1303,7 +1301,6 @@ namespace Garlezo.Inspections.Device.UI.Adapters
                                                               && t.DisplayOrder == displayOrder);
                 if (photo != null)
                 {
-                    var currentImage = photo;
                     imagePreviewDialog = new Dialog(globalContext);
                     imagePreviewDialog.Window.RequestFeature(WindowFeatures.NoTitle);
                     imagePreviewDialog.Window.SetFlags(WindowManagerFlags.Fullscreen, WindowManagerFlags.Fullscreen);
@@ -1314,7 +1311,7 @@ namespace Garlezo.Inspections.Device.UI.Adapters
                     closeTextView.Gravity = GravityFlags.Center;
                     closeTextView.Click += CloseImagePreviewClick;
                     previewImage = (ImageView)imagePreviewDialog.FindViewById(Resource.Id.imagepreview);
-                    Bitmap bitmap = BitmapFactory.DecodeByteArray(currentImage.Image, 0, currentImage.Image.Length);
+                    Bitmap bitmap = BitmapFactory.DecodeByteArray(photo.Image, 0, photo.Image.Length);
                     // DecodeByteArray returns null for bytes it cannot decode. The dialog then
                     // opens without an image and can be closed with the close text.
                     if (bitmap != null)
@@ -1423,32 +1420,32 @@ namespace Garlezo.Inspections.Device.UI.Adapters
         /// </summary>
         private static void UnspecifiedConditionClick(InventoryItem item, View view)
         {
-            var textView = (TextView)view.FindViewById(Resource.Id.item_name);
-            var textView1 = (TextView)view.FindViewById(Resource.Id.unspecified_condition);
-            var textView2 = (TextView)view.FindViewById(Resource.Id.new_condition);
-            var textView3 = (TextView)view.FindViewById(Resource.Id.good_condition);
-            var textView4 = (TextView)view.FindViewById(Resource.Id.poor_condition);
-            var textView5 = (TextView)view.FindViewById(Resource.Id.replace_condition);
-            textView.SetTextColor(Color.Black);
-            textView1.SetText(conditionDescriptions.GetConditionDescription(ConditionId.Unspecified), TextView.BufferType.Normal);
-            textView1.SetTextColor(Color.Rgb(145, 145, 145));
-            textView2.SetText(conditionDescriptions.GetConditionDescription(ConditionId.New), TextView.BufferType.Normal);
-            textView2.SetTextColor(Color.Rgb(145, 145, 145));
-            textView3.SetText(conditionDescriptions.GetConditionDescription(ConditionId.Good), TextView.BufferType.Normal);
-            textView3.SetTextColor(Color.Rgb(145, 145, 145));
-            textView4.SetText(conditionDescriptions.GetConditionDescription(ConditionId.Poor), TextView.BufferType.Normal);
-            textView4.SetTextColor(Color.Rgb(145, 145, 145));
-            textView5.SetText(conditionDescriptions.GetConditionDescription(ConditionId.Replace), TextView.BufferType.Normal);
-            textView5.SetTextColor(Color.Rgb(145, 145, 145));
+            var itemName = (TextView)view.FindViewById(Resource.Id.item_name);
+            var unspecifiedCondition = (TextView)view.FindViewById(Resource.Id.unspecified_condition);
+            var newCondition = (TextView)view.FindViewById(Resource.Id.new_condition);
+            var goodCondition = (TextView)view.FindViewById(Resource.Id.good_condition);
+            var poorCondition = (TextView)view.FindViewById(Resource.Id.poor_condition);
+            var replaceCondition = (TextView)view.FindViewById(Resource.Id.replace_condition);
+            itemName.SetTextColor(Color.Black);
+            unspecifiedCondition.SetText(conditionDescriptions.GetConditionDescription(ConditionId.Unspecified), TextView.BufferType.Normal);
+            unspecifiedCondition.SetTextColor(Color.Rgb(145, 145, 145));
+            newCondition.SetText(conditionDescriptions.GetConditionDescription(ConditionId.New), TextView.BufferType.Normal);
+            newCondition.SetTextColor(Color.Rgb(145, 145, 145));
+            goodCondition.SetText(conditionDescriptions.GetConditionDescription(ConditionId.Good), TextView.BufferType.Normal);
+            goodCondition.SetTextColor(Color.Rgb(145, 145, 145));
+            poorCondition.SetText(conditionDescriptions.GetConditionDescription(ConditionId.Poor), TextView.BufferType.Normal);
+            poorCondition.SetTextColor(Color.Rgb(145, 145, 145));
+            replaceCondition.SetText(conditionDescriptions.GetConditionDescription(ConditionId.Replace), TextView.BufferType.Normal);
+            replaceCondition.SetTextColor(Color.Rgb(145, 145, 145));
 
             if (item.ConditionID == (int)ConditionId.Unspecified)
             {
-                textView.SetTextColor(Color.Black);
+                itemName.SetTextColor(Color.Black);
                 var text = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.Unspecified));
                 var underlinedText = new UnderlineSpan();
                 text.SetSpan(underlinedText, 0, text.Length(), 0);
-                textView1.SetTextColor(Color.Rgb(63, 63, 63));
-                textView1.TextFormatted = text;
+                unspecifiedCondition.SetTextColor(Color.Rgb(63, 63, 63));
+                unspecifiedCondition.TextFormatted = text;
                 var conditionProvider = new ConditionProvider();
                 // Delete runs before Create in the else branch, so each item keeps at most one
                 // change record per review.
@@ -1467,10 +1464,10 @@ namespace Garlezo.Inspections.Device.UI.Adapters
                 var underlinedText = new UnderlineSpan();
                 var text =
                     new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.Unspecified));
-                textView.SetTextColor(Color.Rgb(191, 0, 15));
+                itemName.SetTextColor(Color.Rgb(191, 0, 15));
                 text.SetSpan(underlinedText, 0, text.Length(), 0);
-                textView1.SetTextColor(Color.Rgb(191, 0, 15));
-                textView1.TextFormatted = text;
+                unspecifiedCondition.SetTextColor(Color.Rgb(191, 0, 15));
+                unspecifiedCondition.TextFormatted = text;
 
                 switch (item.ConditionID)
                 {
@@ -1478,29 +1475,29 @@ namespace Garlezo.Inspections.Device.UI.Adapters
                         var newItemText =
                             new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.New));
                         newItemText.SetSpan(underlinedText, 0, newItemText.Length(), 0);
-                        textView2.SetTextColor(Color.Rgb(145, 145, 145));
-                        textView2.TextFormatted = newItemText;
+                        newCondition.SetTextColor(Color.Rgb(145, 145, 145));
+                        newCondition.TextFormatted = newItemText;
                         break;
                     case (int)ConditionId.Good:
                         var goodItemText =
                             new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.Good));
                         goodItemText.SetSpan(underlinedText, 0, goodItemText.Length(), 0);
-                        textView3.SetTextColor(Color.Rgb(145, 145, 145));
-                        textView3.TextFormatted = goodItemText;
+                        goodCondition.SetTextColor(Color.Rgb(145, 145, 145));
+                        goodCondition.TextFormatted = goodItemText;
                         break;
                     case (int)ConditionId.Poor:
                         var poorItemText =
                             new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.Poor));
                         poorItemText.SetSpan(underlinedText, 0, poorItemText.Length(), 0);
-                        textView4.SetTextColor(Color.Rgb(145, 145, 145));
-                        textView4.TextFormatted = poorItemText;
+                        poorCondition.SetTextColor(Color.Rgb(145, 145, 145));
+                        poorCondition.TextFormatted = poorItemText;
                         break;
                     case (int)ConditionId.Replace:
                         var replaceItemText =
                             new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.Replace));
                         replaceItemText.SetSpan(underlinedText, 0, replaceItemText.Length(), 0);
-                        textView5.SetTextColor(Color.Rgb(145, 145, 145));
-                        textView5.TextFormatted = replaceItemText;
+                        replaceCondition.SetTextColor(Color.Rgb(145, 145, 145));
+                        replaceCondition.TextFormatted = replaceItemText;
                         break;
                 }
             }
@@ -1511,32 +1508,32 @@ namespace Garlezo.Inspections.Device.UI.Adapters
         /// </summary>
         private static void NewConditionClick(InventoryItem item, View view)
         {
-            var textView = (TextView)view.FindViewById(Resource.Id.item_name);
-            var textView1 = (TextView)view.FindViewById(Resource.Id.unspecified_condition);
-            var textView2 = (TextView)view.FindViewById(Resource.Id.new_condition);
-            var textView3 = (TextView)view.FindViewById(Resource.Id.good_condition);
-            var textView4 = (TextView)view.FindViewById(Resource.Id.poor_condition);
-            var textView5 = (TextView)view.FindViewById(Resource.Id.replace_condition);
-            textView.SetTextColor(Color.Black);
-            textView1.SetText(conditionDescriptions.GetConditionDescription(ConditionId.Unspecified), TextView.BufferType.Normal);
-            textView1.SetTextColor(Color.Rgb(145, 145, 145));
-            textView2.SetText(conditionDescriptions.GetConditionDescription(ConditionId.New), TextView.BufferType.Normal);
-            textView2.SetTextColor(Color.Rgb(145, 145, 145));
-            textView3.SetText(conditionDescriptions.GetConditionDescription(ConditionId.Good), TextView.BufferType.Normal);
-            textView3.SetTextColor(Color.Rgb(145, 145, 145));
-            textView4.SetText(conditionDescriptions.GetConditionDescription(ConditionId.Poor), TextView.BufferType.Normal);
-            textView4.SetTextColor(Color.Rgb(145, 145, 145));
-            textView5.SetText(conditionDescriptions.GetConditionDescription(ConditionId.Replace), TextView.BufferType.Normal);
-            textView5.SetTextColor(Color.Rgb(145, 145, 145));
+            var itemName = (TextView)view.FindViewById(Resource.Id.item_name);
+            var unspecifiedCondition = (TextView)view.FindViewById(Resource.Id.unspecified_condition);
+            var newCondition = (TextView)view.FindViewById(Resource.Id.new_condition);
+            var goodCondition = (TextView)view.FindViewById(Resource.Id.good_condition);
+            var poorCondition = (TextView)view.FindViewById(Resource.Id.poor_condition);
+            var replaceCondition = (TextView)view.FindViewById(Resource.Id.replace_condition);
+            itemName.SetTextColor(Color.Black);
+            unspecifiedCondition.SetText(conditionDescriptions.GetConditionDescription(ConditionId.Unspecified), TextView.BufferType.Normal);
+            unspecifiedCondition.SetTextColor(Color.Rgb(145, 145, 145));
+            newCondition.SetText(conditionDescriptions.GetConditionDescription(ConditionId.New), TextView.BufferType.Normal);
+            newCondition.SetTextColor(Color.Rgb(145, 145, 145));
+            goodCondition.SetText(conditionDescriptions.GetConditionDescription(ConditionId.Good), TextView.BufferType.Normal);
+            goodCondition.SetTextColor(Color.Rgb(145, 145, 145));
+            poorCondition.SetText(conditionDescriptions.GetConditionDescription(ConditionId.Poor), TextView.BufferType.Normal);
+            poorCondition.SetTextColor(Color.Rgb(145, 145, 145));
+            replaceCondition.SetText(conditionDescriptions.GetConditionDescription(ConditionId.Replace), TextView.BufferType.Normal);
+            replaceCondition.SetTextColor(Color.Rgb(145, 145, 145));
 
             if (item.ConditionID == (int)ConditionId.New)
             {
-                textView.SetTextColor(Color.Black);
+                itemName.SetTextColor(Color.Black);
                 var text = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.New));
                 var underlinedText = new UnderlineSpan();
                 text.SetSpan(underlinedText, 0, text.Length(), 0);
-                textView2.SetTextColor(Color.Rgb(63, 63, 63));
-                textView2.TextFormatted = text;
+                newCondition.SetTextColor(Color.Rgb(63, 63, 63));
+                newCondition.TextFormatted = text;
                 var conditionProvider = new ConditionProvider();
                 conditionProvider.DeleteInventoryItemConditionHistory(RoomType.Communal, communalRoomId,
                     review.Id, item.InventoryItemID);
@@ -1553,10 +1550,10 @@ namespace Garlezo.Inspections.Device.UI.Adapters
 
                 var underlinedText = new UnderlineSpan();
                 var text = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.New));
-                textView.SetTextColor(Color.Rgb(191, 0, 15));
+                itemName.SetTextColor(Color.Rgb(191, 0, 15));
                 text.SetSpan(underlinedText, 0, text.Length(), 0);
-                textView2.SetTextColor(Color.Rgb(191, 0, 15));
-                textView2.TextFormatted = text;
+                newCondition.SetTextColor(Color.Rgb(191, 0, 15));
+                newCondition.TextFormatted = text;
 
                 switch (item.ConditionID)
                 {
@@ -1565,29 +1562,29 @@ namespace Garlezo.Inspections.Device.UI.Adapters
                             new SpannableString(conditionDescriptions.GetConditionDescription(
                                 ConditionId.Unspecified));
                         unspecifiedItemText.SetSpan(underlinedText, 0, unspecifiedItemText.Length(), 0);
-                        textView1.SetTextColor(Color.Rgb(145, 145, 145));
-                        textView1.TextFormatted = unspecifiedItemText;
+                        unspecifiedCondition.SetTextColor(Color.Rgb(145, 145, 145));
+                        unspecifiedCondition.TextFormatted = unspecifiedItemText;
                         break;
                     case (int)ConditionId.Good:
                         var goodItemText =
                             new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.Good));
                         goodItemText.SetSpan(underlinedText, 0, goodItemText.Length(), 0);
-                        textView3.SetTextColor(Color.Rgb(145, 145, 145));
-                        textView3.TextFormatted = goodItemText;
+                        goodCondition.SetTextColor(Color.Rgb(145, 145, 145));
+                        goodCondition.TextFormatted = goodItemText;
                         break;
                     case (int)ConditionId.Poor:
                         var poorItemText =
                             new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.Poor));
                         poorItemText.SetSpan(underlinedText, 0, poorItemText.Length(), 0);
-                        textView4.SetTextColor(Color.Rgb(145, 145, 145));
-                        textView4.TextFormatted = poorItemText;
+                        poorCondition.SetTextColor(Color.Rgb(145, 145, 145));
+                        poorCondition.TextFormatted = poorItemText;
                         break;
                     case (int)ConditionId.Replace:
                         var replaceItemText =
                             new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.Replace));
                         replaceItemText.SetSpan(underlinedText, 0, replaceItemText.Length(), 0);
-                        textView5.SetTextColor(Color.Rgb(145, 145, 145));
-                        textView5.TextFormatted = replaceItemText;
+                        replaceCondition.SetTextColor(Color.Rgb(145, 145, 145));
+                        replaceCondition.TextFormatted = replaceItemText;
                         break;
                 }
             }
@@ -1598,33 +1595,33 @@ namespace Garlezo.Inspections.Device.UI.Adapters
         /// </summary>
         private static void GoodConditionClick(InventoryItem item, View view)
         {
-            var textView = (TextView)view.FindViewById(Resource.Id.item_name);
-            var textView1 = (TextView)view.FindViewById(Resource.Id.unspecified_condition);
-            var textView2 = (TextView)view.FindViewById(Resource.Id.new_condition);
-            var textView3 = (TextView)view.FindViewById(Resource.Id.good_condition);
-            var textView4 = (TextView)view.FindViewById(Resource.Id.poor_condition);
-            var textView5 = (TextView)view.FindViewById(Resource.Id.replace_condition);
+            var itemName = (TextView)view.FindViewById(Resource.Id.item_name);
+            var unspecifiedCondition = (TextView)view.FindViewById(Resource.Id.unspecified_condition);
+            var newCondition = (TextView)view.FindViewById(Resource.Id.new_condition);
+            var goodCondition = (TextView)view.FindViewById(Resource.Id.good_condition);
+            var poorCondition = (TextView)view.FindViewById(Resource.Id.poor_condition);
+            var replaceCondition = (TextView)view.FindViewById(Resource.Id.replace_condition);
 
-            textView.SetTextColor(Color.Black);
-            textView1.SetText(conditionDescriptions.GetConditionDescription(ConditionId.Unspecified), TextView.BufferType.Normal);
-            textView1.SetTextColor(Color.Rgb(145, 145, 145));
-            textView2.SetText(conditionDescriptions.GetConditionDescription(ConditionId.New), TextView.BufferType.Normal);
-            textView2.SetTextColor(Color.Rgb(145, 145, 145));
-            textView3.SetText(conditionDescriptions.GetConditionDescription(ConditionId.Good), TextView.BufferType.Normal);
-            textView3.SetTextColor(Color.Rgb(145, 145, 145));
-            textView4.SetText(conditionDescriptions.GetConditionDescription(ConditionId.Poor), TextView.BufferType.Normal);
-            textView4.SetTextColor(Color.Rgb(145, 145, 145));
-            textView5.SetText(conditionDescriptions.GetConditionDescription(ConditionId.Replace), TextView.BufferType.Normal);
-            textView5.SetTextColor(Color.Rgb(145, 145, 145));
+            itemName.SetTextColor(Color.Black);
+            unspecifiedCondition.SetText(conditionDescriptions.GetConditionDescription(ConditionId.Unspecified), TextView.BufferType.Normal);
+            unspecifiedCondition.SetTextColor(Color.Rgb(145, 145, 145));
+            newCondition.SetText(conditionDescriptions.GetConditionDescription(ConditionId.New), TextView.BufferType.Normal);
+            newCondition.SetTextColor(Color.Rgb(145, 145, 145));
+            goodCondition.SetText(conditionDescriptions.GetConditionDescription(ConditionId.Good), TextView.BufferType.Normal);
+            goodCondition.SetTextColor(Color.Rgb(145, 145, 145));
+            poorCondition.SetText(conditionDescriptions.GetConditionDescription(ConditionId.Poor), TextView.BufferType.Normal);
+            poorCondition.SetTextColor(Color.Rgb(145, 145, 145));
+            replaceCondition.SetText(conditionDescriptions.GetConditionDescription(ConditionId.Replace), TextView.BufferType.Normal);
+            replaceCondition.SetTextColor(Color.Rgb(145, 145, 145));
 
             if (item.ConditionID == (int)ConditionId.Good)
             {
-                textView.SetTextColor(Color.Black);
+                itemName.SetTextColor(Color.Black);
                 var text = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.Good));
                 var underlinedText = new UnderlineSpan();
                 text.SetSpan(underlinedText, 0, text.Length(), 0);
-                textView3.SetTextColor(Color.Rgb(63, 63, 63));
-                textView3.TextFormatted = text;
+                goodCondition.SetTextColor(Color.Rgb(63, 63, 63));
+                goodCondition.TextFormatted = text;
                 var conditionProvider = new ConditionProvider();
                 conditionProvider.DeleteInventoryItemConditionHistory(RoomType.Communal, communalRoomId,
                     review.Id, item.InventoryItemID);
@@ -1640,10 +1637,10 @@ namespace Garlezo.Inspections.Device.UI.Adapters
 
                 var underlinedText = new UnderlineSpan();
                 var text = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.Good));
-                textView.SetTextColor(Color.Rgb(191, 0, 15));
+                itemName.SetTextColor(Color.Rgb(191, 0, 15));
                 text.SetSpan(underlinedText, 0, text.Length(), 0);
-                textView3.SetTextColor(Color.Rgb(191, 0, 15));
-                textView3.TextFormatted = text;
+                goodCondition.SetTextColor(Color.Rgb(191, 0, 15));
+                goodCondition.TextFormatted = text;
 
                 switch (item.ConditionID)
                 {
@@ -1652,29 +1649,29 @@ namespace Garlezo.Inspections.Device.UI.Adapters
                             new SpannableString(conditionDescriptions.GetConditionDescription(
                                 ConditionId.Unspecified));
                         unspecifiedItemText.SetSpan(underlinedText, 0, unspecifiedItemText.Length(), 0);
-                        textView1.SetTextColor(Color.Rgb(145, 145, 145));
-                        textView1.TextFormatted = unspecifiedItemText;
+                        unspecifiedCondition.SetTextColor(Color.Rgb(145, 145, 145));
+                        unspecifiedCondition.TextFormatted = unspecifiedItemText;
                         break;
                     case (int)ConditionId.New:
                         var newItemText =
                             new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.New));
                         newItemText.SetSpan(underlinedText, 0, newItemText.Length(), 0);
-                        textView2.SetTextColor(Color.Rgb(145, 145, 145));
-                        textView2.TextFormatted = newItemText;
+                        newCondition.SetTextColor(Color.Rgb(145, 145, 145));
+                        newCondition.TextFormatted = newItemText;
                         break;
                     case (int)ConditionId.Poor:
                         var poorItemText =
                             new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.Poor));
                         poorItemText.SetSpan(underlinedText, 0, poorItemText.Length(), 0);
-                        textView4.SetTextColor(Color.Rgb(145, 145, 145));
-                        textView4.TextFormatted = poorItemText;
+                        poorCondition.SetTextColor(Color.Rgb(145, 145, 145));
+                        poorCondition.TextFormatted = poorItemText;
                         break;
                     case (int)ConditionId.Replace:
                         var replaceItemText =
                             new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.Replace));
                         replaceItemText.SetSpan(underlinedText, 0, replaceItemText.Length(), 0);
-                        textView5.SetTextColor(Color.Rgb(145, 145, 145));
-                        textView5.TextFormatted = replaceItemText;
+                        replaceCondition.SetTextColor(Color.Rgb(145, 145, 145));
+                        replaceCondition.TextFormatted = replaceItemText;
                         break;
                 }
             }
@@ -1685,33 +1682,33 @@ namespace Garlezo.Inspections.Device.UI.Adapters
         /// </summary>
         private static void PoorConditionClick(InventoryItem item, View view)
         {
-            var textView = (TextView)view.FindViewById(Resource.Id.item_name);
-            var textView1 = (TextView)view.FindViewById(Resource.Id.unspecified_condition);
-            var textView2 = (TextView)view.FindViewById(Resource.Id.new_condition);
-            var textView3 = (TextView)view.FindViewById(Resource.Id.good_condition);
-            var textView4 = (TextView)view.FindViewById(Resource.Id.poor_condition);
-            var textView5 = (TextView)view.FindViewById(Resource.Id.replace_condition);
+            var itemName = (TextView)view.FindViewById(Resource.Id.item_name);
+            var unspecifiedCondition = (TextView)view.FindViewById(Resource.Id.unspecified_condition);
+            var newCondition = (TextView)view.FindViewById(Resource.Id.new_condition);
+            var goodCondition = (TextView)view.FindViewById(Resource.Id.good_condition);
+            var poorCondition = (TextView)view.FindViewById(Resource.Id.poor_condition);
+            var replaceCondition = (TextView)view.FindViewById(Resource.Id.replace_condition);
 
-            textView.SetTextColor(Color.Black);
-            textView1.SetText(conditionDescriptions.GetConditionDescription(ConditionId.Unspecified), TextView.BufferType.Normal);
-            textView1.SetTextColor(Color.Rgb(145, 145, 145));
-            textView2.SetText(conditionDescriptions.GetConditionDescription(ConditionId.New), TextView.BufferType.Normal);
-            textView2.SetTextColor(Color.Rgb(145, 145, 145));
-            textView3.SetText(conditionDescriptions.GetConditionDescription(ConditionId.Good), TextView.BufferType.Normal);
-            textView3.SetTextColor(Color.Rgb(145, 145, 145));
-            textView4.SetText(conditionDescriptions.GetConditionDescription(ConditionId.Poor), TextView.BufferType.Normal);
-            textView4.SetTextColor(Color.Rgb(145, 145, 145));
-            textView5.SetText(conditionDescriptions.GetConditionDescription(ConditionId.Replace), TextView.BufferType.Normal);
-            textView5.SetTextColor(Color.Rgb(145, 145, 145));
+            itemName.SetTextColor(Color.Black);
+            unspecifiedCondition.SetText(conditionDescriptions.GetConditionDescription(ConditionId.Unspecified), TextView.BufferType.Normal);
+            unspecifiedCondition.SetTextColor(Color.Rgb(145, 145, 145));
+            newCondition.SetText(conditionDescriptions.GetConditionDescription(ConditionId.New), TextView.BufferType.Normal);
+            newCondition.SetTextColor(Color.Rgb(145, 145, 145));
+            goodCondition.SetText(conditionDescriptions.GetConditionDescription(ConditionId.Good), TextView.BufferType.Normal);
+            goodCondition.SetTextColor(Color.Rgb(145, 145, 145));
+            poorCondition.SetText(conditionDescriptions.GetConditionDescription(ConditionId.Poor), TextView.BufferType.Normal);
+            poorCondition.SetTextColor(Color.Rgb(145, 145, 145));
+            replaceCondition.SetText(conditionDescriptions.GetConditionDescription(ConditionId.Replace), TextView.BufferType.Normal);
+            replaceCondition.SetTextColor(Color.Rgb(145, 145, 145));
 
             if (item.ConditionID == (int)ConditionId.Poor)
             {
-                textView.SetTextColor(Color.Black);
+                itemName.SetTextColor(Color.Black);
                 var text = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.Poor));
                 var underlinedText = new UnderlineSpan();
                 text.SetSpan(underlinedText, 0, text.Length(), 0);
-                textView4.SetTextColor(Color.Rgb(63, 63, 63));
-                textView4.TextFormatted = text;
+                poorCondition.SetTextColor(Color.Rgb(63, 63, 63));
+                poorCondition.TextFormatted = text;
                 var conditionProvider = new ConditionProvider();
                 conditionProvider.DeleteInventoryItemConditionHistory(RoomType.Communal, communalRoomId,
                     review.Id, item.InventoryItemID);
@@ -1728,10 +1725,10 @@ namespace Garlezo.Inspections.Device.UI.Adapters
 
                 var underlinedText = new UnderlineSpan();
                 var text = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.Poor));
-                textView.SetTextColor(Color.Rgb(191, 0, 15));
+                itemName.SetTextColor(Color.Rgb(191, 0, 15));
                 text.SetSpan(underlinedText, 0, text.Length(), 0);
-                textView4.SetTextColor(Color.Rgb(191, 0, 15));
-                textView4.TextFormatted = text;
+                poorCondition.SetTextColor(Color.Rgb(191, 0, 15));
+                poorCondition.TextFormatted = text;
 
                 switch (item.ConditionID)
                 {
@@ -1740,29 +1737,29 @@ namespace Garlezo.Inspections.Device.UI.Adapters
                             new SpannableString(conditionDescriptions.GetConditionDescription(
                                 ConditionId.Unspecified));
                         unspecifiedItemText.SetSpan(underlinedText, 0, unspecifiedItemText.Length(), 0);
-                        textView1.SetTextColor(Color.Rgb(145, 145, 145));
-                        textView1.TextFormatted = unspecifiedItemText;
+                        unspecifiedCondition.SetTextColor(Color.Rgb(145, 145, 145));
+                        unspecifiedCondition.TextFormatted = unspecifiedItemText;
                         break;
                     case (int)ConditionId.New:
                         var newItemText =
                             new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.New));
                         newItemText.SetSpan(underlinedText, 0, newItemText.Length(), 0);
-                        textView2.SetTextColor(Color.Rgb(145, 145, 145));
-                        textView2.TextFormatted = newItemText;
+                        newCondition.SetTextColor(Color.Rgb(145, 145, 145));
+                        newCondition.TextFormatted = newItemText;
                         break;
                     case (int)ConditionId.Good:
                         var goodItemText =
                             new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.Good));
                         goodItemText.SetSpan(underlinedText, 0, goodItemText.Length(), 0);
-                        textView3.SetTextColor(Color.Rgb(145, 145, 145));
-                        textView3.TextFormatted = goodItemText;
+                        goodCondition.SetTextColor(Color.Rgb(145, 145, 145));
+                        goodCondition.TextFormatted = goodItemText;
                         break;
                     case (int)ConditionId.Replace:
                         var replaceItemText =
                             new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.Replace));
                         replaceItemText.SetSpan(underlinedText, 0, replaceItemText.Length(), 0);
-                        textView5.SetTextColor(Color.Rgb(145, 145, 145));
-                        textView5.TextFormatted = replaceItemText;
+                        replaceCondition.SetTextColor(Color.Rgb(145, 145, 145));
+                        replaceCondition.TextFormatted = replaceItemText;
                         break;
                 }
             }
@@ -1773,33 +1770,33 @@ namespace Garlezo.Inspections.Device.UI.Adapters
         /// </summary>
         private static void ReplaceConditionClick(InventoryItem item, View view)
         {
-            var textView = (TextView)view.FindViewById(Resource.Id.item_name);
-            var textView1 = (TextView)view.FindViewById(Resource.Id.unspecified_condition);
-            var textView2 = (TextView)view.FindViewById(Resource.Id.new_condition);
-            var textView3 = (TextView)view.FindViewById(Resource.Id.good_condition);
-            var textView4 = (TextView)view.FindViewById(Resource.Id.poor_condition);
-            var textView5 = (TextView)view.FindViewById(Resource.Id.replace_condition);
+            var itemName = (TextView)view.FindViewById(Resource.Id.item_name);
+            var unspecifiedCondition = (TextView)view.FindViewById(Resource.Id.unspecified_condition);
+            var newCondition = (TextView)view.FindViewById(Resource.Id.new_condition);
+            var goodCondition = (TextView)view.FindViewById(Resource.Id.good_condition);
+            var poorCondition = (TextView)view.FindViewById(Resource.Id.poor_condition);
+            var replaceCondition = (TextView)view.FindViewById(Resource.Id.replace_condition);
 
-            textView.SetTextColor(Color.Black);
-            textView1.SetText(conditionDescriptions.GetConditionDescription(ConditionId.Unspecified), TextView.BufferType.Normal);
-            textView1.SetTextColor(Color.Rgb(145, 145, 145));
-            textView2.SetText(conditionDescriptions.GetConditionDescription(ConditionId.New), TextView.BufferType.Normal);
-            textView2.SetTextColor(Color.Rgb(145, 145, 145));
-            textView3.SetText(conditionDescriptions.GetConditionDescription(ConditionId.Good), TextView.BufferType.Normal);
-            textView3.SetTextColor(Color.Rgb(145, 145, 145));
-            textView4.SetText(conditionDescriptions.GetConditionDescription(ConditionId.Poor), TextView.BufferType.Normal);
-            textView4.SetTextColor(Color.Rgb(145, 145, 145));
-            textView5.SetText(conditionDescriptions.GetConditionDescription(ConditionId.Replace), TextView.BufferType.Normal);
-            textView5.SetTextColor(Color.Rgb(145, 145, 145));
+            itemName.SetTextColor(Color.Black);
+            unspecifiedCondition.SetText(conditionDescriptions.GetConditionDescription(ConditionId.Unspecified), TextView.BufferType.Normal);
+            unspecifiedCondition.SetTextColor(Color.Rgb(145, 145, 145));
+            newCondition.SetText(conditionDescriptions.GetConditionDescription(ConditionId.New), TextView.BufferType.Normal);
+            newCondition.SetTextColor(Color.Rgb(145, 145, 145));
+            goodCondition.SetText(conditionDescriptions.GetConditionDescription(ConditionId.Good), TextView.BufferType.Normal);
+            goodCondition.SetTextColor(Color.Rgb(145, 145, 145));
+            poorCondition.SetText(conditionDescriptions.GetConditionDescription(ConditionId.Poor), TextView.BufferType.Normal);
+            poorCondition.SetTextColor(Color.Rgb(145, 145, 145));
+            replaceCondition.SetText(conditionDescriptions.GetConditionDescription(ConditionId.Replace), TextView.BufferType.Normal);
+            replaceCondition.SetTextColor(Color.Rgb(145, 145, 145));
 
             if (item.ConditionID == (int)ConditionId.Replace)
             {
-                textView.SetTextColor(Color.Black);
+                itemName.SetTextColor(Color.Black);
                 var text = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.Replace));
                 var underlinedText = new UnderlineSpan();
                 text.SetSpan(underlinedText, 0, text.Length(), 0);
-                textView5.SetTextColor(Color.Rgb(63, 63, 63));
-                textView5.TextFormatted = text;
+                replaceCondition.SetTextColor(Color.Rgb(63, 63, 63));
+                replaceCondition.TextFormatted = text;
                 var conditionProvider = new ConditionProvider();
                 conditionProvider.DeleteInventoryItemConditionHistory(RoomType.Communal, communalRoomId,
                     review.Id, item.InventoryItemID);
@@ -1816,10 +1813,10 @@ namespace Garlezo.Inspections.Device.UI.Adapters
                 var underlinedText = new UnderlineSpan();
                 var text =
                     new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.Replace));
-                textView.SetTextColor(Color.Rgb(191, 0, 15));
+                itemName.SetTextColor(Color.Rgb(191, 0, 15));
                 text.SetSpan(underlinedText, 0, text.Length(), 0);
-                textView5.SetTextColor(Color.Rgb(191, 0, 15));
-                textView5.TextFormatted = text;
+                replaceCondition.SetTextColor(Color.Rgb(191, 0, 15));
+                replaceCondition.TextFormatted = text;
 
                 switch (item.ConditionID)
                 {
@@ -1828,29 +1825,29 @@ namespace Garlezo.Inspections.Device.UI.Adapters
                             new SpannableString(conditionDescriptions.GetConditionDescription(
                                 ConditionId.Unspecified));
                         unspecifiedItemText.SetSpan(underlinedText, 0, unspecifiedItemText.Length(), 0);
-                        textView1.SetTextColor(Color.Rgb(145, 145, 145));
-                        textView1.TextFormatted = unspecifiedItemText;
+                        unspecifiedCondition.SetTextColor(Color.Rgb(145, 145, 145));
+                        unspecifiedCondition.TextFormatted = unspecifiedItemText;
                         break;
                     case (int)ConditionId.New:
                         var newItemText =
                             new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.New));
                         newItemText.SetSpan(underlinedText, 0, newItemText.Length(), 0);
-                        textView2.SetTextColor(Color.Rgb(145, 145, 145));
-                        textView2.TextFormatted = newItemText;
+                        newCondition.SetTextColor(Color.Rgb(145, 145, 145));
+                        newCondition.TextFormatted = newItemText;
                         break;
                     case (int)ConditionId.Good:
                         var goodItemText =
                             new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.Good));
                         goodItemText.SetSpan(underlinedText, 0, goodItemText.Length(), 0);
-                        textView3.SetTextColor(Color.Rgb(145, 145, 145));
-                        textView3.TextFormatted = goodItemText;
+                        goodCondition.SetTextColor(Color.Rgb(145, 145, 145));
+                        goodCondition.TextFormatted = goodItemText;
                         break;
                     case (int)ConditionId.Poor:
                         var poorItemText =
                             new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.Poor));
                         poorItemText.SetSpan(underlinedText, 0, poorItemText.Length(), 0);
-                        textView4.SetTextColor(Color.Rgb(145, 145, 145));
-                        textView4.TextFormatted = poorItemText;
+                        poorCondition.SetTextColor(Color.Rgb(145, 145, 145));
+                        poorCondition.TextFormatted = poorItemText;
                         break;
                 }
             }
@@ -1912,13 +1909,13 @@ namespace Garlezo.Inspections.Device.UI.Adapters
         /// "InventoryItemActionId", capitalised unlike the "inventoryItemActionId" key that
         /// ActionClick uses.
         /// </summary>
-        private static void AdhocActionClick(int InventoryItemActionId, int inventoryItemId)
+        private static void AdhocActionClick(int inventoryItemActionId, int inventoryItemId)
         {
             var i = new Intent();
             i.PutExtra("reviewId", System.Convert.ToString(review.Id));
             i.PutExtra("residentialRoomId", review.Room.Id);
             i.PutExtra("communalRoomId", communalRoomId);
-            i.PutExtra("InventoryItemActionId", InventoryItemActionId);
+            i.PutExtra("InventoryItemActionId", inventoryItemActionId);
             i.PutExtra("inventoryItemId", inventoryItemId);
             i.PutExtra("roomType", "Communal");
             i.PutExtra("inspectionTypeId", inspectionTypeId);

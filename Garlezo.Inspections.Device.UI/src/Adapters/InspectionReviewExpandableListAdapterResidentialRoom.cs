@@ -161,11 +161,11 @@ namespace Garlezo.Inspections.Device.UI.Adapters
             // Must run after review is assigned, because it reads review.Id.
             UpdatePhotosCollection();
 
-            var tempcurrencySymbol = configurationProvider.GetConfiguration("CurrencySymbol");
+            var currencySymbolConfig = configurationProvider.GetConfiguration("CurrencySymbol");
 
-            if (!string.IsNullOrEmpty(tempcurrencySymbol))
+            if (!string.IsNullOrEmpty(currencySymbolConfig))
             {
-                currencySymbol = tempcurrencySymbol;
+                currencySymbol = currencySymbolConfig;
             }
 
             // From here on the static handlers refresh this instance.
@@ -229,9 +229,7 @@ namespace Garlezo.Inspections.Device.UI.Adapters
                 subActions = actionProvider.GetByInventoryItemId(item.InventoryItemID);
             }
 
-            var child = subActions[childPosition].Name;
-
-            return child;
+            return subActions[childPosition].Name;
         }
 
         /// <summary>
@@ -240,8 +238,7 @@ namespace Garlezo.Inspections.Device.UI.Adapters
         /// </summary>
         public override long GetGroupId(int groupPosition)
         {
-            long groupId = items[groupPosition].InventoryItemID;
-            return groupId;
+            return items[groupPosition].InventoryItemID;
         }
 
         /// <summary>
@@ -398,10 +395,10 @@ namespace Garlezo.Inspections.Device.UI.Adapters
                         // Only plain provider actions show a charge amount in red. Tasks are
                         // handled by the branches below, even if a charge id is found for them.
                         if ((charge.Id != Guid.Empty) &&
-                            subAction.Details != "IsAdhoc" & subAction.Details != "outStandingTask")
+                            subAction.Details != "IsAdhoc" && subAction.Details != "outStandingTask")
                         {
                             TextView action = (TextView)view.FindViewById(Resource.Id.subItemName);
-                            action.Text = subAction.Name + "   " + (charge.Total.ToString(System.Globalization.CultureInfo.InvariantCulture) != "0" ? currencySymbol + charge.Total.ToString("0.00") : currencySymbol + "0.00"); ;
+                            action.Text = subAction.Name + "   " + (charge.Total.ToString(System.Globalization.CultureInfo.InvariantCulture) != "0" ? currencySymbol + charge.Total.ToString("0.00") : currencySymbol + "0.00");
                             action.SetTextColor(Color.Rgb(192, 0, 18));
                             action.SetPadding(25, 0, 0, 0);
                             view.SetBackgroundColor(Color.Rgb(239, 239, 239));
@@ -654,8 +651,7 @@ namespace Garlezo.Inspections.Device.UI.Adapters
         /// </summary>
         public override Java.Lang.Object GetGroup(int groupPosition)
         {
-            ObjectRef<InventoryItem> item_wrapper = new ObjectRef<InventoryItem>(items[groupPosition]);
-            return item_wrapper;
+            return new ObjectRef<InventoryItem>(items[groupPosition]);
         }
 
         //Private Methods
@@ -757,7 +753,7 @@ namespace Garlezo.Inspections.Device.UI.Adapters
 
                     // Saves before disposing the media file, because the byte arrays are read from
                     // file.Path above.
-                    SaveImageView(photo, displayOrder);
+                    SavePhoto(photo, displayOrder);
 
                     file.Dispose();
 
@@ -777,7 +773,7 @@ namespace Garlezo.Inspections.Device.UI.Adapters
         /// Shows the stored photo for this item and slot in a full-screen dialog. First throws when
         /// the slot has no photo, and the empty catch turns that into doing nothing.
         /// </summary>
-        private static void AddPicture1_LongClick(InventoryItem item, View view, int displayOrder)
+        private static void AddPicture_LongClick(InventoryItem item, View view, int displayOrder)
         {
             try
             {
@@ -785,7 +781,6 @@ namespace Garlezo.Inspections.Device.UI.Adapters
 
                 if (photo != null)
                 {
-                    var photoLarge = photo;
 
                     imagePreviewDialog = new Dialog(globalContext);
                     imagePreviewDialog.Window.RequestFeature(WindowFeatures.NoTitle);
@@ -806,7 +801,7 @@ namespace Garlezo.Inspections.Device.UI.Adapters
                     // DecodeByteArray returns null for undecodable bytes. The dialog still opens
                     // in that case, with an empty image and no tap-to-close on it.
                     var previewBitmap = BitmapFactory.DecodeByteArray(
-                        photoLarge.Image, 0, photoLarge.Image.Length);
+                        photo.Image, 0, photo.Image.Length);
 
                     if (previewBitmap != null)
                     {
@@ -828,23 +823,23 @@ namespace Garlezo.Inspections.Device.UI.Adapters
         /// review, and an update reuses the existing Id. The cached photo list is refreshed
         /// afterwards.
         /// </summary>
-        private static void SaveImageView(Photo item, int order)
+        private static void SavePhoto(Photo photo, int order)
         {
             IPhotoProvider photoProvider = new PhotoProvider(new InventoryPhotoConnector());
 
-            var item_local = photos.FirstOrDefault(
-                t => t.InventoryItemId == item.InventoryItemId &&
+            var existingPhoto = photos.FirstOrDefault(
+                t => t.InventoryItemId == photo.InventoryItemId &&
                 t.DisplayOrder == order &&
-                t.ResidentialRoomId == item.ResidentialRoomId);
+                t.ResidentialRoomId == photo.ResidentialRoomId);
 
-            if (item_local == null)
+            if (existingPhoto == null)
             {
-                photoProvider.InsertInventoryImage(item);
+                photoProvider.InsertInventoryImage(photo);
             }
             else
             {
-                item.Id = item_local.Id;
-                photoProvider.UpdateInventoryImage(item);
+                photo.Id = existingPhoto.Id;
+                photoProvider.UpdateInventoryImage(photo);
             }
 
             UpdatePhotosCollection();
@@ -1082,10 +1077,10 @@ namespace Garlezo.Inspections.Device.UI.Adapters
                 switch (item.ConditionID)
                 {
                     case (int)ConditionId.Unspecified:
-                        SpannableString newText = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.Unspecified));
-                        newText.SetSpan(underline, 0, newText.Length(), 0);
+                        SpannableString unspecifiedText = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.Unspecified));
+                        unspecifiedText.SetSpan(underline, 0, unspecifiedText.Length(), 0);
                         unspecifiedCondition.SetTextColor(Color.Rgb(145, 145, 145));
-                        unspecifiedCondition.TextFormatted = newText;
+                        unspecifiedCondition.TextFormatted = unspecifiedText;
                         break;
                     case (int)ConditionId.Good:
                         SpannableString goodText = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.Good));
@@ -1164,16 +1159,16 @@ namespace Garlezo.Inspections.Device.UI.Adapters
                 switch (item.ConditionID)
                 {
                     case (int)ConditionId.Unspecified:
-                        SpannableString newText = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.Unspecified));
-                        newText.SetSpan(underline, 0, newText.Length(), 0);
+                        SpannableString unspecifiedText = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.Unspecified));
+                        unspecifiedText.SetSpan(underline, 0, unspecifiedText.Length(), 0);
                         unspecifiedCondition.SetTextColor(Color.Rgb(145, 145, 145));
-                        unspecifiedCondition.TextFormatted = newText;
+                        unspecifiedCondition.TextFormatted = unspecifiedText;
                         break;
                     case (int)ConditionId.New:
-                        SpannableString goodText = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.New));
-                        goodText.SetSpan(underline, 0, goodText.Length(), 0);
+                        SpannableString newText = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.New));
+                        newText.SetSpan(underline, 0, newText.Length(), 0);
                         newCondition.SetTextColor(Color.Rgb(145, 145, 145));
-                        newCondition.TextFormatted = goodText;
+                        newCondition.TextFormatted = newText;
                         break;
                     case (int)ConditionId.Poor:
                         SpannableString poorText = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.Poor));
@@ -1246,22 +1241,22 @@ namespace Garlezo.Inspections.Device.UI.Adapters
                 switch (item.ConditionID)
                 {
                     case (int)ConditionId.Unspecified:
-                        SpannableString newText = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.Unspecified));
-                        newText.SetSpan(underline, 0, newText.Length(), 0);
+                        SpannableString unspecifiedText = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.Unspecified));
+                        unspecifiedText.SetSpan(underline, 0, unspecifiedText.Length(), 0);
                         unspecifiedCondition.SetTextColor(Color.Rgb(145, 145, 145));
-                        unspecifiedCondition.TextFormatted = newText;
+                        unspecifiedCondition.TextFormatted = unspecifiedText;
                         break;
                     case (int)ConditionId.New:
-                        SpannableString goodText = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.New));
-                        goodText.SetSpan(underline, 0, goodText.Length(), 0);
+                        SpannableString newText = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.New));
+                        newText.SetSpan(underline, 0, newText.Length(), 0);
                         newCondition.SetTextColor(Color.Rgb(145, 145, 145));
-                        newCondition.TextFormatted = goodText;
+                        newCondition.TextFormatted = newText;
                         break;
                     case (int)ConditionId.Good:
-                        SpannableString poorText = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.Good));
-                        poorText.SetSpan(underline, 0, poorText.Length(), 0);
+                        SpannableString goodText = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.Good));
+                        goodText.SetSpan(underline, 0, goodText.Length(), 0);
                         goodCondition.SetTextColor(Color.Rgb(145, 145, 145));
-                        goodCondition.TextFormatted = poorText;
+                        goodCondition.TextFormatted = goodText;
                         break;
                     case (int)ConditionId.Replace:
                         SpannableString replaceText = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.Replace));
@@ -1328,28 +1323,28 @@ namespace Garlezo.Inspections.Device.UI.Adapters
                 switch (item.ConditionID)
                 {
                     case (int)ConditionId.Unspecified:
-                        SpannableString newText = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.Unspecified));
-                        newText.SetSpan(underline, 0, newText.Length(), 0);
+                        SpannableString unspecifiedText = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.Unspecified));
+                        unspecifiedText.SetSpan(underline, 0, unspecifiedText.Length(), 0);
                         unspecifiedCondition.SetTextColor(Color.Rgb(145, 145, 145));
-                        unspecifiedCondition.TextFormatted = newText;
+                        unspecifiedCondition.TextFormatted = unspecifiedText;
                         break;
                     case (int)ConditionId.New:
-                        SpannableString goodText = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.New));
-                        goodText.SetSpan(underline, 0, goodText.Length(), 0);
+                        SpannableString newText = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.New));
+                        newText.SetSpan(underline, 0, newText.Length(), 0);
                         newCondition.SetTextColor(Color.Rgb(145, 145, 145));
-                        newCondition.TextFormatted = goodText;
+                        newCondition.TextFormatted = newText;
                         break;
                     case (int)ConditionId.Good:
-                        SpannableString poorText = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.Good));
-                        poorText.SetSpan(underline, 0, poorText.Length(), 0);
+                        SpannableString goodText = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.Good));
+                        goodText.SetSpan(underline, 0, goodText.Length(), 0);
                         goodCondition.SetTextColor(Color.Rgb(145, 145, 145));
-                        goodCondition.TextFormatted = poorText;
+                        goodCondition.TextFormatted = goodText;
                         break;
                     case (int)ConditionId.Poor:
-                        SpannableString replaceText = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.Poor));
-                        replaceText.SetSpan(underline, 0, replaceText.Length(), 0);
+                        SpannableString poorText = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.Poor));
+                        poorText.SetSpan(underline, 0, poorText.Length(), 0);
                         poorCondition.SetTextColor(Color.Rgb(145, 145, 145));
-                        poorCondition.TextFormatted = replaceText;
+                        poorCondition.TextFormatted = poorText;
                         break;
                 }
             }
@@ -1395,12 +1390,12 @@ namespace Garlezo.Inspections.Device.UI.Adapters
         /// <summary>
         /// Opens AdhocCharge to create a charge against a specific item.
         /// </summary>
-        private static void AdhocActionClick(int InventoryItemActionId, int inventoryItemId)
+        private static void AdhocActionClick(int inventoryItemActionId, int inventoryItemId)
         {
             var intent = new Intent();
             intent.PutExtra("reviewId", Convert.ToString(reviewId));
             intent.PutExtra("residentialRoomId", residentialRoomId);
-            intent.PutExtra("inventoryItemActionId", InventoryItemActionId);
+            intent.PutExtra("inventoryItemActionId", inventoryItemActionId);
             intent.PutExtra("inventoryItemId", inventoryItemId);
             intent.PutExtra("roomType", "Residential");
             intent.PutExtra("inspectionTypeId", inspectionTypeId);
@@ -1558,28 +1553,28 @@ namespace Garlezo.Inspections.Device.UI.Adapters
                         // The change is shown in red only when the stored condition differs from
                         // the item's recorded one. Otherwise the recorded condition is underlined
                         // in dark grey.
-                        if (updatedCondition != 0 &&
-                            item.ConditionID != Convert.ToInt32(updatedCondition))
+                        if (updatedCondition != (int)ConditionId.Unknown &&
+                            item.ConditionID != updatedCondition)
                         {
                             itemName.SetTextColor(Color.Rgb(191, 0, 15));
 
-                            if (updatedCondition == 1)
+                            if (updatedCondition == (int)ConditionId.Unspecified)
                             {
                                 UnspecifiedConditionSet(item);
                             }
-                            else if (updatedCondition == 2)
+                            else if (updatedCondition == (int)ConditionId.New)
                             {
                                 NewConditionSet(item);
                             }
-                            else if (updatedCondition == 3)
+                            else if (updatedCondition == (int)ConditionId.Good)
                             {
                                 GoodConditionSet(item);
                             }
-                            else if (updatedCondition == 4)
+                            else if (updatedCondition == (int)ConditionId.Poor)
                             {
                                 PoorConditionSet(item);
                             }
-                            else if (updatedCondition == 5)
+                            else if (updatedCondition == (int)ConditionId.Replace)
                             {
                                 ReplaceConditionSet(item);
                             }
@@ -1655,9 +1650,9 @@ namespace Garlezo.Inspections.Device.UI.Adapters
                     addPicture2.Click += async delegate {await AddImage_ClickAsync(item, view, 2);};
                     addPicture3.Click += async delegate { await AddImage_ClickAsync(item, view, 3); };
 
-                    addPicture1.LongClick += delegate { AddPicture1_LongClick(item, view, 1); };
-                    addPicture2.LongClick += delegate { AddPicture1_LongClick(item, view, 2); };
-                    addPicture3.LongClick += delegate { AddPicture1_LongClick(item, view, 3); };
+                    addPicture1.LongClick += delegate { AddPicture_LongClick(item, view, 1); };
+                    addPicture2.LongClick += delegate { AddPicture_LongClick(item, view, 2); };
+                    addPicture3.LongClick += delegate { AddPicture_LongClick(item, view, 3); };
                 }
             }
 
@@ -1713,10 +1708,10 @@ namespace Garlezo.Inspections.Device.UI.Adapters
                 switch (item.ConditionID)
                 {
                     case (int)ConditionId.Unspecified:
-                        SpannableString newText = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.Unspecified));
-                        newText.SetSpan(underline, 0, newText.Length(), 0);
+                        SpannableString unspecifiedText = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.Unspecified));
+                        unspecifiedText.SetSpan(underline, 0, unspecifiedText.Length(), 0);
                         unspecifiedCondition.SetTextColor(Color.Rgb(145, 145, 145));
-                        unspecifiedCondition.TextFormatted = newText;
+                        unspecifiedCondition.TextFormatted = unspecifiedText;
                         break;
                     case (int)ConditionId.Good:
                         SpannableString goodText = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.Good));
@@ -1750,16 +1745,16 @@ namespace Garlezo.Inspections.Device.UI.Adapters
                 switch (item.ConditionID)
                 {
                     case (int)ConditionId.Unspecified:
-                        SpannableString newText = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.Unspecified));
-                        newText.SetSpan(underline, 0, newText.Length(), 0);
+                        SpannableString unspecifiedText = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.Unspecified));
+                        unspecifiedText.SetSpan(underline, 0, unspecifiedText.Length(), 0);
                         unspecifiedCondition.SetTextColor(Color.Rgb(145, 145, 145));
-                        unspecifiedCondition.TextFormatted = newText;
+                        unspecifiedCondition.TextFormatted = unspecifiedText;
                         break;
                     case (int)ConditionId.New:
-                        SpannableString goodText = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.New));
-                        goodText.SetSpan(underline, 0, goodText.Length(), 0);
+                        SpannableString newText = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.New));
+                        newText.SetSpan(underline, 0, newText.Length(), 0);
                         newCondition.SetTextColor(Color.Rgb(145, 145, 145));
-                        newCondition.TextFormatted = goodText;
+                        newCondition.TextFormatted = newText;
                         break;
                     case (int)ConditionId.Poor:
                         SpannableString poorText = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.Poor));
@@ -1787,22 +1782,22 @@ namespace Garlezo.Inspections.Device.UI.Adapters
                 switch (item.ConditionID)
                 {
                     case (int)ConditionId.Unspecified:
-                        SpannableString newText = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.Unspecified));
-                        newText.SetSpan(underline, 0, newText.Length(), 0);
+                        SpannableString unspecifiedText = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.Unspecified));
+                        unspecifiedText.SetSpan(underline, 0, unspecifiedText.Length(), 0);
                         unspecifiedCondition.SetTextColor(Color.Rgb(145, 145, 145));
-                        unspecifiedCondition.TextFormatted = newText;
+                        unspecifiedCondition.TextFormatted = unspecifiedText;
                         break;
                     case (int)ConditionId.New:
-                        SpannableString goodText = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.New));
-                        goodText.SetSpan(underline, 0, goodText.Length(), 0);
+                        SpannableString newText = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.New));
+                        newText.SetSpan(underline, 0, newText.Length(), 0);
                         newCondition.SetTextColor(Color.Rgb(145, 145, 145));
-                        newCondition.TextFormatted = goodText;
+                        newCondition.TextFormatted = newText;
                         break;
                     case (int)ConditionId.Good:
-                        SpannableString poorText = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.Good));
-                        poorText.SetSpan(underline, 0, poorText.Length(), 0);
+                        SpannableString goodText = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.Good));
+                        goodText.SetSpan(underline, 0, goodText.Length(), 0);
                         goodCondition.SetTextColor(Color.Rgb(145, 145, 145));
-                        goodCondition.TextFormatted = poorText;
+                        goodCondition.TextFormatted = goodText;
                         break;
                     case (int)ConditionId.Replace:
                         SpannableString replaceText = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.Replace));
@@ -1824,28 +1819,28 @@ namespace Garlezo.Inspections.Device.UI.Adapters
                 switch (item.ConditionID)
                 {
                     case (int)ConditionId.Unspecified:
-                        SpannableString newText = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.Unspecified));
-                        newText.SetSpan(underline, 0, newText.Length(), 0);
+                        SpannableString unspecifiedText = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.Unspecified));
+                        unspecifiedText.SetSpan(underline, 0, unspecifiedText.Length(), 0);
                         unspecifiedCondition.SetTextColor(Color.Rgb(145, 145, 145));
-                        unspecifiedCondition.TextFormatted = newText;
+                        unspecifiedCondition.TextFormatted = unspecifiedText;
                         break;
                     case (int)ConditionId.New:
-                        SpannableString goodText = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.New));
-                        goodText.SetSpan(underline, 0, goodText.Length(), 0);
+                        SpannableString newText = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.New));
+                        newText.SetSpan(underline, 0, newText.Length(), 0);
                         newCondition.SetTextColor(Color.Rgb(145, 145, 145));
-                        newCondition.TextFormatted = goodText;
+                        newCondition.TextFormatted = newText;
                         break;
                     case (int)ConditionId.Good:
-                        SpannableString poorText = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.Good));
-                        poorText.SetSpan(underline, 0, poorText.Length(), 0);
+                        SpannableString goodText = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.Good));
+                        goodText.SetSpan(underline, 0, goodText.Length(), 0);
                         goodCondition.SetTextColor(Color.Rgb(145, 145, 145));
-                        goodCondition.TextFormatted = poorText;
+                        goodCondition.TextFormatted = goodText;
                         break;
                     case (int)ConditionId.Poor:
-                        SpannableString replaceText = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.Poor));
-                        replaceText.SetSpan(underline, 0, replaceText.Length(), 0);
+                        SpannableString poorText = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.Poor));
+                        poorText.SetSpan(underline, 0, poorText.Length(), 0);
                         poorCondition.SetTextColor(Color.Rgb(145, 145, 145));
-                        poorCondition.TextFormatted = replaceText;
+                        poorCondition.TextFormatted = poorText;
                         break;
                 }
             }
@@ -1859,10 +1854,8 @@ namespace Garlezo.Inspections.Device.UI.Adapters
         {
             var sortedSubActions = new Collection<InventoryItemAction>();
 
-            var duplicateActions = subActions.ToList();
-
             //Sort
-            var sortActions = duplicateActions
+            var sortActions = subActions.ToList()
                .OrderBy(o => o.Name)
                .ToList();
 

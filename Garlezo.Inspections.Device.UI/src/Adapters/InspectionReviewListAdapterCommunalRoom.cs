@@ -34,9 +34,9 @@ namespace Garlezo.Inspections.Device.UI.Adapters
             reviewId = newReviewId;
 
             IChargeProvider chargeProvider = new ChargeProvider();
-            IConditionProvider conditionprovider = new ConditionProvider();
+            IConditionProvider conditionProvider = new ConditionProvider();
             // The condition descriptions are built once here and shared by every row's holder.
-            conditionDescriptions = new InspectionConditionDescriptions(conditionprovider);
+            conditionDescriptions = new InspectionConditionDescriptions(conditionProvider);
             CommunalRoomProvider communalRoomProvider = new CommunalRoomProvider();
             ReviewProvider reviewProvider = new ReviewProvider();
 
@@ -249,7 +249,7 @@ namespace Garlezo.Inspections.Device.UI.Adapters
                     // ConditionId.Unknown from the provider means no condition was recorded for
                     // this item in the current review. A red row therefore needs both a recorded
                     // condition and one that differs from the item's stored condition.
-                    if (updatedCondition != (int)ConditionId.Unknown && item.ConditionID != Convert.ToInt32(updatedCondition))//Does this item have an updated condition
+                    if (updatedCondition != (int)ConditionId.Unknown && item.ConditionID != updatedCondition)//Does this item have an updated condition
                     {
                         // A red title marks an item whose condition changed since the last review.
                         itemName.SetTextColor(Color.Rgb(191, 0, 15));
@@ -286,42 +286,42 @@ namespace Garlezo.Inspections.Device.UI.Adapters
                         if (item.ConditionID == (int)ConditionId.Unspecified)
                         {
                             this.unspecifiedCondition.SetTextColor(Color.Rgb(63, 63, 63));
-                            SpannableString totalBillString = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.Unspecified));
+                            SpannableString currentConditionUnderlineString = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.Unspecified));
                             UnderlineSpan underlineSpan = new UnderlineSpan();
-                            totalBillString.SetSpan(underlineSpan, 0, totalBillString.Length(), 0);
-                            this.unspecifiedCondition.SetText(totalBillString, TextView.BufferType.Normal);
+                            currentConditionUnderlineString.SetSpan(underlineSpan, 0, currentConditionUnderlineString.Length(), 0);
+                            this.unspecifiedCondition.SetText(currentConditionUnderlineString, TextView.BufferType.Normal);
                         }
                         else if (item.ConditionID == (int)ConditionId.New)
                         {
                             this.newCondition.SetTextColor(Color.Rgb(63, 63, 63));
-                            SpannableString totalBillString = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.New));
+                            SpannableString currentConditionUnderlineString = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.New));
                             UnderlineSpan underlineSpan = new UnderlineSpan();
-                            totalBillString.SetSpan(underlineSpan, 0, totalBillString.Length(), 0);
-                            this.newCondition.SetText(totalBillString, TextView.BufferType.Normal);
+                            currentConditionUnderlineString.SetSpan(underlineSpan, 0, currentConditionUnderlineString.Length(), 0);
+                            this.newCondition.SetText(currentConditionUnderlineString, TextView.BufferType.Normal);
                         }
                         else if (item.ConditionID == (int)ConditionId.Good)
                         {
                             this.goodCondition.SetTextColor(Color.Rgb(63, 63, 63));
-                            SpannableString totalBillString = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.Good));
+                            SpannableString currentConditionUnderlineString = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.Good));
                             UnderlineSpan underlineSpan = new UnderlineSpan();
-                            totalBillString.SetSpan(underlineSpan, 0, totalBillString.Length(), 0);
-                            this.goodCondition.SetText(totalBillString, TextView.BufferType.Normal);
+                            currentConditionUnderlineString.SetSpan(underlineSpan, 0, currentConditionUnderlineString.Length(), 0);
+                            this.goodCondition.SetText(currentConditionUnderlineString, TextView.BufferType.Normal);
                         }
                         else if (item.ConditionID == (int)ConditionId.Poor)
                         {
                             this.poorCondition.SetTextColor(Color.Rgb(63, 63, 63));
-                            SpannableString totalBillString = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.Poor));
+                            SpannableString currentConditionUnderlineString = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.Poor));
                             UnderlineSpan underlineSpan = new UnderlineSpan();
-                            totalBillString.SetSpan(underlineSpan, 0, totalBillString.Length(), 0);
-                            this.poorCondition.SetText(totalBillString, TextView.BufferType.Normal);
+                            currentConditionUnderlineString.SetSpan(underlineSpan, 0, currentConditionUnderlineString.Length(), 0);
+                            this.poorCondition.SetText(currentConditionUnderlineString, TextView.BufferType.Normal);
                         }
                         else if (item.ConditionID == (int)ConditionId.Replace)
                         {
                             this.replaceCondition.SetTextColor(Color.Rgb(63, 63, 63));
-                            SpannableString totalBillString = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.Replace));
+                            SpannableString currentConditionUnderlineString = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.Replace));
                             UnderlineSpan underlineSpan = new UnderlineSpan();
-                            totalBillString.SetSpan(underlineSpan, 0, totalBillString.Length(), 0);
-                            this.replaceCondition.SetText(totalBillString, TextView.BufferType.Normal);
+                            currentConditionUnderlineString.SetSpan(underlineSpan, 0, currentConditionUnderlineString.Length(), 0);
+                            this.replaceCondition.SetText(currentConditionUnderlineString, TextView.BufferType.Normal);
                         }
                     }
                 }
@@ -354,41 +354,41 @@ namespace Garlezo.Inspections.Device.UI.Adapters
             private void UnspecifiedConditionSet(InventoryItem item)
             {
                 UnderlineSpan underlineSpan = new UnderlineSpan();
-                SpannableString currentConditioUnderlineString = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.Unspecified));
-                currentConditioUnderlineString.SetSpan(underlineSpan, 0, currentConditioUnderlineString.Length(), 0);
+                SpannableString currentConditionUnderlineString = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.Unspecified));
+                currentConditionUnderlineString.SetSpan(underlineSpan, 0, currentConditionUnderlineString.Length(), 0);
                 this.unspecifiedCondition.SetTextColor(Color.Rgb(191, 0, 15));
-                this.unspecifiedCondition.SetText(currentConditioUnderlineString, TextView.BufferType.Normal);
+                this.unspecifiedCondition.SetText(currentConditionUnderlineString, TextView.BufferType.Normal);
                 // The switch has no case for the new condition itself, because Bind only calls
                 // this method when the previous condition differs. A previous value outside the
                 // known conditions leaves only the red label marked.
                 switch (item.ConditionID)
                 {
                     case ((int)ConditionId.New):
-                        SpannableString newConditioUnderlineString = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.New));
+                        SpannableString newConditionUnderlineString = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.New));
                         // One UnderlineSpan instance is applied to both the red and the grey
                         // strings. Each SpannableString holds its own reference, so both show an
                         // underline.
-                        newConditioUnderlineString.SetSpan(underlineSpan, 0, newConditioUnderlineString.Length(), 0);
+                        newConditionUnderlineString.SetSpan(underlineSpan, 0, newConditionUnderlineString.Length(), 0);
                         this.newCondition.SetTextColor(Color.Rgb(145, 145, 145));
-                        this.newCondition.SetText(newConditioUnderlineString, TextView.BufferType.Normal);
+                        this.newCondition.SetText(newConditionUnderlineString, TextView.BufferType.Normal);
                         break;
                     case ((int)ConditionId.Good):
-                        SpannableString goodConditioUnderlineString = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.Good));
-                        goodConditioUnderlineString.SetSpan(underlineSpan, 0, goodConditioUnderlineString.Length(), 0);
+                        SpannableString goodConditionUnderlineString = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.Good));
+                        goodConditionUnderlineString.SetSpan(underlineSpan, 0, goodConditionUnderlineString.Length(), 0);
                         this.goodCondition.SetTextColor(Color.Rgb(145, 145, 145));
-                        this.goodCondition.SetText(goodConditioUnderlineString, TextView.BufferType.Normal);
+                        this.goodCondition.SetText(goodConditionUnderlineString, TextView.BufferType.Normal);
                         break;
                     case ((int)ConditionId.Poor):
-                        SpannableString poorConditioUnderlineString = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.Poor));
-                        poorConditioUnderlineString.SetSpan(underlineSpan, 0, poorConditioUnderlineString.Length(), 0);
+                        SpannableString poorConditionUnderlineString = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.Poor));
+                        poorConditionUnderlineString.SetSpan(underlineSpan, 0, poorConditionUnderlineString.Length(), 0);
                         this.poorCondition.SetTextColor(Color.Rgb(145, 145, 145));
-                        this.poorCondition.SetText(poorConditioUnderlineString, TextView.BufferType.Normal);
+                        this.poorCondition.SetText(poorConditionUnderlineString, TextView.BufferType.Normal);
                         break;
                     case ((int)ConditionId.Replace):
-                        SpannableString replaceConditioUnderlineString = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.Replace));
-                        replaceConditioUnderlineString.SetSpan(underlineSpan, 0, replaceConditioUnderlineString.Length(), 0);
+                        SpannableString replaceConditionUnderlineString = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.Replace));
+                        replaceConditionUnderlineString.SetSpan(underlineSpan, 0, replaceConditionUnderlineString.Length(), 0);
                         this.replaceCondition.SetTextColor(Color.Rgb(145, 145, 145));
-                        this.replaceCondition.SetText(replaceConditioUnderlineString, TextView.BufferType.Normal);
+                        this.replaceCondition.SetText(replaceConditionUnderlineString, TextView.BufferType.Normal);
                         break;
                     default:
                         break;
@@ -401,35 +401,35 @@ namespace Garlezo.Inspections.Device.UI.Adapters
             private void NewConditionSet(InventoryItem item)
             {
                 UnderlineSpan underlineSpan = new UnderlineSpan();
-                SpannableString currentConditioUnderlineString = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.New));
-                currentConditioUnderlineString.SetSpan(underlineSpan, 0, currentConditioUnderlineString.Length(), 0);
+                SpannableString currentConditionUnderlineString = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.New));
+                currentConditionUnderlineString.SetSpan(underlineSpan, 0, currentConditionUnderlineString.Length(), 0);
                 this.newCondition.SetTextColor(Color.Rgb(191, 0, 15));
-                this.newCondition.SetText(currentConditioUnderlineString, TextView.BufferType.Normal);
+                this.newCondition.SetText(currentConditionUnderlineString, TextView.BufferType.Normal);
                 switch (item.ConditionID)
                 {
                     case ((int)ConditionId.Unspecified):
-                        SpannableString unspecifiedConditioUnderlineString = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.Unspecified));
-                        unspecifiedConditioUnderlineString.SetSpan(underlineSpan, 0, unspecifiedConditioUnderlineString.Length(), 0);
+                        SpannableString unspecifiedConditionUnderlineString = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.Unspecified));
+                        unspecifiedConditionUnderlineString.SetSpan(underlineSpan, 0, unspecifiedConditionUnderlineString.Length(), 0);
                         this.unspecifiedCondition.SetTextColor(Color.Rgb(145, 145, 145));
-                        this.unspecifiedCondition.SetText(unspecifiedConditioUnderlineString, TextView.BufferType.Normal);
+                        this.unspecifiedCondition.SetText(unspecifiedConditionUnderlineString, TextView.BufferType.Normal);
                         break;
                     case ((int)ConditionId.Good):
-                        SpannableString goodConditioUnderlineString = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.Good));
-                        goodConditioUnderlineString.SetSpan(underlineSpan, 0, goodConditioUnderlineString.Length(), 0);
+                        SpannableString goodConditionUnderlineString = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.Good));
+                        goodConditionUnderlineString.SetSpan(underlineSpan, 0, goodConditionUnderlineString.Length(), 0);
                         this.goodCondition.SetTextColor(Color.Rgb(145, 145, 145));
-                        this.goodCondition.SetText(goodConditioUnderlineString, TextView.BufferType.Normal);
+                        this.goodCondition.SetText(goodConditionUnderlineString, TextView.BufferType.Normal);
                         break;
                     case ((int)ConditionId.Poor):
-                        SpannableString poorConditioUnderlineString = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.Poor));
-                        poorConditioUnderlineString.SetSpan(underlineSpan, 0, poorConditioUnderlineString.Length(), 0);
+                        SpannableString poorConditionUnderlineString = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.Poor));
+                        poorConditionUnderlineString.SetSpan(underlineSpan, 0, poorConditionUnderlineString.Length(), 0);
                         this.poorCondition.SetTextColor(Color.Rgb(145, 145, 145));
-                        this.poorCondition.SetText(poorConditioUnderlineString, TextView.BufferType.Normal);
+                        this.poorCondition.SetText(poorConditionUnderlineString, TextView.BufferType.Normal);
                         break;
                     case ((int)ConditionId.Replace):
-                        SpannableString replaceConditioUnderlineString = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.Replace));
-                        replaceConditioUnderlineString.SetSpan(underlineSpan, 0, replaceConditioUnderlineString.Length(), 0);
+                        SpannableString replaceConditionUnderlineString = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.Replace));
+                        replaceConditionUnderlineString.SetSpan(underlineSpan, 0, replaceConditionUnderlineString.Length(), 0);
                         this.replaceCondition.SetTextColor(Color.Rgb(145, 145, 145));
-                        this.replaceCondition.SetText(replaceConditioUnderlineString, TextView.BufferType.Normal);
+                        this.replaceCondition.SetText(replaceConditionUnderlineString, TextView.BufferType.Normal);
                         break;
                     default:
                         break;
@@ -443,35 +443,35 @@ namespace Garlezo.Inspections.Device.UI.Adapters
             {
 
                 UnderlineSpan underlineSpan = new UnderlineSpan();
-                SpannableString currentConditioUnderlineString = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.Good));
-                currentConditioUnderlineString.SetSpan(underlineSpan, 0, currentConditioUnderlineString.Length(), 0);
+                SpannableString currentConditionUnderlineString = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.Good));
+                currentConditionUnderlineString.SetSpan(underlineSpan, 0, currentConditionUnderlineString.Length(), 0);
                 this.goodCondition.SetTextColor(Color.Rgb(191, 0, 15));
-                this.goodCondition.SetText(currentConditioUnderlineString, TextView.BufferType.Normal);
+                this.goodCondition.SetText(currentConditionUnderlineString, TextView.BufferType.Normal);
                 switch (item.ConditionID)
                 {
                     case ((int)ConditionId.Unspecified):
-                        SpannableString unspecifiedConditioUnderlineString = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.Unspecified));
-                        unspecifiedConditioUnderlineString.SetSpan(underlineSpan, 0, unspecifiedConditioUnderlineString.Length(), 0);
+                        SpannableString unspecifiedConditionUnderlineString = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.Unspecified));
+                        unspecifiedConditionUnderlineString.SetSpan(underlineSpan, 0, unspecifiedConditionUnderlineString.Length(), 0);
                         this.unspecifiedCondition.SetTextColor(Color.Rgb(145, 145, 145));
-                        this.unspecifiedCondition.SetText(unspecifiedConditioUnderlineString, TextView.BufferType.Normal);
+                        this.unspecifiedCondition.SetText(unspecifiedConditionUnderlineString, TextView.BufferType.Normal);
                         break;
                     case ((int)ConditionId.New):
-                        SpannableString newConditioUnderlineString = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.New));
-                        newConditioUnderlineString.SetSpan(underlineSpan, 0, newConditioUnderlineString.Length(), 0);
+                        SpannableString newConditionUnderlineString = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.New));
+                        newConditionUnderlineString.SetSpan(underlineSpan, 0, newConditionUnderlineString.Length(), 0);
                         this.newCondition.SetTextColor(Color.Rgb(145, 145, 145));
-                        this.newCondition.SetText(newConditioUnderlineString, TextView.BufferType.Normal);
+                        this.newCondition.SetText(newConditionUnderlineString, TextView.BufferType.Normal);
                         break;
                     case ((int)ConditionId.Poor):
-                        SpannableString poorConditioUnderlineString = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.Poor));
-                        poorConditioUnderlineString.SetSpan(underlineSpan, 0, poorConditioUnderlineString.Length(), 0);
+                        SpannableString poorConditionUnderlineString = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.Poor));
+                        poorConditionUnderlineString.SetSpan(underlineSpan, 0, poorConditionUnderlineString.Length(), 0);
                         this.poorCondition.SetTextColor(Color.Rgb(145, 145, 145));
-                        this.poorCondition.SetText(poorConditioUnderlineString, TextView.BufferType.Normal);
+                        this.poorCondition.SetText(poorConditionUnderlineString, TextView.BufferType.Normal);
                         break;
                     case ((int)ConditionId.Replace):
-                        SpannableString replaceConditioUnderlineString = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.Replace));
-                        replaceConditioUnderlineString.SetSpan(underlineSpan, 0, replaceConditioUnderlineString.Length(), 0);
+                        SpannableString replaceConditionUnderlineString = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.Replace));
+                        replaceConditionUnderlineString.SetSpan(underlineSpan, 0, replaceConditionUnderlineString.Length(), 0);
                         this.replaceCondition.SetTextColor(Color.Rgb(145, 145, 145));
-                        this.replaceCondition.SetText(replaceConditioUnderlineString, TextView.BufferType.Normal);
+                        this.replaceCondition.SetText(replaceConditionUnderlineString, TextView.BufferType.Normal);
                         break;
                     default:
                         break;
@@ -484,35 +484,35 @@ namespace Garlezo.Inspections.Device.UI.Adapters
             private void PoorConditionSet(InventoryItem item)
             {
                 UnderlineSpan underlineSpan = new UnderlineSpan();
-                SpannableString currentConditioUnderlineString = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.Poor));
-                currentConditioUnderlineString.SetSpan(underlineSpan, 0, currentConditioUnderlineString.Length(), 0);
+                SpannableString currentConditionUnderlineString = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.Poor));
+                currentConditionUnderlineString.SetSpan(underlineSpan, 0, currentConditionUnderlineString.Length(), 0);
                 this.poorCondition.SetTextColor(Color.Rgb(191, 0, 15));
-                this.poorCondition.SetText(currentConditioUnderlineString, TextView.BufferType.Normal);
+                this.poorCondition.SetText(currentConditionUnderlineString, TextView.BufferType.Normal);
                 switch (item.ConditionID)
                 {
                     case ((int)ConditionId.Unspecified):
-                        SpannableString unspecifiedConditioUnderlineString = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.Unspecified));
-                        unspecifiedConditioUnderlineString.SetSpan(underlineSpan, 0, unspecifiedConditioUnderlineString.Length(), 0);
+                        SpannableString unspecifiedConditionUnderlineString = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.Unspecified));
+                        unspecifiedConditionUnderlineString.SetSpan(underlineSpan, 0, unspecifiedConditionUnderlineString.Length(), 0);
                         this.unspecifiedCondition.SetTextColor(Color.Rgb(145, 145, 145));
-                        this.unspecifiedCondition.SetText(unspecifiedConditioUnderlineString, TextView.BufferType.Normal);
+                        this.unspecifiedCondition.SetText(unspecifiedConditionUnderlineString, TextView.BufferType.Normal);
                         break;
                     case ((int)ConditionId.New):
-                        SpannableString newConditioUnderlineString = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.New));
-                        newConditioUnderlineString.SetSpan(underlineSpan, 0, newConditioUnderlineString.Length(), 0);
+                        SpannableString newConditionUnderlineString = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.New));
+                        newConditionUnderlineString.SetSpan(underlineSpan, 0, newConditionUnderlineString.Length(), 0);
                         this.newCondition.SetTextColor(Color.Rgb(145, 145, 145));
-                        this.newCondition.SetText(newConditioUnderlineString, TextView.BufferType.Normal);
+                        this.newCondition.SetText(newConditionUnderlineString, TextView.BufferType.Normal);
                         break;
                     case ((int)ConditionId.Good):
-                        SpannableString goodConditioUnderlineString = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.Good));
-                        goodConditioUnderlineString.SetSpan(underlineSpan, 0, goodConditioUnderlineString.Length(), 0);
+                        SpannableString goodConditionUnderlineString = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.Good));
+                        goodConditionUnderlineString.SetSpan(underlineSpan, 0, goodConditionUnderlineString.Length(), 0);
                         this.goodCondition.SetTextColor(Color.Rgb(145, 145, 145));
-                        this.goodCondition.SetText(goodConditioUnderlineString, TextView.BufferType.Normal);
+                        this.goodCondition.SetText(goodConditionUnderlineString, TextView.BufferType.Normal);
                         break;
                     case ((int)ConditionId.Replace):
-                        SpannableString replaceConditioUnderlineString = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.Replace));
-                        replaceConditioUnderlineString.SetSpan(underlineSpan, 0, replaceConditioUnderlineString.Length(), 0);
+                        SpannableString replaceConditionUnderlineString = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.Replace));
+                        replaceConditionUnderlineString.SetSpan(underlineSpan, 0, replaceConditionUnderlineString.Length(), 0);
                         this.replaceCondition.SetTextColor(Color.Rgb(145, 145, 145));
-                        this.replaceCondition.SetText(replaceConditioUnderlineString, TextView.BufferType.Normal);
+                        this.replaceCondition.SetText(replaceConditionUnderlineString, TextView.BufferType.Normal);
                         break;
                     default:
                         break;
@@ -525,35 +525,35 @@ namespace Garlezo.Inspections.Device.UI.Adapters
             private void ReplaceConditionSet(InventoryItem item)
             {
                 UnderlineSpan underlineSpan = new UnderlineSpan();
-                SpannableString currentConditioUnderlineString = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.Replace));
-                currentConditioUnderlineString.SetSpan(underlineSpan, 0, currentConditioUnderlineString.Length(), 0);
+                SpannableString currentConditionUnderlineString = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.Replace));
+                currentConditionUnderlineString.SetSpan(underlineSpan, 0, currentConditionUnderlineString.Length(), 0);
                 this.replaceCondition.SetTextColor(Color.Rgb(191, 0, 15));
-                this.replaceCondition.SetText(currentConditioUnderlineString, TextView.BufferType.Normal);
+                this.replaceCondition.SetText(currentConditionUnderlineString, TextView.BufferType.Normal);
                 switch (item.ConditionID)
                 {
                     case ((int)ConditionId.Unspecified):
-                        SpannableString unspecifiedConditioUnderlineString = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.Unspecified));
-                        unspecifiedConditioUnderlineString.SetSpan(underlineSpan, 0, unspecifiedConditioUnderlineString.Length(), 0);
+                        SpannableString unspecifiedConditionUnderlineString = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.Unspecified));
+                        unspecifiedConditionUnderlineString.SetSpan(underlineSpan, 0, unspecifiedConditionUnderlineString.Length(), 0);
                         this.unspecifiedCondition.SetTextColor(Color.Rgb(145, 145, 145));
-                        this.unspecifiedCondition.SetText(unspecifiedConditioUnderlineString, TextView.BufferType.Normal);
+                        this.unspecifiedCondition.SetText(unspecifiedConditionUnderlineString, TextView.BufferType.Normal);
                         break;
                     case ((int)ConditionId.New):
-                        SpannableString newConditioUnderlineString = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.New));
-                        newConditioUnderlineString.SetSpan(underlineSpan, 0, newConditioUnderlineString.Length(), 0);
+                        SpannableString newConditionUnderlineString = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.New));
+                        newConditionUnderlineString.SetSpan(underlineSpan, 0, newConditionUnderlineString.Length(), 0);
                         this.newCondition.SetTextColor(Color.Rgb(145, 145, 145));
-                        this.newCondition.SetText(newConditioUnderlineString, TextView.BufferType.Normal);
+                        this.newCondition.SetText(newConditionUnderlineString, TextView.BufferType.Normal);
                         break;
                     case ((int)ConditionId.Good):
-                        SpannableString goodConditioUnderlineString = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.Good));
-                        goodConditioUnderlineString.SetSpan(underlineSpan, 0, goodConditioUnderlineString.Length(), 0);
+                        SpannableString goodConditionUnderlineString = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.Good));
+                        goodConditionUnderlineString.SetSpan(underlineSpan, 0, goodConditionUnderlineString.Length(), 0);
                         this.goodCondition.SetTextColor(Color.Rgb(145, 145, 145));
-                        this.goodCondition.SetText(goodConditioUnderlineString, TextView.BufferType.Normal);
+                        this.goodCondition.SetText(goodConditionUnderlineString, TextView.BufferType.Normal);
                         break;
                     case ((int)ConditionId.Poor):
-                        SpannableString poorConditioUnderlineString = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.Poor));
-                        poorConditioUnderlineString.SetSpan(underlineSpan, 0, poorConditioUnderlineString.Length(), 0);
+                        SpannableString poorConditionUnderlineString = new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.Poor));
+                        poorConditionUnderlineString.SetSpan(underlineSpan, 0, poorConditionUnderlineString.Length(), 0);
                         this.poorCondition.SetTextColor(Color.Rgb(145, 145, 145));
-                        this.poorCondition.SetText(poorConditioUnderlineString, TextView.BufferType.Normal);
+                        this.poorCondition.SetText(poorConditionUnderlineString, TextView.BufferType.Normal);
                         break;
                     default:
                         break;

@@ -228,34 +228,34 @@ namespace Garlezo.Inspections.Device.UI.Adapters
                          // A new provider and a condition query are made every time a row is
                          // bound.
                          var conditionProvider = new ConditionProvider();
-                         int replaceRoomCondition = conditionProvider.GetInventoryItemUpdatedCondition(RoomType.Residential, residentialRoomId, reviewId, item.InventoryItemID);
+                         int updatedCondition = conditionProvider.GetInventoryItemUpdatedCondition(RoomType.Residential, residentialRoomId, reviewId, item.InventoryItemID);
                          // An update of 0 means no condition was recorded for this item in this
                          // review. An update equal to the stored condition is treated the same, so
                          // the row only turns red when the condition really changed.
-                         if (replaceRoomCondition != 0 && item.ConditionID != Convert.ToInt32(replaceRoomCondition))
+                         if (updatedCondition != (int)ConditionId.Unknown && item.ConditionID != updatedCondition)
                          {
                              // The item name goes red to flag the change. The matching helper then
                              // marks the new condition in red and underlines the old one in grey.
                              // The values 1 to 5 map to Unspecified, New, Good, Poor and Replace,
                              // in that order.
                              itemName.SetTextColor(Color.Rgb(191, 0, 15));
-                             if (replaceRoomCondition == 1)
+                             if (updatedCondition == (int)ConditionId.Unspecified)
                              {
                                  UnspecifiedConditionSet(item);
                              }
-                             else if (replaceRoomCondition == 2)
+                             else if (updatedCondition == (int)ConditionId.New)
                              {
                                  NewConditionSet(item);
                              }
-                             else if (replaceRoomCondition == 3)
+                             else if (updatedCondition == (int)ConditionId.Good)
                              {
                                  GoodConditionSet(item);
                              }
-                             else if (replaceRoomCondition == 4)
+                             else if (updatedCondition == (int)ConditionId.Poor)
                              {
                                  PoorConditionSet(item);
                              }
-                             else if (replaceRoomCondition == 5)
+                             else if (updatedCondition == (int)ConditionId.Replace)
                              {
                                  ReplaceConditionSet(item);
                              }
@@ -264,7 +264,7 @@ namespace Garlezo.Inspections.Device.UI.Adapters
                          {
                              // This is the same marking as for the no-review case: the stored
                              // condition is shown dark grey and underlined.
-                             if (item.ConditionID == 1)
+                             if (item.ConditionID == (int)ConditionId.Unspecified)
                              {
                                  unspecifiedCondition.SetTextColor(Color.Rgb(63, 63, 63));
                                  SpannableString unspecifiedSpannableString =
@@ -275,17 +275,17 @@ namespace Garlezo.Inspections.Device.UI.Adapters
                                      unspecifiedSpannableString.Length(), 0);
                                  unspecifiedCondition.TextFormatted = unspecifiedSpannableString;
                              }
-                             else if (item.ConditionID == 2)
+                             else if (item.ConditionID == (int)ConditionId.New)
                              {
                                  newCondition.SetTextColor(Color.Rgb(63, 63, 63));
-                                 SpannableString unspecifiedSpannableString =
+                                 SpannableString newSpannableString =
                                      new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.New));
-                                 UnderlineSpan unspecifiedUnderlineSpan = new UnderlineSpan();
-                                 unspecifiedSpannableString.SetSpan(unspecifiedUnderlineSpan, 0,
-                                     unspecifiedSpannableString.Length(), 0);
-                                 newCondition.TextFormatted = unspecifiedSpannableString;
+                                 UnderlineSpan newUnderlineSpan = new UnderlineSpan();
+                                 newSpannableString.SetSpan(newUnderlineSpan, 0,
+                                     newSpannableString.Length(), 0);
+                                 newCondition.TextFormatted = newSpannableString;
                              }
-                             else if (item.ConditionID == 3)
+                             else if (item.ConditionID == (int)ConditionId.Good)
                              {
                                  goodCondition.SetTextColor(Color.Rgb(63, 63, 63));
                                  SpannableString goodSpannableString =
@@ -295,7 +295,7 @@ namespace Garlezo.Inspections.Device.UI.Adapters
                                      0);
                                  goodCondition.TextFormatted = goodSpannableString;
                              }
-                             else if (item.ConditionID == 4)
+                             else if (item.ConditionID == (int)ConditionId.Poor)
                              {
                                  poorCondition.SetTextColor(Color.Rgb(63, 63, 63));
                                  SpannableString poorSpannableString =
@@ -305,7 +305,7 @@ namespace Garlezo.Inspections.Device.UI.Adapters
                                      0);
                                  poorCondition.TextFormatted = poorSpannableString;
                              }
-                             else if (item.ConditionID == 5)
+                             else if (item.ConditionID == (int)ConditionId.Replace)
                              {
                                  replaceCondition.SetTextColor(Color.Rgb(63, 63, 63));
                                  SpannableString replaceSpannableString =
@@ -319,7 +319,7 @@ namespace Garlezo.Inspections.Device.UI.Adapters
                      }
                      else
                      {
-                         if (item.ConditionID == 1)
+                         if (item.ConditionID == (int)ConditionId.Unspecified)
                          {
                              unspecifiedCondition.SetTextColor(Color.Rgb(63, 63, 63));
                              SpannableString unspecifiedSpannableString =
@@ -329,17 +329,17 @@ namespace Garlezo.Inspections.Device.UI.Adapters
                                  unspecifiedSpannableString.Length(), 0);
                              unspecifiedCondition.TextFormatted = unspecifiedSpannableString;
                          }
-                         else if (item.ConditionID == 2)
+                         else if (item.ConditionID == (int)ConditionId.New)
                          {
                              newCondition.SetTextColor(Color.Rgb(63, 63, 63));
-                             SpannableString unspecifiedSpannableString =
+                             SpannableString newSpannableString =
                                  new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.New));
-                             UnderlineSpan unspecifiedUnderlineSpan = new UnderlineSpan();
-                             unspecifiedSpannableString.SetSpan(unspecifiedUnderlineSpan, 0,
-                                 unspecifiedSpannableString.Length(), 0);
-                             newCondition.TextFormatted = unspecifiedSpannableString;
+                             UnderlineSpan newUnderlineSpan = new UnderlineSpan();
+                             newSpannableString.SetSpan(newUnderlineSpan, 0,
+                                 newSpannableString.Length(), 0);
+                             newCondition.TextFormatted = newSpannableString;
                          }
-                         else if (item.ConditionID == 3)
+                         else if (item.ConditionID == (int)ConditionId.Good)
                          {
                              goodCondition.SetTextColor(Color.Rgb(63, 63, 63));
                              SpannableString goodSpannableString =
@@ -349,7 +349,7 @@ namespace Garlezo.Inspections.Device.UI.Adapters
                                  0);
                              goodCondition.TextFormatted = goodSpannableString;
                          }
-                         else if (item.ConditionID == 4)
+                         else if (item.ConditionID == (int)ConditionId.Poor)
                          {
                              poorCondition.SetTextColor(Color.Rgb(63, 63, 63));
                              SpannableString poorSpannableString =
@@ -359,7 +359,7 @@ namespace Garlezo.Inspections.Device.UI.Adapters
                                  0);
                              poorCondition.TextFormatted = poorSpannableString;
                          }
-                         else if (item.ConditionID == 5)
+                         else if (item.ConditionID == (int)ConditionId.Replace)
                          {
                              replaceCondition.SetTextColor(Color.Rgb(63, 63, 63));
                              SpannableString replaceSpannableString =
@@ -397,12 +397,11 @@ namespace Garlezo.Inspections.Device.UI.Adapters
                      unspecifiedSpannableString.Length(), 0);
                  unspecifiedCondition.SetTextColor(Color.Rgb(191, 0, 15));
                  unspecifiedCondition.TextFormatted = unspecifiedSpannableString;
-                 int conditionId = item.ConditionID;
                  // Each case below marks the previous condition with the same span instance that
                  // was already set on the new condition's string.
-                 switch (conditionId)
+                 switch (item.ConditionID)
                  {
-                     case 2:
+                     case (int)ConditionId.New:
                      {
                          SpannableString newSpannableString =
                              new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.New));
@@ -412,7 +411,7 @@ namespace Garlezo.Inspections.Device.UI.Adapters
                          newCondition.TextFormatted = newSpannableString;
                          break;
                      }
-                     case 3:
+                     case (int)ConditionId.Good:
                      {
                          SpannableString goodSpannableString =
                              new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.Good));
@@ -422,7 +421,7 @@ namespace Garlezo.Inspections.Device.UI.Adapters
                          goodCondition.TextFormatted = goodSpannableString;
                          break;
                      }
-                     case 4:
+                     case (int)ConditionId.Poor:
                      {
                          SpannableString poorSpannableString =
                              new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.Poor));
@@ -432,7 +431,7 @@ namespace Garlezo.Inspections.Device.UI.Adapters
                          poorCondition.TextFormatted = poorSpannableString;
                          break;
                      }
-                     case 5:
+                     case (int)ConditionId.Replace:
                      {
                          SpannableString replaceSpannableString =
                              new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.Replace));
@@ -459,10 +458,9 @@ namespace Garlezo.Inspections.Device.UI.Adapters
                      0);
                  newCondition.SetTextColor(Color.Rgb(191, 0, 15));
                  newCondition.TextFormatted = newSpannableString;
-                 int conditionId = item.ConditionID;
-                 switch (conditionId)
+                 switch (item.ConditionID)
                  {
-                     case 1:
+                     case (int)ConditionId.Unspecified:
                      {
                          SpannableString unspecifiedSpannableString =
                              new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.Unspecified));
@@ -472,7 +470,7 @@ namespace Garlezo.Inspections.Device.UI.Adapters
                          unspecifiedCondition.TextFormatted = unspecifiedSpannableString;
                          break;
                      }
-                     case 3:
+                     case (int)ConditionId.Good:
                      {
                          SpannableString goodSpannableString =
                              new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.Good));
@@ -482,7 +480,7 @@ namespace Garlezo.Inspections.Device.UI.Adapters
                          goodCondition.TextFormatted = goodSpannableString;
                          break;
                      }
-                     case 4:
+                     case (int)ConditionId.Poor:
                      {
                          SpannableString poorSpannableString =
                              new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.Poor));
@@ -492,7 +490,7 @@ namespace Garlezo.Inspections.Device.UI.Adapters
                          poorCondition.TextFormatted = poorSpannableString;
                          break;
                      }
-                     case 5:
+                     case (int)ConditionId.Replace:
                      {
                          SpannableString replaceSpannableString =
                              new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.Replace));
@@ -518,10 +516,9 @@ namespace Garlezo.Inspections.Device.UI.Adapters
                      0);
                  goodCondition.SetTextColor(Color.Rgb(191, 0, 15));
                  goodCondition.TextFormatted = goodSpannableString;
-                 int conditionId = item.ConditionID;
-                 switch (conditionId)
+                 switch (item.ConditionID)
                  {
-                     case 1:
+                     case (int)ConditionId.Unspecified:
                      {
                          SpannableString unspecifiedSpannableString =
                              new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.Unspecified));
@@ -531,7 +528,7 @@ namespace Garlezo.Inspections.Device.UI.Adapters
                          unspecifiedCondition.TextFormatted = unspecifiedSpannableString;
                          break;
                      }
-                     case 2:
+                     case (int)ConditionId.New:
                      {
                          SpannableString newSpannableString =
                              new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.New));
@@ -541,7 +538,7 @@ namespace Garlezo.Inspections.Device.UI.Adapters
                          newCondition.TextFormatted = newSpannableString;
                          break;
                      }
-                     case 4:
+                     case (int)ConditionId.Poor:
                      {
                          SpannableString poorSpannableString =
                              new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.Poor));
@@ -551,7 +548,7 @@ namespace Garlezo.Inspections.Device.UI.Adapters
                          poorCondition.TextFormatted = poorSpannableString;
                          break;
                      }
-                     case 5:
+                     case (int)ConditionId.Replace:
                      {
                          SpannableString replaceSpannableString =
                              new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.Replace));
@@ -577,10 +574,9 @@ namespace Garlezo.Inspections.Device.UI.Adapters
                      0);
                  poorCondition.SetTextColor(Color.Rgb(191, 0, 15));
                  poorCondition.TextFormatted = poorSpannableString;
-                 int conditionId = item.ConditionID;
-                 switch (conditionId)
+                 switch (item.ConditionID)
                  {
-                     case 1:
+                     case (int)ConditionId.Unspecified:
                      {
                          SpannableString unspecifiedSpannableString =
                              new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.Unspecified));
@@ -590,7 +586,7 @@ namespace Garlezo.Inspections.Device.UI.Adapters
                          unspecifiedCondition.TextFormatted = unspecifiedSpannableString;
                          break;
                      }
-                     case 2:
+                     case (int)ConditionId.New:
                      {
                          SpannableString newSpannableString =
                              new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.New));
@@ -600,7 +596,7 @@ namespace Garlezo.Inspections.Device.UI.Adapters
                          newCondition.TextFormatted = newSpannableString;
                          break;
                      }
-                     case 3:
+                     case (int)ConditionId.Good:
                      {
                          SpannableString goodSpannableString =
                              new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.Good));
@@ -610,7 +606,7 @@ namespace Garlezo.Inspections.Device.UI.Adapters
                          goodCondition.TextFormatted = goodSpannableString;
                          break;
                      }
-                     case 5:
+                     case (int)ConditionId.Replace:
                      {
                          SpannableString replaceSpannableString =
                              new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.Replace));
@@ -636,10 +632,9 @@ namespace Garlezo.Inspections.Device.UI.Adapters
                      replaceSpannableString.Length(), 0);
                  replaceCondition.SetTextColor(Color.Rgb(191, 0, 15));
                  replaceCondition.TextFormatted = replaceSpannableString;
-                 int conditionId = item.ConditionID;
-                 switch (conditionId)
+                 switch (item.ConditionID)
                  {
-                     case 1:
+                     case (int)ConditionId.Unspecified:
                      {
                          SpannableString unspecifiedSpannableString =
                              new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.Unspecified));
@@ -649,7 +644,7 @@ namespace Garlezo.Inspections.Device.UI.Adapters
                          unspecifiedCondition.TextFormatted = unspecifiedSpannableString;
                          break;
                      }
-                     case 2:
+                     case (int)ConditionId.New:
                      {
                          SpannableString newSpannableString =
                              new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.New));
@@ -659,7 +654,7 @@ namespace Garlezo.Inspections.Device.UI.Adapters
                          newCondition.TextFormatted = newSpannableString;
                          break;
                      }
-                     case 3:
+                     case (int)ConditionId.Good:
                      {
                          SpannableString goodSpannableString =
                              new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.Good));
@@ -669,7 +664,7 @@ namespace Garlezo.Inspections.Device.UI.Adapters
                          goodCondition.TextFormatted = goodSpannableString;
                          break;
                      }
-                     case 4:
+                     case (int)ConditionId.Poor:
                      {
                          SpannableString poorSpannableString =
                              new SpannableString(conditionDescriptions.GetConditionDescription(ConditionId.Poor));

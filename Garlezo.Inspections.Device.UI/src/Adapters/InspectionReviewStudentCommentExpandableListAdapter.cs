@@ -22,7 +22,7 @@ namespace Garlezo.Inspections.Device.UI.Adapters
         : BaseExpandableListAdapter
     {
         private List<StudentComment> studentComments;
-        private Activity globalContext;
+        private Activity context;
         private readonly IStudentCommentProvider studentCommentProvider;
         private readonly int roomId;
         private readonly RoomType roomType;
@@ -34,7 +34,7 @@ namespace Garlezo.Inspections.Device.UI.Adapters
             int inventoryItemId,
             Guid review)
         {
-            globalContext = context;
+            this.context = context;
             studentCommentProvider = new StudentCommentProvider();
             studentComments = studentCommentProvider.GetStudentCommentByRoomAndInventoryItemId(roomId, roomType, inventoryItemId);
             this.roomId = roomId;
@@ -62,7 +62,7 @@ namespace Garlezo.Inspections.Device.UI.Adapters
         {
             // A new view is inflated on every call and convertView is ignored, so no state from a
             // recycled row can leak.
-            var view = (LinearLayout)globalContext.LayoutInflater.Inflate(InspectionsConstants.Resource.Layout.inspection_info_item_comment_detail, null);
+            var view = (LinearLayout)context.LayoutInflater.Inflate(InspectionsConstants.Resource.Layout.inspection_info_item_comment_detail, null);
 
             var studentComment = studentComments[groupPosition];
 
@@ -80,7 +80,7 @@ namespace Garlezo.Inspections.Device.UI.Adapters
         {
             // A new group view each time as well; the position is stored in the tag for click
             // handlers.
-            var view = (LinearLayout)globalContext.LayoutInflater.Inflate(InspectionsConstants.Resource.Layout.inspection_info_item_comment, parent, false);
+            var view = (LinearLayout)context.LayoutInflater.Inflate(InspectionsConstants.Resource.Layout.inspection_info_item_comment, parent, false);
             var holder = new ViewHolder();
             view.Tag = groupPosition;
             holder.Initialize(view);

@@ -101,8 +101,6 @@ namespace Garlezo.Inspections.Device.UI.Adapters
                         results.OrderBy(x => x.Block).ToList() :
                         results.OrderByDescending(x => x.Block).ToList();
                     break;
-                // Sub-block and area sorts are only offered by this list; the other adapters send
-                // them to their default.
                 case SortOrder.SubBlock:
                     this.rooms = sortDirection == SortDirection.Asc ?
                         results.OrderBy(x => x.SubBlock).ToList() :

@@ -110,13 +110,13 @@ namespace Garlezo.Inspections.Device.UI.Adapters
 
                 // The configuration is read again for every row bound.
                 IConfigurationProvider provider = new ConfigurationProvider();
-                string Currencysymbol = provider.GetConfiguration("CurrencySymbol");
+                string currencySymbol = provider.GetConfiguration("CurrencySymbol");
 
-                if (string.IsNullOrEmpty(Currencysymbol))
+                if (string.IsNullOrEmpty(currencySymbol))
                 {
                     // Falls back to the pound sign when no CurrencySymbol is configured or it is
                     // empty.
-                    Currencysymbol = "£";
+                    currencySymbol = "£";
                 }
 
                 // Uses the description as the name when the name is null or empty.
@@ -124,10 +124,10 @@ namespace Garlezo.Inspections.Device.UI.Adapters
                 chargeQuantity.Text = charge.Quantity > 1 ? charge.Quantity.ToString() + " @ " : string.Empty;
                 // A zero amount shows nothing rather than "0.00"; so a total of zero shows as
                 // blank.
-                chargeAmount.Text = charge.Amount == decimal.Zero ? string.Empty : Currencysymbol + charge.Amount.ToString("#0.00");
+                chargeAmount.Text = charge.Amount == decimal.Zero ? string.Empty : currencySymbol + charge.Amount.ToString("#0.00");
                 // The bracketed line total appears only for quantities above one, e.g. "3 @ £2.00
                 // (£6.00)".
-                chargeTotal.Text = charge.Quantity > 1 ? "(" + Currencysymbol + charge.Total.ToString("#0.00") + ")" : string.Empty;
+                chargeTotal.Text = charge.Quantity > 1 ? "(" + currencySymbol + charge.Total.ToString("#0.00") + ")" : string.Empty;
 
                 chargeDescription.Text = charge.Description;
             }
