@@ -532,9 +532,9 @@ namespace Device
                 return;
             }
 
-            // Until the overlay is gone and the UI thread is idle, at most a minute.
+            // Until the app's background work has ended, the overlay is gone and the UI thread is idle, at most a minute.
             var end = DateTime.UtcNow.AddMinutes(1);
-            while (DateTime.UtcNow < end && !(Ui.WaitIdle(200, 1000) && AndHUD.Shared.Text == null))
+            while (DateTime.UtcNow < end && !(Ui.WaitIdle(200, 1000) && AndHUD.Shared.Text == null && !Ui.BackgroundWorkRunning))
             {
             }
         }

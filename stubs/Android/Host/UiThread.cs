@@ -16,6 +16,11 @@ namespace Android.Host
     {
         internal static UiThread Main;
 
+        // The UI thread's execution context carries this marker, and it flows to the threads, pool
+        // work and timer callbacks that UI code starts; its handler counts those while they run.
+        private static readonly AsyncLocal<UiThread> StartedBy = new AsyncLocal<UiThread>(StartedByChanged);
+        private int backgroundWork;
+
         internal readonly List<Exception> Crashes = new List<Exception>();
         private readonly Queue<Action> queue = new Queue<Action>();
         private readonly Thread thread;
@@ -35,6 +40,11 @@ namespace Android.Host
         internal Action Idle { get; set; }
 
         internal bool IsCurrent => Thread.CurrentThread == thread;
+
+        /// <summary>
+        /// True while work that UI code handed to another thread (a sync's server calls, say) still runs.
+        /// </summary>
+        internal bool BackgroundWorkRunning => Volatile.Read(ref backgroundWork) > 0;
 
         public override SynchronizationContext CreateCopy() => this;
 
@@ -113,9 +123,29 @@ namespace Android.Host
             return false;
         }
 
+        private static void StartedByChanged(AsyncLocalValueChangedArgs<UiThread> change)
+        {
+            // Long-lived helpers of the runtime (its timer thread) are background threads outside the pool.
+            var current = Thread.CurrentThread;
+            if (!change.ThreadContextChanged || (current.IsBackground && !current.IsThreadPoolThread))
+            {
+                return;
+            }
+
+            if (change.PreviousValue == null && change.CurrentValue != null && !change.CurrentValue.IsCurrent)
+            {
+                Interlocked.Increment(ref change.CurrentValue.backgroundWork);
+            }
+            else if (change.PreviousValue != null && change.CurrentValue == null && !change.PreviousValue.IsCurrent)
+            {
+                Interlocked.Decrement(ref change.PreviousValue.backgroundWork);
+            }
+        }
+
         private void Loop()
         {
             SetSynchronizationContext(this);
+            StartedBy.Value = this;
             while (true)
             {
                 Action next = null;
