@@ -125,18 +125,19 @@ namespace Android.Host
 
         private static void StartedByChanged(AsyncLocalValueChangedArgs<UiThread> change)
         {
-            // Long-lived helpers of the runtime (its timer thread) are background threads outside the pool.
+            // Long-lived helpers of the runtime (its timer thread), like the UI thread itself, are background
+            // threads outside the pool.
             var current = Thread.CurrentThread;
             if (!change.ThreadContextChanged || (current.IsBackground && !current.IsThreadPoolThread))
             {
                 return;
             }
 
-            if (change.PreviousValue == null && change.CurrentValue != null && !change.CurrentValue.IsCurrent)
+            if (change.PreviousValue == null && change.CurrentValue != null)
             {
                 Interlocked.Increment(ref change.CurrentValue.backgroundWork);
             }
-            else if (change.PreviousValue != null && change.CurrentValue == null && !change.PreviousValue.IsCurrent)
+            else if (change.PreviousValue != null && change.CurrentValue == null)
             {
                 Interlocked.Decrement(ref change.PreviousValue.backgroundWork);
             }
